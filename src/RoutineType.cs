@@ -1,0 +1,19 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Media;
+
+
+namespace Quarriers {
+    public enum RoutineType {
+        /// <summary>
+        /// Once runs through its points a single time; Loop starts again from the first.
+        /// </summary>
+        RoutineTypeOnce = 0,
+        RoutineTypeLoop = 1,
+    }
+
+}
