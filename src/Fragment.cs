@@ -51,19 +51,19 @@ namespace Quarriers
         #endregion
         #region Initialization
 
-        public Fragment(Game game, GameplayScreen gameplayScreen, Texture2D texture, FragmentKind kind, Point matrix, bool isSecond)
+        public Fragment(Game game, GameplayScreen gameplayScreen, Texture2D texture, FragmentKind fKind, Point point, bool isSecond)
             : base(game, gameplayScreen)
         {
             this.texture = texture;
             
-            position = new Vector2(gameplayScreen.wallWidth * matrix.X, gameplayScreen.wallHeight * matrix.Y);
+            position = new Vector2(gameplayScreen.wallWidth * point.X, gameplayScreen.wallHeight * point.Y);
             
             lifeTime = TimeSpan.Zero;
             
             DrawOrder = int.MaxValue - 15;           
 
             IsSecond = isSecond;
-            fragmentKind = kind;
+            fragmentKind = fKind;
         }
 
         protected override void LoadContent()

@@ -900,7 +900,7 @@ namespace Quarriers
             // The guide sheet is drawn in the editor, and in the tutorial before Floor6. The
             // editor texture holds two stacked halves, and the lower half is shown while orderlist
             // is hidden.
-            if (gameDifficultyLevel == DifficultyMode.Editor || (gameDifficultyLevel == DifficultyMode.Tutorial && FloorManager.floorIndex < FloorIndex.Floor6))
+            if (gameDifficultyLevel == DifficultyMode.Editor || (gameDifficultyLevel == DifficultyMode.Tutorial && FloorManager.floorIndex < FloorIndex.Monster3))
             {
                 var tex = editGuideTexture;
                 int height = tex.Height / 2;

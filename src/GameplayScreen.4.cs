@@ -343,8 +343,8 @@ namespace Quarriers
                 for (int i = 0; i < 2; i++)
                 {
                     int energyNum = 3;
-                    // Boss1 gets two pickups; other boss kinds get three.
-                    if (boss[i] == BossKind.Boss1)
+                    // Big gets two pickups; other boss kinds get three.
+                    if (boss[i] == BossKind.Big)
                     {
                         energyNum = 2;
                     }

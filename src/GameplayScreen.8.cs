@@ -12,7 +12,6 @@ namespace Quarriers
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Input.Touch;
 
-    using GraphicalDesignEditor;
     #endregion
 
     /// <summary>

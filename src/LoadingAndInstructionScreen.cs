@@ -326,8 +326,8 @@ namespace Quarriers
             for (int i = 0; i < 32; ++i) {
                 string name = "Extra " + (i + 1);
                 if (menuEntry.Text == name) {
-                    // Relies on the Extra floors being consecutive enum values after Extra01.
-                    gameplayScreen.floorIndex = FloorIndex.Extra01 + i;
+                    // Relies on the Extra floors being consecutive enum values after Extra1.
+                    gameplayScreen.floorIndex = FloorIndex.Extra1 + i;
                     if (!this.ControllingPlayer.HasValue) {
                         this.playerIndex[0] = 0;
                         break;

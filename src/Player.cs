@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using GameStateManagement;
 
 namespace Quarriers
 {
@@ -450,9 +449,9 @@ namespace Quarriers
                 AnimationDefinitions[BeaconAnimationKey].PlayFromFrameIndex(2, 7);
                 AnimationDefinitions[BeaconAnimationKey].SetFrameInterval(TimeSpan.FromSeconds(0.4));
                 Vector2 rightPos = new Vector2(Bounds.Right, Bounds.Bottom + 10);
-                // If the spot just below and right of the feet has kind XXX, the beacon goes on
+                // If the spot just below and right of the feet has no block (OrderKind.None), the beacon goes on
                 // the left side instead.
-                if (gamePlayScreen.GetBlockKind(rightPos) == OrderKind.XXX)
+                if (gamePlayScreen.GetBlockKind(rightPos) == OrderKind.None)
                 {
                     beaconDirection = WalkingDirection.Left;
                 }
@@ -492,7 +491,7 @@ namespace Quarriers
                     AnimationDefinitions[BodyAnimationKey].Draw(scaledSpriteBatch, dispPos, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None);
                     scaledSpriteBatch.End();
                 }
-                if (gamePlayScreen.IsActive && HP > 0 && eraseHeight <= 0 && gamePlayScreen.OpeningState == OpeningState.BeforeOpening)
+                if (gamePlayScreen.IsActive && HP > 0 && eraseHeight <= 0 && gamePlayScreen.OpeningState == OpeningState.Wakeup)
                 {
                     scaledSpriteBatch.Begin();
                     dispPos = GetDispPosition(rotation, wektorScale, isSecond);
@@ -828,11 +827,11 @@ namespace Quarriers
             TimeSpan time = gameTime.TotalGameTime;
             Rectangle backwardArea = Bounds;
             // The player is knocked one wall width away from the enemy, but only when the target
-            // area has kind XXX. The hit still costs 1 HP.
+            // area has no block (OrderKind.None). The hit still costs 1 HP.
             if (enemy.Position.X - position.X > 0)
             {
                 backwardArea.X -= adjust;
-                if (gamePlayScreen.HasCollision(backwardArea) == OrderKind.XXX)
+                if (gamePlayScreen.HasCollision(backwardArea) == OrderKind.None)
                 {
                     position.X -= adjust;
                 }
@@ -840,7 +839,7 @@ namespace Quarriers
             else
             {
                 backwardArea.X += adjust;
-                if (gamePlayScreen.HasCollision(backwardArea) == OrderKind.XXX)
+                if (gamePlayScreen.HasCollision(backwardArea) == OrderKind.None)
                 {
                     position.X += adjust;
                 }
