@@ -239,6 +239,7 @@ namespace Quarriers
 
         public void Crush(TimeSpan crushInterval)
         {
+            crushTimer = crushInterval;
         }
 
 

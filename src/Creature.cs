@@ -21,7 +21,8 @@ namespace Quarriers
         protected string AttackAnimationKey { get; set; }
 		#region フィールド
 
-        public bool IsInMotion { get; set; }
+        protected bool isInMotion;
+        public bool IsInMotion { get { return isInMotion; } set { isInMotion = value; } }
 
 		/// <summary>
         /// 当たり判定用矩形のサイズ
@@ -107,80 +108,17 @@ namespace Quarriers
 
 		#region スプライトシート用追加フィールド
 
-        //タイルシート用テクスチャの取得
-        private Texture2D animatedCharacter;
-        public Texture2D AnimationCharacter
-        {
-            get { return animatedCharacter; }
-        }
-
-        //フレームシートのサイズ
-        private Point sheetSize;
         /// <summary>
-        /// Total cells in the sheet. With the 8x8 sheet set in the constructor this is 64.
+        /// The creature's own sheet animation, which SetScaledAnimation makes.
         /// </summary>
-        public int FrameCount
-        {
-            get { return sheetSize.X * sheetSize.Y; }
-        }
-
-        //オフセット値
-        public Vector2 Offset
-        {
-            get;
-            set;
-        }
-
-        //フレーム番号
-        public Point currentFrame;
-        /// <summary>
-        /// Cells are numbered row by row. On an 8-wide sheet, frame (X 2, Y 3) is index 3*8+2 = 26.
-        /// </summary>
-        public int FrameIndex
-        {
-            get { return sheetSize.X * currentFrame.Y + currentFrame.X; }
-            set
-            {
-                if (value >= sheetSize.X * sheetSize.Y + 1)
-                {
-                    currentFrame.X = 0;
-                    currentFrame.Y = 0;
-                }
-                // Splits the index back into row and column. sheetSize.X must be non-zero before
-                // the first assignment, or the division throws.
-                currentFrame.Y = value / sheetSize.X;
-                currentFrame.X = value % sheetSize.X;
-            }
-        }
-        public Point frameSize;
-
-        //アニメーションの開始フレームと終了フレーム
-        private int startFrameMain, endFrameMain;
-
-		/// <summary>
-        /// アニメーション実行するかどうか
-        /// </summary>
-        private bool isLoop;
-
-		/// <summary>
-		/// 実行したかどうか
-		/// </summary>
-		protected bool animationEnd=false;
-
-		/// <summary>
-		/// 再生するかどうか
-		/// </summary>
-		public bool IsActive { get; private set; }
+        protected ScaledAnimation sheetAnimation;
+        public int FrameIndex { get { return sheetAnimation.FrameIndex; } }
+		protected bool animationEnd { get { return sheetAnimation.animationEnd; } }
 
 		/// <summary>
 		/// 回転
 		/// </summary>
 		protected float rotation;
-
-		/// <summary>
-		/// 描画色
-		/// </summary>
-		public Color baseColor = Color.White;
 
 		#endregion
 
@@ -203,11 +141,6 @@ namespace Quarriers
 		/// 毒の強さ
 		/// </summary>
 		protected float poisonStrength = 0.0f;
-
-		/// <summary>
-		/// 時間間隔
-		/// </summary>
-		private TimeSpan timeInterval = TimeSpan.Zero;
 
 		#region テンポラリ単位時間
 
@@ -242,10 +175,6 @@ namespace Quarriers
 		protected TimeSpan AttackTimer = TimeSpan.Zero;
         protected TimeSpan AttackAnimationTimer = TimeSpan.Zero;
 
-		/// <summary>
-		/// フレーム更新時間
-		/// </summary>
-		protected TimeSpan FrameTimer = TimeSpan.Zero;
 		protected TimeSpan AnimationInterval = TimeSpan.Zero;
 		
 		protected TimeSpan WhistleTimer = TimeSpan.Zero;
@@ -1212,12 +1141,10 @@ namespace Quarriers
 
         public void SetScaledAnimation(Texture2D frameSheet, Point size, Point frameSheetSize)
         {
-            animatedCharacter = frameSheet;
 			// Each cell is 2 pixels wider and taller than the sprite, so 48 becomes 50. The -1
 			// offset draws the sprite back over its 1-pixel margin.
-			frameSize = new Point(size.X +2, size.Y + 2);
-            sheetSize = frameSheetSize;
-            Offset = new Vector2(-1.0f, -1.0f);
+            sheetAnimation = new ScaledAnimation(frameSheet, new Point(size.X + 2, size.Y + 2), frameSheetSize);
+            sheetAnimation.Offset = new Vector2(-1.0f, -1.0f);
         }
 
         /// <summary>
@@ -1225,126 +1152,33 @@ namespace Quarriers
         /// </summary>
 		public void AnimationUpdate(GameTime gameTime, bool isInMotion)
 		{
-			this.AnimationUpdate(gameTime, isInMotion, false);
+			sheetAnimation.Update(gameTime, isInMotion);
 		}
 
 		/// <summary>
-		/// アニメーション更新
-		/// </summary>
-		/// <param name="gameTime"></param>
-		/// <param name="isInMotion"></param>
-		/// <param name="runSubAnimation"></param>
-		public void AnimationUpdate(GameTime gameTime, bool isInMotion, bool runSubAnimation)
-        {
-
-			// A one-shot animation stops on its last frame, endFrameMain - 1, and raises
-			// animationEnd. It does not step any further.
-			if( !isLoop && FrameIndex >= endFrameMain - 1 )
-			{
-				if( !animationEnd )
-				{
-					animationEnd = true;
-				}
-				return;
-			}
-
-            if (IsActive)
-            {
-				//前回とゲームタイムの時間を比べて、
-				FrameTimer -= gameTime.ElapsedGameTime;
-				//フレームタイマーが０以下になったら
-				if (FrameTimer <= TimeSpan.Zero)
-                {
-                    // The timer restarts from timeInterval. With a zero interval the frame
-                    // advances on every update.
-                    FrameTimer = timeInterval;
-					FrameIndex ++;
-					// フレームインデックスが終了値で、ループ中であれば
-					if( FrameIndex >= endFrameMain && isLoop )
-					{
-						FrameIndex = startFrameMain;
-					}
-                }
-            }
-        }
-		/// <summary>
 		/// Spriteを描画
 		/// </summary>
-		/// <param name="ScaledSpriteBatch"></param>
-		/// <param name="position"></param>
-		/// <param name="spriteEffect"></param>
-		public void AnimationDraw(ScaledSpriteBatch ScaledSpriteBatch, Vector2 position, SpriteEffects spriteEffect)
-        {
-            AnimationDraw(ScaledSpriteBatch, position, 0.0f, 1.0f, spriteEffect);
-        }
-		/// <summary>
-		/// Spriteを描画
-		/// </summary>
-		/// <param name="ScaledSpriteBatch"></param>
-		/// <param name="position"></param>
-		/// <param name="scale"></param>
-		/// <param name="spriteEffect"></param>
-        public void AnimationDraw(ScaledSpriteBatch ScaledSpriteBatch, Vector2 position, float scale, SpriteEffects spriteEffect)
-        {
-            AnimationDraw(ScaledSpriteBatch, position, 0.0f, Vector2.Zero, scale, spriteEffect);
-		}
-		/// <summary>
-		/// Spriteを描画
-		/// </summary>
-		/// <param name="ScaledSpriteBatch"></param>
-		/// <param name="position"></param>
-		/// <param name="rotation"></param>
-		/// <param name="scale"></param>
-		/// <param name="spriteEffect"></param>
-        public void AnimationDraw(ScaledSpriteBatch ScaledSpriteBatch, Vector2 position, float rotation, float scale, SpriteEffects spriteEffect)
-        {
-            AnimationDraw(ScaledSpriteBatch, position, rotation, Vector2.Zero, scale, spriteEffect);
-        }
-		/// <summary>
-		/// Spriteを描画
-		/// </summary>
-		/// <param name="ScaledSpriteBatch"></param>
-		/// <param name="position"></param>
-		/// <param name="rotation"></param>
-		/// <param name="origin"></param>
-		/// <param name="scale"></param>
-		/// <param name="spriteEffect"></param>
         public void AnimationDraw(ScaledSpriteBatch ScaledSpriteBatch, Vector2 position, float rotation, Vector2 origin, float scale, SpriteEffects spriteEffect)
         {
-            Point now = currentFrame;
-            // The source cell is picked by column and row using the widened frameSize, so the
-            // 2-pixel margins line up across the sheet.
-            Rectangle drawRect = new Rectangle(frameSize.X * now.X, frameSize.Y * now.Y, frameSize.X, frameSize.Y);
-            ScaledSpriteBatch.Draw(animatedCharacter, position + Offset, 
-                drawRect, baseColor, rotation, origin, scale, spriteEffect, 0);
+            sheetAnimation.Draw(ScaledSpriteBatch, position, rotation, origin, scale, spriteEffect);
         }
 
 		public void PlayFromFrameIndex(int frameIndex, int frameNum, bool loop)
         {
-            startFrameMain = frameIndex;
-            // endFrameMain is one past the last frame. A count of 2 from frame 0 covers frames 0
-            // and 1.
-            endFrameMain = frameIndex + frameNum;
-            FrameIndex = frameIndex;
-			FrameNum = frameNum;
-			IsActive = true;
-            isLoop = loop;
-			animationEnd=false;
-            // A zero timer makes the next update advance straight away, skipping the first wait.
-            FrameTimer = TimeSpan.Zero;
+            sheetAnimation.PlayFromFrameIndex(frameIndex, frameNum, loop);
         }
 		
 		/// <summary>
 		/// フレーム数
 		/// </summary>
-		public int FrameNum { get; private set; }	
+		public int FrameNum { get { return sheetAnimation.FrameNum; } }
 		/// <summary>
 		/// 何インターバル毎にコマを送るか
 		/// </summary>
 		/// <param name="interval"></param>
 		public void SetFrameInterval(TimeSpan interval)
         {
-            timeInterval = interval;
+            sheetAnimation.SetFrameInterval(interval);
         }
 
 		#endregion

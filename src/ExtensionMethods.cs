@@ -22,5 +22,12 @@ namespace Quarriers
 
             return first.Intersects(second);
         }
+        /// <summary>
+        /// The kind as the byte a floor matrix cell holds.
+        /// </summary>
+        public static byte GetByte(this OrderKind kind)
+        {
+            return (byte)kind;
+        }
     }
 }

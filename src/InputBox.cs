@@ -251,6 +251,10 @@ namespace Quarriers
                         inputString = selectStr[selectIndex].ToString();
                 }
             }
+            // Up, Down, Space and Delete read the character under the cursor, so an empty name
+            // first takes the selected character, as Left and Right do.
+            if (inputString.Length == 0)
+                inputString = selectStr[selectIndex].ToString();
             if (isUp)
             {
                 int sp = selectStr.IndexOf(inputString[cursorPosition].ToString());

@@ -341,6 +341,52 @@ namespace Quarriers
             LoadResources();
         }
         /// <summary>
+        /// Refreshes the edit slot names after a save, advances the story animation, and adds the
+        /// gameplay screen once its asset thread has stopped.
+        /// </summary>
+        public override void Update(GameTime gameTime, bool otherScreenHasFocus,
+                                                       bool coveredByOtherScreen)
+        {
+            if (editDataName == null || (ChangeIndex > 0 && isSaving == false))
+            {
+                if (HighScoreScreen.EditData != null)
+                {
+                    editDataName = new string[Constants.editNum];
+                    for (int i = 0; i < Constants.editNum; i++)
+                    {
+                        editDataName[i] = System.Text.Encoding.ASCII.GetString(HighScoreScreen.EditData, i * Constants.editDataSize, Constants.editNameSize).TrimEnd('\0');
+                    }
+                }
+                ChangeIndex = 0;
+            }
+
+            if (isSaving && !HighScoreScreen.IsSaving)
+            {
+                isSaving = false;
+                isSaveDataSelect = false;
+            }
+
+            AnimationTimer -= gameTime.ElapsedGameTime;
+            if (AnimationTimer <= TimeSpan.Zero)
+            {
+                AnimationTimer = AnimationInterval;
+                storyCount = (storyCount + 1) % 5;
+            }
+
+            if ((thread != null) &&
+                (thread.ThreadState == ThreadState.Stopped) &&
+                (!IsExiting))
+            {
+                foreach (GameScreen screen in ScreenManager.GetScreens())
+                    screen.ExitScreen();
+
+                ScreenManager.AddScreen(gameplayScreen, ControllingPlayer);
+            }
+
+            base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+        }
+
+        /// <summary>
         /// Responds to user input, changing the selected entry and accepting
         /// or cancelling the menu.
         /// </summary>

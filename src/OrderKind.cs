@@ -1,3 +1,4 @@
+global using BlockKind = Quarriers.OrderKind;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
@@ -12,6 +13,9 @@ namespace Quarriers {
     public enum OrderKind {
         //このブロックがない
         None = 0,
+        // Names of None as BlockKind (the alias at the top of this file) in Energy.cs and Series.cs.
+        空気 = None,
+        BlockKindNone = None,
         /// <summary>
         /// BossWing line-of-sight treats this like None, as empty space.
         /// </summary>

@@ -606,6 +606,58 @@ namespace Quarriers
 
         }
 
+        /// <summary>
+        /// プレイヤが目に見えているか判定
+        /// Line of sight: within 500 and no block on 24-pixel steps toward the player.
+        /// </summary>
+        public bool FoundPlayer()
+        {
+            bool retFlg = false;
+
+            //プレイヤとの距離が500以下であれば
+            if (DistanceFromPlayer <= 500.0f)
+            {
+                //ボスからプレイヤの位置へのベクトル
+                Vector2 bossToPlayerVector = playerCenterVector - Bounds.Center.GetVector();
+
+                //ボスからプレイヤの位置へのベクトルの長さ
+                float bossToPlayerLength = (float)Math.Sqrt(
+                    (double)(bossToPlayerVector.X * bossToPlayerVector.X +
+                    bossToPlayerVector.Y * bossToPlayerVector.Y));
+
+                //ボスで24の長さのベクトルを作る。
+                float count = bossToPlayerLength / 24.0f;
+                // Step of length 24 toward the player; e.g. a distance of 120 gives 5 steps of 24
+                // each.
+                Vector2 tinyVector = new Vector2(bossToPlayerVector.X / count, bossToPlayerVector.Y / count);
+
+                //ボスの位置を取得
+                Vector2 test = position;
+
+                //視認できる状態に設定
+                retFlg = true;
+
+                //ボスからプレイヤまでにブロックがあるかどうか
+                for (int i = 0; i < count; i++)
+                {
+                    //tinyVector分ずつ進める
+                    test += tinyVector;
+
+                    //そこに何かあれば見えない
+                    OrderKind ok = gamePlayScreen.GetBlockKind(test);
+                    // Any block other than the two empty kinds on the sampled path blocks the line
+                    // of sight.
+                    if (ok != OrderKind.None && ok != OrderKind.NonePattern)
+                    {
+                        retFlg = false;
+                        break;
+                    }
+                }
+            }
+
+            return retFlg;
+        }
+
         public override void Quarrying()
         {
 
