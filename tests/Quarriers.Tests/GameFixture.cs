@@ -66,10 +66,10 @@ namespace Quarriers.Tests
                 string.Join(", ", ScreenManager.GetScreens().Select(s => s.GetType().Name)));
         }
 
-        /// <summary>A new save file (none on disk), the trial, and the title menu alone on the stack.</summary>
-        internal MainMenuScreen Title(Action<SaveData> prepare = null)
+        /// <summary>A new save file (none on disk), the trial unless fullGame, and the title menu alone on the stack.</summary>
+        internal MainMenuScreen Title(Action<SaveData> prepare = null, bool fullGame = false)
         {
-            TrialMode.SetFullGameForTest(false);
+            TrialMode.SetFullGameForTest(fullGame);
             if (File.Exists(SaveFile))
                 File.Delete(SaveFile);
             HighScoreScreen.ClearStorage();
