@@ -558,7 +558,11 @@ namespace Quarriers
                 
                 if (input.IsNewKeyPress(Keys.R, ControllingPlayer, out playerIndexResult))
                 {
-                    Replay();
+                    // The tutorial has no saved stage matrix; it restarts its floor as Pause does.
+                    if (gameDifficultyLevel == DifficultyMode.Tutorial)
+                        ReplayTutorial();
+                    else
+                        Replay();
 
                 }
             }

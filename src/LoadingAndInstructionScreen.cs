@@ -420,7 +420,7 @@ namespace Quarriers
 
             // The tutorial list is driven by the MenuScreen base. The other modes handle their
             // keys here and skip the base menu.
-            if (difficultyMode == DifficultyMode.Tutorial) {
+            if (difficultyMode == DifficultyMode.Tutorial && !isLoading) {
                 base.HandleInput(gameTime, input);
             }
         }

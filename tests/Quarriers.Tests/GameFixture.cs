@@ -21,13 +21,18 @@ namespace Quarriers.Tests
         /// <summary>The title menu that the game reached by itself after its start.</summary>
         internal MainMenuScreen FirstMenu { get; }
         readonly List<Keys> keys;
+        /// <summary>Runs the work that other threads left for the UI thread (textures that a load
+        /// thread creates); the window's own loop calls it after each frame, RunOneFrame does not.</summary>
+        readonly Action runUIThreadWork;
 
         public GameFixture()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "quarriers-tests-" + Environment.ProcessId));
             Environment.CurrentDirectory = AppContext.BaseDirectory;
             Game = new QuarriersGame();
-            Game.RunOneFrame();
+            runUIThreadWork = (Action)typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+                .GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static).CreateDelegate(typeof(Action));
+            Frames(1);
             ScreenManager = Game.Components.OfType<ScreenManager>().Single();
             keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             FirstMenu = WaitFor<MainMenuScreen>();
@@ -38,7 +43,10 @@ namespace Quarriers.Tests
         public void Frames(int count)
         {
             for (int i = 0; i < count; i++)
+            {
                 Game.RunOneFrame();
+                runUIThreadWork();
+            }
         }
 
         /// <summary>Holds the keys down for one frame, then lets them go for another.</summary>
