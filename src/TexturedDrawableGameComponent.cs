@@ -16,7 +16,11 @@ namespace Quarriers
         protected ScaledSpriteBatch scaledSpriteBatch;
         protected bool isDrop;
         protected bool isSecond;
-        protected float dropSpeed;
+        /// <summary>
+        /// Pixels fallen per frame. Blocks keep this default; creatures and energy set the same
+        /// 2.8 themselves.
+        /// </summary>
+        protected float dropSpeed = 2.8f;
 
         public TexturedDrawableGameComponent(Game game, GameplayScreen gamePlayScreen)
             : base(game)

@@ -58,6 +58,15 @@ namespace Quarriers.Tests
             Frames(1);
         }
 
+        /// <summary>Holds the keys down for the given number of frames, then lets them go for one.</summary>
+        public void Hold(int frames, params Keys[] held)
+        {
+            keys.AddRange(held);
+            Frames(frames);
+            keys.Clear();
+            Frames(1);
+        }
+
         public T Top<T>() where T : GameScreen => ScreenManager.GetScreens().OfType<T>().LastOrDefault();
 
         /// <summary>Runs frames until a screen of type T is on the stack and active.</summary>
@@ -97,6 +106,21 @@ namespace Quarriers.Tests
                 FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
                 if (field != null)
                     return (T)field.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        /// <summary>Sets a field of the target or of one of its base types, as Field reads it.</summary>
+        public static void SetField(object target, string name, object value)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                {
+                    field.SetValue(target, value);
+                    return;
+                }
             }
             throw new MissingFieldException(target.GetType().Name, name);
         }

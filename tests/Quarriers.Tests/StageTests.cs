@@ -1,0 +1,314 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Quarriers.Tests
+{
+    /// <summary>
+    /// A stage as the program reaches it: title menu, stage start screen, gameplay.
+    /// </summary>
+    [Collection("Game")]
+    public class StageTests
+    {
+        readonly GameFixture game;
+        public StageTests(GameFixture game) { this.game = game; }
+
+        /// <summary>
+        /// Enter on the title menu's selected stage and on its start screen, then frames until the
+        /// gameplay screen is up; with skipOpening each opening step's timer is cut to zero.
+        /// </summary>
+        GameplayScreen StartStage(bool skipOpening = true, int down = 0)
+        {
+            for (int i = 0; i < down; i++)
+                game.Press(Keys.Down);
+            game.Press(Keys.Enter);
+            game.WaitFor<LoadingAndInstructionScreen>();
+            game.Press(Keys.Enter);
+            GameplayScreen play = game.WaitFor<GameplayScreen>(1200);
+            while (skipOpening && !(play.IsStarted && PlayerOf(play).IsWokeup))
+            {
+                GameFixture.SetField(play, "startScreenTime", TimeSpan.Zero);
+                GameFixture.SetField(PlayerOf(play), "WakeupTimer", TimeSpan.Zero);
+                game.Frames(1);
+            }
+            return play;
+        }
+
+        static Player PlayerOf(GameplayScreen play) => GameFixture.Field<Player[]>(play, "player")[0];
+
+        static string MessageOf(GameplayScreen play) =>
+            GameFixture.Field<string[]>(GameFixture.Field<Message>(play, "messageBox"), "drawString")[0];
+
+        /// <summary>
+        /// One frame's mouse for the gameplay screen: MonoGame reads the real pointer, so the
+        /// screen's HandleInput gets an InputState with these states.
+        /// </summary>
+        static void Mouse(GameplayScreen play, Vector2 at, ButtonState lastLeft, ButtonState left, ButtonState right = ButtonState.Released)
+        {
+            InputState input = new InputState();
+            input.LastMouseState = new MouseState((int)at.X, (int)at.Y, 0, lastLeft, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            input.CurrentMouseState = new MouseState((int)at.X, (int)at.Y, 0, left, ButtonState.Released, right, ButtonState.Released, ButtonState.Released);
+            play.HandleInput(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16)), input);
+        }
+
+        /// <summary>Drags from the player to the game position and releases there.</summary>
+        static void ShootAt(GameplayScreen play, Vector2 gameTarget)
+        {
+            Vector2 from = play.GetDisplayPosition(PlayerOf(play).Bounds.Center.GetVector());
+            Mouse(play, from, ButtonState.Released, ButtonState.Pressed);
+            Mouse(play, play.GetDisplayPosition(gameTarget), ButtonState.Pressed, ButtonState.Released);
+        }
+
+        [Fact]
+        public void StartAlphaRunsTheOpeningThenPlayStarts()
+        {
+            game.Title();
+            GameplayScreen play = StartStage(skipOpening: false);
+            Assert.Equal(DifficultyMode.Alpha, play.GameDifficultyLevel);
+            List<OpeningState> states = new List<OpeningState> { play.OpeningState };
+            for (int i = 0; i < 900 && play.OpeningState != OpeningState.None; i++)
+            {
+                game.Frames(1);
+                if (states.Last() != play.OpeningState)
+                    states.Add(play.OpeningState);
+            }
+            Assert.Equal(new[] { OpeningState.Fall, OpeningState.Collision, OpeningState.Wakeup, OpeningState.StartMusic, OpeningState.None }, states);
+            Assert.True(play.IsStarted);
+            Assert.False(PlayerOf(play).IsWokeup);
+            for (int i = 0; i < 240 && !PlayerOf(play).IsWokeup; i++)
+                game.Frames(1);
+            Assert.True(PlayerOf(play).IsWokeup);
+        }
+
+        /// <summary>The cell of the nearest Block or BlockTop straight above the game position.</summary>
+        static Point BlockAbove(GameplayScreen play, Vector2 from)
+        {
+            byte[,] floor = GameFixture.Field<byte[,]>(play, "floorMatrix");
+            Point cell = play.GetBlockPoint(from);
+            int row = cell.Y - 1;
+            while (floor[row, cell.X] != (byte)OrderKind.Block && floor[row, cell.X] != (byte)OrderKind.BlockTop)
+                row--;
+            return new Point(cell.X, row);
+        }
+
+        [Fact]
+        public void PlayerMovesJumpsShootsAndDigs()
+        {
+            game.Title();
+            GameplayScreen play = StartStage();
+            Player player = PlayerOf(play);
+            float x = player.Position.X;
+            game.Hold(20, Keys.Right);
+            Assert.True(player.Position.X > x, "Right moves the player");
+            x = player.Position.X;
+            game.Hold(20, Keys.Left);
+            Assert.True(player.Position.X < x, "Left moves the player");
+
+            Mouse(play, play.GetDisplayPosition(player.Bounds.Center.GetVector()), ButtonState.Released, ButtonState.Released, ButtonState.Pressed);
+            game.Frames(1);
+            Assert.True(player.IsJump, "a right click jumps");
+            for (int i = 0; i < 120 && player.IsJump; i++)
+                game.Frames(1);
+            Assert.False(player.IsJump, "the jump lands");
+
+            byte[,] floor = GameFixture.Field<byte[,]>(play, "floorMatrix");
+            player.GetEnergy(5);
+            int energy = player.BulletNum;
+            ShootAt(play, player.Bounds.Center.GetVector() - new Vector2(0, 300));
+            Assert.Equal(energy - 1, player.BulletNum);
+            Bullet bullet = Assert.Single(play.bullets);
+            Point block = BlockAbove(play, bullet.Bounds.Center.GetVector());
+            for (int i = 0; i < 60 && floor[block.Y, block.X] != (byte)OrderKind.None; i++)
+                game.Frames(1);
+            Assert.Equal((byte)OrderKind.None, floor[block.Y, block.X]);
+            Assert.Contains(play.fallenObjects, o => o is Block && o.Bounds.Y == block.Y * 48);
+        }
+
+        [Fact]
+        public void ReachingTheTopClearsAlphaAndSavesTheFlag()
+        {
+            game.Title();
+            GameplayScreen play = StartStage();
+            PlayerOf(play).SetPosition(new Vector2(PlayerOf(play).Position.X, (GameConstants.GoalLine - 1) * 48));
+            game.Frames(2);
+            Assert.True(play.IsUserWon);
+            Assert.Equal("LEVEL CLEARED!", MessageOf(play));
+
+            HighScoreScreen.ClearStorage();
+            HighScoreScreen.saveData.clearInfo.alpha = 0;
+            HighScoreScreen.LoadHighscores(PlayerIndex.One);
+            Assert.Equal(1, HighScoreScreen.saveData.clearInfo.alpha);
+        }
+
+        [Fact]
+        public void HpZeroDefeatsThePlayer()
+        {
+            game.Title();
+            GameplayScreen play = StartStage();
+            PlayerOf(play).HP = 0;
+            game.Frames(2);
+            Assert.False(play.IsUserWon);
+            Assert.Equal("You are defeated.", MessageOf(play));
+        }
+
+        [Fact]
+        public void EndOfAStageEntersTheScoreUnderPlayerAndShowsTheTable()
+        {
+            game.Title();
+            GameplayScreen play = StartStage();
+            PlayerOf(play).SetPosition(new Vector2(PlayerOf(play).Position.X, (GameConstants.GoalLine - 1) * 48));
+            game.Frames(2);
+            game.Press(Keys.Enter);
+            game.WaitFor<LevelOverScreen>();
+            int finalScore = GameplayScreen.FinalScore;
+            Assert.True(finalScore > 0);
+
+            game.Press(Keys.Enter);
+            HighScoreScreen table = game.WaitFor<HighScoreScreen>();
+            HighScoreLine line = HighScoreScreen.saveData.highScoreLines[(int)HighScoreKind.Score, 0, 0];
+            Assert.Equal("PLAYER", line.name);
+            Assert.Equal(finalScore, line.score);
+            Assert.Equal(HighScoreScreen.currentHighScoreIndex[0], GameFixture.Field<int>(table, "highScoreIndex"));
+            Assert.Equal(0, HighScoreScreen.currentHighScoreIndex[0]);
+
+            game.Press(Keys.Escape);
+            game.WaitFor<MainMenuScreen>();
+        }
+
+        [Fact]
+        public void PauseResumesRestartsAndExitsAndTheKeysRestartAndShowInformation()
+        {
+            game.Title();
+            GameplayScreen play = StartStage();
+            Player player = PlayerOf(play);
+            Vector2 start = player.Position;
+
+            game.Press(Keys.Escape);
+            game.WaitFor<PauseScreen>();
+            game.Press(Keys.Escape);
+            game.Frames(2);
+            Assert.Single(game.ScreenManager.GetScreens().OfType<PauseScreen>());
+            Assert.False(play.IsActive);
+            game.Press(Keys.Enter);
+            Assert.Same(play, game.WaitFor<GameplayScreen>());
+
+            game.Hold(20, Keys.Right);
+            Assert.NotEqual(start, player.Position);
+            game.Press(Keys.Escape);
+            game.WaitFor<PauseScreen>();
+            game.Press(Keys.Right);
+            game.Press(Keys.Enter);
+            Assert.Same(play, game.WaitFor<GameplayScreen>());
+            Assert.Equal(start, player.Position);
+
+            game.Hold(20, Keys.Right);
+            Assert.NotEqual(start, player.Position);
+            game.Press(Keys.R);
+            Assert.Equal(start, player.Position);
+
+            game.Press(Keys.F1);
+            Assert.True(play.IsDispInformation[0]);
+            game.Press(Keys.F1);
+            Assert.False(play.IsDispInformation[0]);
+
+            game.Press(Keys.Escape);
+            game.WaitFor<PauseScreen>();
+            game.Press(Keys.Right);
+            game.Press(Keys.Right);
+            game.Press(Keys.Enter);
+            game.WaitFor<MainMenuScreen>();
+            Assert.DoesNotContain(game.ScreenManager.GetScreens(), s => s is GameplayScreen);
+        }
+
+        [Fact]
+        public void TwoPadsGiveTheTwoPlayerRaceInSplitScreen()
+        {
+            game.Title();
+            game.Press(Keys.Enter);
+            LoadingAndInstructionScreen start = game.WaitFor<LoadingAndInstructionScreen>();
+            GameTime time = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+            GamePadState pad = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(), new GamePadDPad());
+            GamePadState padA = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(Buttons.A), new GamePadDPad());
+
+            InputState input = new InputState();
+            input.CurrentGamePadStates[0] = pad;
+            input.CurrentGamePadStates[1] = pad;
+            start.HandleInput(time, input);
+            Assert.Equal(2, GameFixture.Field<int>(start, "playerNum"));
+
+            input = new InputState();
+            input.LastGamePadStates[0] = pad;
+            input.LastGamePadStates[1] = pad;
+            input.CurrentGamePadStates[0] = padA;
+            input.CurrentGamePadStates[1] = pad;
+            start.HandleInput(time, input);
+
+            GameplayScreen play = game.WaitFor<GameplayScreen>(1200);
+            Assert.True(play.IsMatch);
+            game.Frames(30);
+            Player[] players = GameFixture.Field<Player[]>(play, "player");
+            Assert.Equal(2, players.Length);
+            Assert.True(players[0].Position.X < 480 && !players[0].IsSecond, "player 1 on the left half");
+            Assert.True(players[1].Position.X >= 480 && players[1].IsSecond, "player 2 on the right half");
+        }
+
+        [Fact]
+        public void TurretThatSeesThePlayerThrowsAFireBall()
+        {
+            game.Title(save => { save.clearInfo.alpha = 1; save.clearInfo.beta = 1; save.clearInfo.gamma = 1; }, fullGame: true);
+            GameplayScreen play = StartStage(down: 3);
+            Assert.Equal(DifficultyMode.Delta, play.GameDifficultyLevel);
+            Assert.Equal(BossKind.Turret, ConfigurationManager.ModesConfiguration[DifficultyMode.Delta].BossKind1);
+            Player player = PlayerOf(play);
+            byte[,] floor = GameFixture.Field<byte[,]>(play, "floorMatrix");
+            // A clear line of sight: the player's row and the row above, four cells toward the middle.
+            Point cell = play.GetBlockPoint(player.Position);
+            int side = cell.X < 10 ? 1 : -1;
+            for (int i = 0; i <= 3; i++)
+                for (int y = cell.Y - 1; y <= cell.Y; y++)
+                    floor[y, cell.X + side * i] = (byte)OrderKind.None;
+            play.CreateBossTurret(cell.X + side * 3, cell.Y - 1, Vector2.Zero, false);
+
+            bool fired = false;
+            for (int i = 0; i < 60 && !fired; i++)
+            {
+                game.Frames(1);
+                fired = play.bullets.OfType<FireBall>().Any();
+            }
+            Assert.True(fired);
+        }
+
+        [Fact]
+        public void DiggingABlockAwayDropsTheBlocksAboveIt()
+        {
+            game.Title();
+            GameplayScreen play = StartStage();
+            Player player = PlayerOf(play);
+            byte[,] floor = GameFixture.Field<byte[,]>(play, "floorMatrix");
+            // The shot starts a little right of the player's centre: the player goes to the left edge
+            // of its cell so that the shot stays in that column.
+            Point cell = play.GetBlockPoint(player.Bounds.Center.GetVector());
+            player.SetPosition(new Vector2(cell.X * 48, player.Position.Y));
+            Point block = BlockAbove(play, player.Bounds.Center.GetVector());
+            floor[block.Y - 1, block.X] = (byte)OrderKind.QuarryingBlock;
+            floor[block.Y - 2, block.X] = (byte)OrderKind.QuarryingBlock;
+            floor[block.Y - 3, block.X] = (byte)OrderKind.None;
+
+            player.GetEnergy(1);
+            ShootAt(play, player.Bounds.Center.GetVector() - new Vector2(0, 300));
+            for (int i = 0; i < 60 && floor[block.Y, block.X] != (byte)OrderKind.None; i++)
+                game.Frames(1);
+            Assert.Equal((byte)OrderKind.None, floor[block.Y - 1, block.X]);
+            Assert.Equal((byte)OrderKind.None, floor[block.Y - 2, block.X]);
+            Block[] above = play.fallenObjects.OfType<Block>().Where(b => b.Bounds.Y < block.Y * 48).ToArray();
+            Assert.Equal(2, above.Length);
+            Dictionary<Block, int> startY = above.ToDictionary(b => b, b => b.Bounds.Y);
+
+            game.Frames(90);
+            Assert.All(above, b => Assert.True(b.Bounds.Y >= startY[b] + 48, "fell from " + startY[b] + " to " + b.Bounds.Y));
+        }
+    }
+}
