@@ -102,29 +102,5 @@ namespace Quarriers.Tests
             Assert.Equal(DifficultyMode.Beta, play.GameDifficultyLevel);
             Assert.Equal(32, GameFixture.Field<byte[,]>(play, "floorMatrix")[8, 1]);
         }
-
-        [Fact]
-        public void HighScorePutAfterAStageIsInTheTableAfterAReload()
-        {
-            game.Title(save => save.config.fallAnimation = 0);
-            game.Press(Keys.Enter);
-            game.WaitFor<LoadingAndInstructionScreen>();
-            game.Press(Keys.Enter);
-            GameplayScreen play = game.WaitFor<GameplayScreen>();
-            GameFixture.Field<Player[]>(play, "player")[0].SetPosition(new Vector2(3 * 48, 5 * 48));
-            for (int i = 0; i < 60 && !GameFixture.Field<bool>(play, "isLevelEnd"); i++)
-                game.Frames(1);
-            Assert.True(play.IsUserWon);
-            game.Press(Keys.Enter);
-            game.WaitFor<LevelOverScreen>();
-            game.Press(Keys.Enter);
-            game.WaitFor<HighScoreScreen>();
-
-            HighScoreScreen.ClearStorage();
-            HighScoreScreen.LoadHighscores(PlayerIndex.One);
-            HighScoreLine line = HighScoreScreen.saveData.highScoreLines[(int)HighScoreKind.Score, 0, 0];
-            Assert.Equal("PLAYER", line.name);
-            Assert.Equal(GameplayScreen.FinalScore, line.score);
-        }
     }
 }

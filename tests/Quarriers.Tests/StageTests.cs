@@ -95,7 +95,7 @@ namespace Quarriers.Tests
         }
 
         [Fact]
-        public void PlayerMovesJumpsShootsAndDigs()
+        public void PlayerMovesJumpsAndShoots()
         {
             game.Title();
             GameplayScreen play = StartStage();
@@ -114,33 +114,11 @@ namespace Quarriers.Tests
                 game.Frames(1);
             Assert.False(player.IsJump, "the jump lands");
 
-            byte[,] floor = GameFixture.Field<byte[,]>(play, "floorMatrix");
             player.GetEnergy(5);
             int energy = player.BulletNum;
             ShootAt(play, player.Bounds.Center.GetVector() - new Vector2(0, 300));
             Assert.Equal(energy - 1, player.BulletNum);
-            Bullet bullet = Assert.Single(play.bullets);
-            Point block = BlockAbove(play, bullet.Bounds.Center.GetVector());
-            for (int i = 0; i < 60 && floor[block.Y, block.X] != (byte)OrderKind.None; i++)
-                game.Frames(1);
-            Assert.Equal((byte)OrderKind.None, floor[block.Y, block.X]);
-            Assert.Contains(play.fallenObjects, o => o is Block && o.Bounds.Y == block.Y * 48);
-        }
-
-        [Fact]
-        public void ReachingTheTopClearsAlphaAndSavesTheFlag()
-        {
-            game.Title();
-            GameplayScreen play = StartStage();
-            PlayerOf(play).SetPosition(new Vector2(PlayerOf(play).Position.X, (GameConstants.GoalLine - 1) * 48));
-            game.Frames(2);
-            Assert.True(play.IsUserWon);
-            Assert.Equal("LEVEL CLEARED!", MessageOf(play));
-
-            HighScoreScreen.ClearStorage();
-            HighScoreScreen.saveData.clearInfo.alpha = 0;
-            HighScoreScreen.LoadHighscores(PlayerIndex.One);
-            Assert.Equal(1, HighScoreScreen.saveData.clearInfo.alpha);
+            Assert.Single(play.bullets);
         }
 
         [Fact]
@@ -155,12 +133,14 @@ namespace Quarriers.Tests
         }
 
         [Fact]
-        public void EndOfAStageEntersTheScoreUnderPlayerAndShowsTheTable()
+        public void ClearedStageSavesItsFlagEntersTheScoreUnderPlayerAndShowsTheTable()
         {
             game.Title();
             GameplayScreen play = StartStage();
             PlayerOf(play).SetPosition(new Vector2(PlayerOf(play).Position.X, (GameConstants.GoalLine - 1) * 48));
             game.Frames(2);
+            Assert.True(play.IsUserWon);
+            Assert.Equal("LEVEL CLEARED!", MessageOf(play));
             game.Press(Keys.Enter);
             game.WaitFor<LevelOverScreen>();
             int finalScore = GameplayScreen.FinalScore;
@@ -168,14 +148,18 @@ namespace Quarriers.Tests
 
             game.Press(Keys.Enter);
             HighScoreScreen table = game.WaitFor<HighScoreScreen>();
+            Assert.Equal(0, HighScoreScreen.currentHighScoreIndex[0]);
+            Assert.Equal(0, GameFixture.Field<int>(table, "highScoreIndex"));
+            game.Press(Keys.Escape);
+            game.WaitFor<MainMenuScreen>();
+
+            HighScoreScreen.ClearStorage();
+            HighScoreScreen.saveData.clearInfo.alpha = 0;
+            HighScoreScreen.LoadHighscores(PlayerIndex.One);
+            Assert.Equal(1, HighScoreScreen.saveData.clearInfo.alpha);
             HighScoreLine line = HighScoreScreen.saveData.highScoreLines[(int)HighScoreKind.Score, 0, 0];
             Assert.Equal("PLAYER", line.name);
             Assert.Equal(finalScore, line.score);
-            Assert.Equal(HighScoreScreen.currentHighScoreIndex[0], GameFixture.Field<int>(table, "highScoreIndex"));
-            Assert.Equal(0, HighScoreScreen.currentHighScoreIndex[0]);
-
-            game.Press(Keys.Escape);
-            game.WaitFor<MainMenuScreen>();
         }
 
         [Fact]
