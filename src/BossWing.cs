@@ -221,35 +221,6 @@ namespace Quarriers {
             }
             base.Draw(gameTime);
         }
-        /// <summary>
-        /// Steps from the boss towards the player in roughly 24-pixel steps and fails on the first
-        /// solid block. Out of range, over 500, always fails.
-        /// </summary>
-        public bool FoundPlayer() {
-            bool canFindPlayer = false;
-            if (DistanceFromPlayer <= 500.0f) {
-                Vector2 route = playerCenterVector - ExtensionMethods.GetVector(Bounds.Center);//自分とプレイヤーの座標からベクトルを求めるためのメソッド
-                float length = (float)Math.Sqrt((route.X * route.X) + (route.Y * route.Y));
-                // A distance of 96 gives 4 steps of 24; a zero distance runs no steps and returns
-                // true.
-                float lengthRate = length / 24;
-                Vector2 diff = new Vector2(route.X / lengthRate, route.Y / lengthRate);
-                Vector2 nextPos = position;
-                canFindPlayer = true;
-                for (int i = 0; i < lengthRate; i++) {
-                    //Monsterの座標からDiffの値を足して
-                    nextPos += diff;
-                    //その座標がブロック無しか
-                    OrderKind ok = gamePlayScreen.GetBlockKind(nextPos);
-                    //障害物(ブロック)に当たったらループから抜ける
-                    if (ok != OrderKind.None && ok!=OrderKind.NonePattern) {
-                        canFindPlayer = false;
-                        break;
-                    }
-                }
-            }
-            return canFindPlayer;
-        }
         public override void SetChase(Vector2 playerPos) {
             Vector2 target = playerPos;
             // Prefers the player's centre when it is known; Zero counts as unknown.

@@ -499,7 +499,7 @@ namespace Quarriers
         /// <summary>
         /// An ASCII name of up to size bytes at offset, ending at the first zero byte.
         /// </summary>
-        static string GetName(byte[] data, int offset, int size)
+        public static string GetName(byte[] data, int offset, int size)
         {
             return Encoding.ASCII.GetString(data, offset, size).TrimEnd('\0');
         }
@@ -522,7 +522,7 @@ namespace Quarriers
         /// </summary>
         static int GetMapOffset(int kind, int difficulty, int rank)
         {
-            return ((kind * difficultyNum + difficulty) * lineNum + rank) * Constants.highScoreMapSize;
+            return GetLineIndex(kind, difficulty, rank) * Constants.highScoreMapSize;
         }
 
         /// <summary>

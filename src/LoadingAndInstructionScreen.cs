@@ -354,7 +354,7 @@ namespace Quarriers
                     editDataName = new string[Constants.editNum];
                     for (int i = 0; i < Constants.editNum; i++)
                     {
-                        editDataName[i] = System.Text.Encoding.ASCII.GetString(HighScoreScreen.EditData, i * Constants.editDataSize, Constants.editNameSize).TrimEnd('\0');
+                        editDataName[i] = HighScoreScreen.GetName(HighScoreScreen.EditData, i * Constants.editDataSize, Constants.editNameSize);
                     }
                 }
                 ChangeIndex = 0;
