@@ -617,21 +617,27 @@ namespace Quarriers
         #region Tutorial
 
         /// <summary>
-        /// Opens the floor after the cleared one and saves: Jump..Monster2 open the next tutorial
-        /// floor, Monster3 opens Extra 1 and Extra n opens Extra n + 1 (one bit each in
-        /// clearInfo.extra, eight to a byte).
+        /// Opens the floor after the cleared one: Jump..Monster2 open the next tutorial floor,
+        /// Monster3 opens Extra 1 and Extra n opens Extra n + 1 (one bit each in clearInfo.extra,
+        /// eight to a byte). Saves when that floor was not open yet, as the stages save their
+        /// clear flag once; the caller runs on every frame of the cleared message.
         /// </summary>
         public static void SetTutorialClearInfo(FloorIndex floorIndex)
         {
             ClearInfo clearInfo = saveData.clearInfo;
             if (floorIndex < FloorIndex.Monster3)
             {
+                if (clearInfo.tutorial[(int)floorIndex + 1] == 1)
+                    return;
                 clearInfo.tutorial[(int)floorIndex + 1] = 1;
             }
             else
             {
                 int extra = floorIndex - FloorIndex.Monster3;
-                clearInfo.extra[extra / 8] |= (byte)(1 << (extra % 8));
+                byte bit = (byte)(1 << (extra % 8));
+                if ((clearInfo.extra[extra / 8] & bit) != 0)
+                    return;
+                clearInfo.extra[extra / 8] |= bit;
             }
             SaveHighscore(null);
         }
