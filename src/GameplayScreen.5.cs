@@ -364,7 +364,7 @@ namespace Quarriers
 
                 if (jumpState[playerNo] != JumpState.None)   // ジャンプ
                 {
-                    move[playerNo] = player[playerNo].NextPosition - player[playerNo].Position;
+                    move[playerNo] = new Vector2((int)player[playerNo].NextPosition.X, (int)player[playerNo].NextPosition.Y) - player[playerNo].Position;
 
                     // 画面の表示地域を、プレイヤの真上に上げる
                     if (move[playerNo].Y < 0 && (l_player[playerNo].Y - MapLeftUp[playerNo].Y) <= 7 * TileHeight && 0 < MapLeftUp[playerNo].Y)
@@ -573,7 +573,7 @@ namespace Quarriers
                         if (energy is Teleporter)
                         {
                             Teleporter t = (Teleporter)energy;
-                            t.RequiredNum++;
+                            t.RequiredNum = num;
                             break;
                         }
                     }

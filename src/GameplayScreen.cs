@@ -750,9 +750,20 @@ namespace Quarriers
 
             player[0].SetDefault();
 
+            ClearLevelEnd();
+        }
+
+        /// <summary>
+        /// A restart begins unfinished: no win, no end message, and the end steps run again.
+        /// </summary>
+        private void ClearLevelEnd()
+        {
             levelEnded = false;
             isLevelEnd = false;
             userInputToExit = false;
+            IsUserWon = false;
+            messageBox.SetString(false, "", "", null, true);
+            isEndSet = false;
         }
 
         private void StartTutorial()
@@ -774,6 +785,7 @@ namespace Quarriers
             ClearComponents();
             StartTutorial();
             player[0].SetDefault();
+            ClearLevelEnd();
         }
 
         private void ClearComponents()

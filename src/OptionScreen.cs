@@ -385,6 +385,7 @@ namespace Quarriers
         /// </summary>
         private void GoTitleScreen()
         {
+            AudioManager.StopSounds();
             foreach (GameScreen screen in ScreenManager.GetScreens())
             {
                 screen.ExitScreen();

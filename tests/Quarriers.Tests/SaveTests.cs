@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -37,6 +38,17 @@ namespace Quarriers.Tests
             SaveConfig config = HighScoreScreen.saveData.config;
             Assert.Equal(new byte[] { 4, 1, 1, 0 }, new[] { config.seVolume, config.bgmVolume, config.bgmNo, config.fallAnimation });
             Assert.Same(config, AudioManager.Config);
+
+            // Escape on a track row stops its preview too.
+            for (int i = 0; i < 6; i++) game.Press(Keys.Down);
+            game.Press(Keys.Enter);
+            game.WaitFor<OptionScreen>();
+            for (int i = 0; i < 3; i++) game.Press(Keys.Down);
+            game.Press(Keys.Left);
+            Assert.Equal(SoundState.Playing, AudioManager.Instance[AudioManager.GetBGMName(0)].State);
+            game.Press(Keys.Escape);
+            game.WaitFor<MainMenuScreen>();
+            Assert.Equal(SoundState.Stopped, AudioManager.Instance[AudioManager.GetBGMName(0)].State);
         }
 
         [Fact]

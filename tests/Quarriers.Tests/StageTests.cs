@@ -107,12 +107,20 @@ namespace Quarriers.Tests
             game.Hold(20, Keys.Left);
             Assert.True(player.Position.X < x, "Left moves the player");
 
+            // With the player near the top of the view, the view rises as far as the player does.
+            play.MapLeftUp[0].Y = player.Position.Y - 5 * 48;
+            float viewY = play.MapLeftUp[0].Y, startY = player.Position.Y, topY = startY;
             Mouse(play, play.GetDisplayPosition(player.Bounds.Center.GetVector()), ButtonState.Released, ButtonState.Released, ButtonState.Pressed);
             game.Frames(1);
             Assert.True(player.IsJump, "a right click jumps");
             for (int i = 0; i < 120 && player.IsJump; i++)
+            {
                 game.Frames(1);
+                topY = Math.Min(topY, player.Position.Y);
+            }
             Assert.False(player.IsJump, "the jump lands");
+            Assert.True(topY < startY);
+            Assert.Equal(viewY - (startY - topY), play.MapLeftUp[0].Y);
 
             player.GetEnergy(5);
             int energy = player.BulletNum;
@@ -192,6 +200,18 @@ namespace Quarriers.Tests
             Assert.NotEqual(start, player.Position);
             game.Press(Keys.R);
             Assert.Equal(start, player.Position);
+
+            // R on either end of the stage begins an unfinished attempt.
+            player.HP = 0;
+            game.Frames(2);
+            game.Press(Keys.R);
+            Assert.False(GameFixture.Field<Message>(play, "messageBox").isEnable);
+            player.SetPosition(new Vector2(start.X, (GameConstants.GoalLine - 1) * 48));
+            game.Frames(2);
+            Assert.True(play.IsUserWon);
+            game.Press(Keys.R);
+            Assert.False(play.IsUserWon);
+            Assert.False(GameFixture.Field<Message>(play, "messageBox").isEnable);
 
             game.Press(Keys.F1);
             Assert.True(play.IsDispInformation[0]);

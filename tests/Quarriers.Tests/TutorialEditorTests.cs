@@ -47,8 +47,11 @@ namespace Quarriers.Tests
 
             StandOn(player, play.energyList.OfType<Battery>().First());
             game.Frames(2);
+            player.HP = 0;
+            game.Frames(2);
             game.Press(Keys.R);
             Assert.Equal(3, play.energyList.OfType<Battery>().Count());
+            Assert.False(GameFixture.Field<Message>(play, "messageBox").isEnable);
 
             foreach (Battery battery in play.energyList.OfType<Battery>().ToList())
             {
@@ -95,7 +98,8 @@ namespace Quarriers.Tests
             Put(play, 8, 10);
             for (int i = 0; i < 7; i++) game.Press(Keys.RightShift);
             Assert.Equal(OrderKind.Increase, palette.GetCurItemKind());
-            Put(play, 16, 10);
+            for (int i = 0; i < 12; i++) Put(play, 16, 10);   // the count wraps after 10: back to 1
+            Assert.Equal(1, play.energyList.OfType<Teleporter>().Single().RequiredNum);
 
             game.Press(Keys.N);
             game.Press(Keys.Space);
