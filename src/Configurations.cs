@@ -41,6 +41,7 @@ namespace Quarriers
         /// </summary>
         public static void LoadConfiguration(XDocument doc)
         {
+            isLoaded = false;
             // Rebuilding the dictionary each call means a second load drops the earlier entries
             // instead of hitting duplicate-key errors.
             modesConfiguration = new Dictionary<DifficultyMode, Configuration>();

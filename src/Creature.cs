@@ -355,6 +355,8 @@ namespace Quarriers
 				// top-left, then add the display's top-left.
 				area.X = (int)(area.X * scaleX - gamePlayScreen.MapLeftUp[0].X + (gamePlayScreen.DispLeftUp.X));
 				area.Y = (int)(area.Y * scaleY - gamePlayScreen.MapLeftUp[0].Y + (gamePlayScreen.DispLeftUp.Y));
+				area.Width = (int)(area.Width * scaleX);
+				area.Height = (int)(area.Height * scaleY);
 
 				// 400ドットサイズのテクスチャだったらだめだなあ
 				int width = (int)(Bounds.Width * 2 / 3 * scaleX);

@@ -41,11 +41,11 @@ namespace Quarriers
         Vector2[] fragmentsSpeed;//破片の移動速度
         float[] fragmentsRotation;//破片の回転
         /// <summary>
-        /// lifeTime counts up from zero, so this is true only before the first active update.
+        /// lifeTime counts up from zero, so this is true once it reaches lifeTimeInterval.
         /// </summary>
         public bool IsGone {
             get {
-                return lifeTime <= TimeSpan.Zero;// 寿命が尽きているかどうか
+                return lifeTime >= lifeTimeInterval;// 寿命が尽きているかどうか
             }
         }
         #endregion
@@ -117,7 +117,7 @@ namespace Quarriers
                 return;
             }
             //経過時間を200分の一秒分のfloatに変換する
-            float elapseTime = (float)lifeTime.Milliseconds / 200f;
+            float elapseTime = (float)lifeTime.TotalMilliseconds / 200f;
             //エフェクトの破片を再座標を移動
             for (int i = 0; i < 4; i++) {
                 fragmentsPosition[i].X = fragmentsPosition[i].X + fragmentsSpeed[i].X;

@@ -756,7 +756,7 @@ namespace Quarriers
             for (int i = blockX; i >= (rightIterator + 1); i--)
             {
                 if ((floorMatrix[blockY, i] & 0xf0) == 0x00 &&
-                    floorMatrix[blockY, (i - 1)] == 0x00)
+                    (floorMatrix[blockY, (i - 1)] & 0xf0) == 0x00)
                 {
                     leftIterator = (i + 1);
                     break;
@@ -899,7 +899,7 @@ namespace Quarriers
 
             // The guide sheet is drawn in the editor, and in the tutorial before Floor6. The
             // editor texture holds two stacked halves, and the lower half is shown while orderlist
-            // is hidden.
+            // is hidden; the tutorial texture is drawn whole.
             if (gameDifficultyLevel == DifficultyMode.Editor || (gameDifficultyLevel == DifficultyMode.Tutorial && FloorManager.floorIndex < FloorIndex.Monster3))
             {
                 var tex = editGuideTexture;
@@ -913,7 +913,7 @@ namespace Quarriers
 
                 int index = 0;
 
-                if (orderlist != null && !orderlist.IsAppear)
+                if (gameDifficultyLevel == DifficultyMode.Editor && orderlist != null && !orderlist.IsAppear)
                 {
                     index = height;
                 }

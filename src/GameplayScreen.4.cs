@@ -72,7 +72,7 @@ namespace Quarriers
                         }
                         // Copy made before any energy, monster or hole pass, so later passes must
                         // update saveFloorMatrix themselves to stay in step.
-                        saveFloorMatrix[i, j] = returnMatrix[i, j];
+                        saveFloorMatrix[i, j] = returnMatrix[i, j] == 1 ? (byte)0 : returnMatrix[i, j];
                     }
                 }
             }
@@ -1082,7 +1082,7 @@ namespace Quarriers
         {
             Vector2 position = new Vector2(x * BlockPixel, y * BlockPixel);
             // Only one teleporter exists. A later one moves it, clearing its old cell in
-            // editMatrix, writing the new marker and resetting its battery count.
+            // editMatrix, writing the new marker and count and resetting its battery count.
             if (teleporter == null)
             {
                 teleporter = new Teleporter(this.ScreenManager.Game, this, teleporterTexture, position, new Point(x, y));
@@ -1095,6 +1095,7 @@ namespace Quarriers
                 editMatrix[teleporter.DefaultPoint.Y, teleporter.DefaultPoint.X] = 0;
                 teleporter.SetPosition(position, new Point(x, y));
                 editMatrix[y, x] = (byte)(0x90 + requiredNum);
+                teleporter.RequiredNum = requiredNum;
                 teleporter.BatteryNum = 0;
             }
         }

@@ -265,7 +265,7 @@ namespace Quarriers
                 {
                     if (input.CurrentMouseState.LeftButton == ButtonState.Released && input.CurrentMouseState.RightButton == ButtonState.Released)
                     {
-                        isDrag[1] = false;
+                        isDrag[playerNo] = false;
                     }
                     if (isThumbDrag[playerNo] == true)
                     {
@@ -408,7 +408,9 @@ namespace Quarriers
                 #endregion
 
                 #region 地面との当たり判定
-                IsInMotion = false;
+                // IsInMotion mirrors player[0], so only that player's pass sets it.
+                if (playerNo == 0)
+                    IsInMotion = false;
                 if (move[playerNo] != Vector2.Zero)
                 {
                     // 当たり判定
@@ -497,7 +499,7 @@ namespace Quarriers
                             Speed[playerNo] = 0.0f;
                         }
                     }
-                    if (move[playerNo] != Vector2.Zero)
+                    if (move[playerNo] != Vector2.Zero && playerNo == 0)
                     {
                         IsInMotion = true;
                     }
@@ -556,7 +558,7 @@ namespace Quarriers
                     {
                         if (point == energy.DefaultPoint)
                         {
-                            energy.BulletNum++;
+                            energy.BulletNum = num;
                             break;
                         }
                     }

@@ -218,7 +218,7 @@ namespace Quarriers
             {
                 ret = CollisionKind.Top;
             }
-            else if (direction.LeftUp && direction.CollisionLeftUp.Right - 1 <= presentRect.Left)//角
+            else if (direction.LeftUp && direction.CollisionLeftUp.Right - 1 < presentRect.Left)//角
             {
                 ret = CollisionKind.Side;
             }

@@ -704,8 +704,9 @@ namespace Quarriers
         /// </summary>
         private void HandleGetEnergy()
         {
-            // Each pickup goes to the first player who touches it. Deletions are collected and
-            // applied after the loop, then disposed.
+            // Each pickup goes to the first player who touches it, and a monster may take it only
+            // when no player did. Deletions are collected and applied after the loop, then
+            // disposed.
             if (this.energyList.Count <= 0) { return; }
 
             Energy[] deleteEnergies = new Energy[this.energyList.Count];
@@ -714,7 +715,7 @@ namespace Quarriers
             foreach (Energy energy in this.energyList)
             {
                 playerGet = false;
-                for (int number = 0; number < this.playerNum; number++)
+                for (int number = 0; number < this.playerNum && !playerGet; number++)
                 {
                     if (energy.Bounds.HasCollision(player[number].Bounds))
                     {
@@ -729,6 +730,7 @@ namespace Quarriers
                                 player[number].HP = 4;
                                 deleteEnergies[energyCount] = energy;
                                 energyCount++;
+                                playerGet = true;
                                 score.firstAidBoxNum++; //メディカルキット獲得数記録
 
                                 HitPoint hit = new HitPoint(
@@ -764,6 +766,7 @@ namespace Quarriers
                                 }
                                 deleteEnergies[energyCount] = energy;
                                 energyCount++;
+                                playerGet = true;
                             }
                             else if (player[number].GetEnergy(energy.BulletNum))
                             {
@@ -797,8 +800,7 @@ namespace Quarriers
                 }
 
                 // Ammo and health that no player took this frame can be eaten by a monster, except
-                // BossWing and BossBig. Two monsters touching the same pickup would add it twice,
-                // and the repeated Remove and Dispose would then act on the same object.
+                // BossWing and BossBig; the first monster that takes it ends the search.
                 if (playerGet == false && !(energy is Teleporter || energy is Battery))
                 {
                     foreach (Creature creature in this.creatures)
@@ -811,6 +813,7 @@ namespace Quarriers
                                 {
                                     deleteEnergies[energyCount] = energy;
                                     energyCount++;
+                                    break;
                                 }
                             }
                         }

@@ -120,9 +120,9 @@ namespace Quarriers
                         break;
                     }
                 }
-                // If no block is found on the left, i ends at -1, giving a negative x1 that the
-                // next check clamps to 0.
-                x1 = i * BlockPixel;
+                // The left bound is the right edge of the blocking block. If no block is found on
+                // the left, i ends at -1 and x1 is 0.
+                x1 = (i + 1) * BlockPixel;
                 if (x1 < 0)
                 {
                     x1 = 0;
@@ -190,9 +190,9 @@ namespace Quarriers
 
         private void Shoot(Creature creature, Vector2 startGamePos, Vector2 endGamePos, int targetPlayer)
         {
-            // Only a null creature (the player) can fire here, and only when the player's Shoot()
-            // reports energy; any non-null creature always falls through to the "NoEnergy" sound.
-            bool canShoot = false;
+            // A creature always fires; a null creature is the player, who fires only when the
+            // player's Shoot() reports energy, and otherwise gets the "NoEnergy" sound.
+            bool canShoot = creature != null;
             if (creature == null)
             {
                 canShoot = player[targetPlayer].Shoot();
@@ -222,7 +222,7 @@ namespace Quarriers
             Vector2 fromVect;
             Rectangle bound = creature.Bounds;
             fromVect = bound.Center.GetVector();
-            // The aim origin is raised one block above the creature's centre.
+            // The FireBall's origin is raised one block above the creature's centre.
             fromVect.Y -= BlockPixel;
             Vector2 toVect;
             if (creature is BossTurret)
@@ -241,9 +241,8 @@ namespace Quarriers
             {
                 //For NomalBullet
                 Rectangle to = player.Bounds;
-                toVect = to.Center.GetVector() - fromVect;
-                // The plain bullet starts from the unraised centre even though the direction was
-                // aimed from one block higher.
+                // The plain bullet starts from the unraised centre, so it is aimed from there.
+                toVect = to.Center.GetVector() - bound.Center.GetVector();
                 Bullet bullet = new Bullet(ScreenManager.Game, this, bulletTexture, creature.Bounds.Center.GetVector(), toVect, creature , creature.IsSecond);
                 ScreenManager.Game.Components.Add(bullet);
                 bullets.Add(bullet);
@@ -371,13 +370,13 @@ namespace Quarriers
                         // When the first player dies, remaining time is cleared.
                         remainingTime = TimeSpan.Zero;
                     }
-                    score.time = FinalTime;
                     score.HP = player[0].HP;
-                    // Zero HP zeroes FinalTime, but score.time was already copied just above.
-                    if (score.HP == 0)
+                    // Zero HP zeroes FinalTime, before score.time takes it.
+                    if (score.HP <= 0)
                     {
                         FinalTime = TimeSpan.Zero;
                     }
+                    score.time = FinalTime;
                     isLevelEnd = true;
 
                     // Floor index of the first player's position, with 576 pixels per floor; each

@@ -103,8 +103,8 @@ namespace Quarriers
 
             ScaledSpriteBatch spriteBatch = (ScaledSpriteBatch)Game.Services.GetService(typeof(ScaledSpriteBatch));
             Vector2 size = drawFont.MeasureString("_") * spriteBatch.ScaleVector;
-            // Draw spaces the columns at 2x the glyph width, but the panel width here uses 1.7x.
-            size.X = size.X * 1.7f;
+            // Draw spaces the columns at 2x the glyph width, and so does the panel.
+            size.X = size.X * 2f;
 
             textureDisplayWidth = (int)(size.X * w);
             // The panel is never narrower than the guide image drawn under it.
@@ -335,9 +335,10 @@ namespace Quarriers
             if (input.IsNewButtonPress(Buttons.Start, ControllingPlayer, out playerIndex) ||
                 input.IsNewKeyPress(Keys.Enter, ControllingPlayer, out playerIndex))
             {
-                // Hides the box. Draw returns early from then on.
+                // Hides the box. Draw returns early from then on. A "_" picked with the arrows
+                // is a space, as one added with Space is.
                 isDispCursor = false;
-                return inputString;
+                return inputString.Replace('_', ' ');
             }
             // A B press is read here and its result is dropped.
             input.IsNewButtonPress(Buttons.B, ControllingPlayer, out playerIndex);

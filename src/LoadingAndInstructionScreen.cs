@@ -721,11 +721,9 @@ namespace Quarriers
                     bool isController = false;
                     for ( int i = 0; i < 4; ++i ) {
                         for ( int j = 0; j < 2; ++j ) {
-                            // The stored indices here are compared as i + 1, an offset from the
-                            // raw pad numbers used elsewhere. When a stored pad is found
-                            // disconnected, both slots above index 0 are reassigned from the
-                            // connected pads.
-                            if ( playerIndex[j] == i + 1 && !input.CurrentGamePadStates[i].IsConnected ) {
+                            // When a stored pad is found disconnected, both slots are reassigned
+                            // from the connected pads, in pad order.
+                            if ( playerIndex[j] == i && !input.CurrentGamePadStates[i].IsConnected ) {
                                 isController = true;
                                 break;
                             }
@@ -735,10 +733,8 @@ namespace Quarriers
                         int playingPlayerNum = 0;
                         for ( int i = 0; i < 4; ++i ) {
                             if ( input.CurrentGamePadStates[i].IsConnected ) {
-                                // playerIndex[playingPlayerNum + 1] reaches playerIndex[2] once a
-                                // second pad is found, and the array has only two elements.
-                                playerIndex[playingPlayerNum + 1] = i + 1;
-                                playerNames[playingPlayerNum + 1] = "Player" + (playingPlayerNum + 2);
+                                playerIndex[playingPlayerNum] = i;
+                                playerNames[playingPlayerNum] = "Player" + (playingPlayerNum + 1);
                                 playingPlayerNum++;
                                 if (playingPlayerNum >= 2) {
                                     break;

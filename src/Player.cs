@@ -132,10 +132,8 @@ namespace Quarriers
             {
                 if (isJump)
                 {
-                    // TimeSpan.Milliseconds is only the 0-999 millisecond part, not the total, so
-                    // this value wraps back to 0 every whole second of a jump. Example: 1.25 s
-                    // gives 250 ms, which is 2.5.
-                    float seconds = (float)JumpTimer.Milliseconds / 100.0f;
+                    // Tenths of a second since the jump began. Example: 1.25 s gives 12.5.
+                    float seconds = (float)JumpTimer.TotalMilliseconds / 100.0f;
                     // Vertical offset is speed.Y*t - t*t with gravity 1, and screen Y grows
                     // downward. Example: speed.Y 10, t 2.5 gives Y - 18.75. X moves a constant
                     // speed.X each read.

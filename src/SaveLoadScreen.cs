@@ -273,10 +273,11 @@ namespace Quarriers
                 {
                     if (isSaveDataSelect)
                     {
-                        if (HighScoreScreen.saveData != null)
+                        if (HighScoreScreen.saveData != null && !isSaving)
                         {
                             // A year of 0 marks an empty slot. Empty slots are written at once,
-                            // and used ones ask first. If saveData is null, nothing happens.
+                            // and used ones ask first. If saveData is null, or a save is still
+                            // running, nothing happens.
                             if (HighScoreScreen.saveData.saveMapData[SelectIndex - 1].info.year == 0)
                             {
                                 isSaving = true;
@@ -552,8 +553,8 @@ new Rectangle(0,
                     {
                         string saveText = "Saving...";
 
-                        size = font.MeasureString(saveText);
-                        pos = new Vector2((viewport.Width - size.X) / 2, ScreenManager.GraphicsDevice.Viewport.Height - (size.Y * 4));
+                        Vector2 saveSize = font.MeasureString(saveText);
+                        pos = new Vector2((viewport.Width - saveSize.X) / 2, ScreenManager.GraphicsDevice.Viewport.Height - (saveSize.Y * 4));
                         spriteBatch.DrawString(font, saveText, pos, Color.White);
                     }
                 }

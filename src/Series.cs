@@ -52,8 +52,7 @@ namespace Quarriers
         protected MonsterKind kind;
 
         /// <summary>
-        /// Jump arc sampled from JumpTimer. Milliseconds is only the 0-999 millisecond component of
-        /// the TimeSpan, so t wraps back to 0 after each whole second instead of growing.
+        /// Jump arc sampled from JumpTimer, with t growing over the whole jump.
         /// </summary>
         public Vector2 NextPosition
         {
@@ -63,7 +62,7 @@ namespace Quarriers
                 {
                     // t is in tenths of a second. At 300 ms t = 3, so with speed.Y = 10 the height
                     // is 10*3 - 3*3 = 21 pixels above position.
-                    float t = JumpTimer.Milliseconds / 100f;
+                    float t = (float)JumpTimer.TotalMilliseconds / 100f;
                     // The offset is applied to the current position, which Update overwrites with
                     // this value every frame. The arc therefore compounds: X moves speed.X per
                     // frame, and Y is raised again by the whole parabola value each frame.
@@ -149,8 +148,8 @@ namespace Quarriers
             bool isNext = false;
 
             // A stationary monster only advances its quarrying and falling. It returns before the
-            // state machine runs.
-            if (isInMotion == false)
+            // state machine runs; a crushed one goes on to its removal below.
+            if (isInMotion == false && !isKilled)
             {
                 if (isQuarrying)
                 {

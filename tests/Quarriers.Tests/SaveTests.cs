@@ -88,7 +88,11 @@ namespace Quarriers.Tests
             game.Press(Keys.S);
             game.Press(Keys.Down);
             game.Press(Keys.Down);
-            game.Press(Keys.Enter);
+            // Enter twice before the screen sees the save end: the second press saves nothing.
+            InputState enter = new InputState();
+            enter.CurrentKeyboardStates[0] = new KeyboardState(Keys.Enter);
+            screen.HandleInput(new GameTime(), enter);
+            screen.HandleInput(new GameTime(), enter);
             game.Frames(2);
             Assert.Equal("2026.01.02 03:04(Alpha)", GameFixture.Field<string[]>(screen, "editDataName")[2]);
 

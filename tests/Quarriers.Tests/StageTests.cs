@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -83,6 +84,47 @@ namespace Quarriers.Tests
             Assert.True(PlayerOf(play).IsWokeup);
         }
 
+        /// <summary>Calls one of the gameplay screen's own private Create methods.</summary>
+        static void Create(GameplayScreen play, string name, params object[] args) =>
+            typeof(GameplayScreen).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance, args.Select(a => a.GetType()).ToArray()).Invoke(play, args);
+
+        /// <summary>Empties rows top..bottom of the columns left..right, monsters and pickups too.</summary>
+        static void Clear(GameplayScreen play, int top, int bottom, int left, int right)
+        {
+            byte[,] floor = GameFixture.Field<byte[,]>(play, "floorMatrix");
+            for (int y = top; y <= bottom; y++)
+                for (int x = left; x <= right; x++)
+                    floor[y, x] = (byte)OrderKind.None;
+            Rectangle area = new Rectangle(left * 48, top * 48, (right - left + 1) * 48, (bottom - top + 1) * 48);
+            foreach (TexturedDrawableGameComponent thing in play.creatures.Concat<TexturedDrawableGameComponent>(play.energyList).Where(t => area.Intersects(t.Bounds)).ToList())
+            {
+                play.creatures.Remove(thing as Creature);
+                play.energyList.Remove(thing as Energy);
+                play.ScreenManager.Game.Components.Remove(thing);
+            }
+        }
+
+        /// <summary>The downward step of each frame while airborne holds, up to 150 frames.</summary>
+        List<float> Steps(Func<float> y, Func<bool> airborne)
+        {
+            List<float> steps = new List<float>();
+            for (int i = 0; i < 150 && airborne(); i++)
+            {
+                float before = y();
+                game.Frames(1);
+                steps.Add(y() - before);
+            }
+            return steps;
+        }
+
+        /// <summary>A fall of over a second whose steps keep growing through its first 65 frames.</summary>
+        static void AssertSpeedsUp(List<float> steps, int from)
+        {
+            Assert.True(steps.Count > 65, "fell for " + steps.Count + " frames");
+            for (int k = from; k < 65; k++)
+                Assert.True(steps[k] >= steps[k - 1], "step " + k + ": " + steps[k - 1] + " then " + steps[k]);
+        }
+
         /// <summary>The cell of the nearest Block or BlockTop straight above the game position.</summary>
         static Point BlockAbove(GameplayScreen play, Vector2 from)
         {
@@ -127,6 +169,12 @@ namespace Quarriers.Tests
             ShootAt(play, player.Bounds.Center.GetVector() - new Vector2(0, 300));
             Assert.Equal(energy - 1, player.BulletNum);
             Assert.Single(play.bullets);
+
+            // Off a ledge into a deep shaft: the fall keeps speeding up past its first second.
+            Clear(play, 100, 200, 4, 7);
+            player.SetPosition(new Vector2(5 * 48, 100 * 48));
+            game.Frames(1);
+            AssertSpeedsUp(Steps(() => player.Position.Y, () => player.IsJump), 1);
         }
 
         [Fact]
@@ -243,6 +291,13 @@ namespace Quarriers.Tests
             start.HandleInput(time, input);
             Assert.Equal(2, GameFixture.Field<int>(start, "playerNum"));
 
+            // Pad 1 goes while pads 2 and 3 stay: the players take pads 2 and 3.
+            input = new InputState();
+            input.CurrentGamePadStates[1] = pad;
+            input.CurrentGamePadStates[2] = pad;
+            start.HandleInput(time, input);
+            Assert.Equal(new[] { 1, 2 }, GameFixture.Field<int[]>(start, "playerIndex"));
+
             input = new InputState();
             input.LastGamePadStates[0] = pad;
             input.LastGamePadStates[1] = pad;
@@ -257,6 +312,20 @@ namespace Quarriers.Tests
             Assert.Equal(2, players.Length);
             Assert.True(players[0].Position.X < 480 && !players[0].IsSecond, "player 1 on the left half");
             Assert.True(players[1].Position.X >= 480 && players[1].IsSecond, "player 2 on the right half");
+
+            // Both players on the same health kit in one frame: one of them takes it.
+            while (!play.IsStarted)
+            {
+                GameFixture.SetField(play, "startScreenTime", TimeSpan.Zero);
+                game.Frames(1);
+            }
+            Point cell = play.GetBlockPoint(players[0].Bounds.Center.GetVector());
+            Create(play, "CreateHealth", cell.X, cell.Y);
+            Health kit = play.energyList.OfType<Health>().Last();
+            foreach (Player player in players)
+                player.SetPosition(new Vector2(kit.Bounds.Center.X - player.Bounds.Width / 2, kit.Bounds.Bottom - player.Bounds.Height));
+            game.Frames(1);
+            Assert.Equal(1, ((Score)typeof(GameplayScreen).GetField("score", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).firstAidBoxNum);
         }
 
         [Fact]
@@ -311,8 +380,46 @@ namespace Quarriers.Tests
             Assert.Equal(2, above.Length);
             Dictionary<Block, int> startY = above.ToDictionary(b => b, b => b.Bounds.Y);
 
-            game.Frames(90);
+            // Debris of a broken block keeps falling faster until it is gone, after two seconds.
+            play.ShowFragment(player.Position, false);
+            Fragment fragment = game.Game.Components.OfType<Fragment>().Last();
+            List<float> steps = Steps(() => GameFixture.Field<Vector2[]>(fragment, "fragmentsPosition")[0].Y, () => game.Game.Components.Contains(fragment));
+            Assert.True(steps.Count > 90);
+            for (int k = 1; k < steps.Count - 1; k++)
+                Assert.True(steps[k] >= steps[k - 1], "step " + k + ": " + steps[k - 1] + " then " + steps[k]);
             Assert.All(above, b => Assert.True(b.Bounds.Y >= startY[b] + 48, "fell from " + startY[b] + " to " + b.Bounds.Y));
+        }
+
+        [Fact]
+        public void MonstersTakeAPickupOnceJumpLongAndGoWhenCrushed()
+        {
+            game.Title();
+            GameplayScreen play = StartStage();
+            byte[,] floor = GameFixture.Field<byte[,]>(play, "floorMatrix");
+            Clear(play, 50, 199, 1, 18);
+            for (int x = 1; x <= 18; x++)
+                floor[200, x] = (byte)OrderKind.Block;
+
+            // Two monsters on one energy pickup: only the first takes it.
+            Create(play, "CreateEnergy", 5, 199, 5);
+            Create(play, "CreateMonster", 5, 199, true, BossKind.Big);
+            Create(play, "CreateMonster", 5, 199, true, BossKind.Big);
+            Creature[] pair = play.creatures.TakeLast(2).ToArray();
+            game.Frames(2);
+            Assert.Single(pair, c => c.GetState() == CreatureState.Growing);
+
+            // A monster that stands still is removed once a block has crushed it.
+            Create(play, "CreateMonster", 15, 199, false, BossKind.Big);
+            Creature still = play.creatures.Last();
+            still.HitBlock();
+            game.Frames(40);
+            Assert.DoesNotContain(still, play.creatures);
+
+            // A red monster's jump down the emptied rows keeps speeding up past its first second.
+            play.CreateRedMonster(10, 60, Vector2.Zero, BossKind.Wing);
+            GreenMonster red = (GreenMonster)play.creatures.Last();
+            red.Jump(GameConstants.JumpSpeedLong, WalkingDirection.Right);
+            AssertSpeedsUp(Steps(() => red.Position.Y, () => GameFixture.Field<bool>(red, "isJump")), 20);
         }
     }
 }

@@ -100,6 +100,12 @@ namespace Quarriers.Tests
             Assert.Equal(OrderKind.Increase, palette.GetCurItemKind());
             for (int i = 0; i < 12; i++) Put(play, 16, 10);   // the count wraps after 10: back to 1
             Assert.Equal(1, play.energyList.OfType<Teleporter>().Single().RequiredNum);
+            // A teleporter put on another cell moves there with the new cell's count.
+            for (int i = 0; i < 8; i++) game.Press(Keys.LeftShift);
+            Put(play, 14, 10);
+            Assert.Equal(0, play.energyList.OfType<Teleporter>().Single().RequiredNum);
+            for (int i = 0; i < 8; i++) game.Press(Keys.RightShift);
+            Put(play, 14, 10);
 
             game.Press(Keys.N);
             game.Press(Keys.Space);
