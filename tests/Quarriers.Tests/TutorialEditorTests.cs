@@ -33,9 +33,11 @@ namespace Quarriers.Tests
             game.Title();
             for (int i = 0; i < 4; i++) game.Press(Keys.Down);
             game.Press(Keys.Enter);
-            game.WaitFor<LoadingAndInstructionScreen>();
+            LoadingAndInstructionScreen floors = game.WaitFor<LoadingAndInstructionScreen>();
             game.Press(Keys.Enter);
+            System.Threading.Thread load = GameFixture.Field<System.Threading.Thread>(floors, "thread");
             game.Press(Keys.Enter);   // pressed again while the floor loads: no second load
+            Assert.Same(load, GameFixture.Field<System.Threading.Thread>(floors, "thread"));
             GameplayScreen play = game.WaitFor<GameplayScreen>();
             Player player = GameFixture.Field<Player[]>(play, "player")[0];
 
