@@ -651,12 +651,12 @@ namespace Quarriers
                         }
                     }
 
-                    // This runs once per falling block, and the counter is not reset between
-                    // blocks. Monsters from earlier blocks are swapped again.
+                    // This runs once per falling block, for the monsters that block crushed.
                     for (int swapCount = 0; swapCount < swapMonstercount; swapCount++)
                     {
                         this.SwapMonster(swapMonster[swapCount]);
                     }
+                    swapMonstercount = 0;
 
                     // A trapped monster that is falling hurts players and knocks other monsters,
                     // but it is never removed here and gives no score.

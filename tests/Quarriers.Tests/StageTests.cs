@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -326,6 +327,22 @@ namespace Quarriers.Tests
                 player.SetPosition(new Vector2(kit.Bounds.Center.X - player.Bounds.Width / 2, kit.Bounds.Bottom - player.Bounds.Height));
             game.Frames(1);
             Assert.Equal(1, ((Score)typeof(GameplayScreen).GetField("score", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).firstAidBoxNum);
+
+            // With swapping on, a monster crushed by the first of two falling blocks comes back
+            // once on the other player's side.
+            GameFixture.SetField(play, "isSwap", true);
+            Create(play, "CreateMonster", cell.X, cell.Y, true, false, BossKind.None);
+            Creature crushed = play.creatures.Last();
+            int otherSide = play.creatures.Count(c => c.IsSecond);
+            for (int i = 0; i < 2; i++)
+            {
+                Block block = new Block(game.Game, play, GameFixture.Field<Texture2D>(play, "blockTexture"), crushed.Position - new Vector2(0, 40), false, false, false);
+                game.Game.Components.Add(block);
+                play.fallenObjects.Add(block);
+            }
+            game.Frames(1);
+            Assert.True(crushed.IsKilled);
+            Assert.Equal(otherSide + 1, play.creatures.Count(c => c.IsSecond));
         }
 
         [Fact]
