@@ -120,24 +120,24 @@ namespace Quarriers
                 lastScrollWheelValue = input.CurrentMouseState.ScrollWheelValue;
             }
 
-            Vector2 input_ThumSticks;
+            Vector2 thumbstick;
             PlayerIndex playerIndexOption;
 
             // Y is flipped because stick-up is positive while screen Y grows downward.
-            input_ThumSticks = input.LeftThumbstick(playerIndex, out playerIndexOption) * new Vector2(1,-1);
-            if (input_ThumSticks != Vector2.Zero)
+            thumbstick = input.LeftThumbstick(playerIndex, out playerIndexOption) * new Vector2(1,-1);
+            if (thumbstick != Vector2.Zero)
             {
                 // Moves 12 pixels per frame at full tilt; a step that would leave rows 1–10 or
                 // columns 0–19 is dropped entirely.
-                Vector2 Futurepostion = cursorPosition + (input_ThumSticks * 12);
-                Point FuturePoint = gamePlayScreen.GetBlockPoint(Futurepostion);
+                Vector2 futurePosition = cursorPosition + (thumbstick * 12);
+                Point futurePoint = gamePlayScreen.GetBlockPoint(futurePosition);
 
                 // GetBlockPoint turns out-of-range positions into (0,0), which fails the Y ≥ 1
                 // test, so the cursor cannot step off the grid.
-                if (FuturePoint.X >= 0 && FuturePoint.X < 20 
-                    && FuturePoint.Y >= 1 && FuturePoint.Y < 11)
+                if (futurePoint.X >= 0 && futurePoint.X < 20 
+                    && futurePoint.Y >= 1 && futurePoint.Y < 11)
                 {
-                    cursorPosition = Futurepostion;
+                    cursorPosition = futurePosition;
                 }
             }
 
@@ -221,13 +221,13 @@ namespace Quarriers
         }
         private void DrawCursor(ScaledSpriteBatch spriteBatch)
         {
-            Point PointCursor = gamePlayScreen.GetBlockPoint(cursorPosition);
+            Point cursorPoint = gamePlayScreen.GetBlockPoint(cursorPosition);
             int size = 48;
             this.scaledSpriteBatch.Draw(
                     this.texture,
                     new Vector2(
-                        gamePlayScreen.DispLeftUp.X + PointCursor.X*size,
-                        gamePlayScreen.DispLeftUp.Y + PointCursor.Y*size),
+                        gamePlayScreen.DispLeftUp.X + cursorPoint.X*size,
+                        gamePlayScreen.DispLeftUp.Y + cursorPoint.Y*size),
                     new Rectangle(
                         size * 14,
                         0,
@@ -306,7 +306,7 @@ namespace Quarriers
 
             // The selected kind is read before removal so the selection can follow it after
             // indices shift.
-            OrderKind ioi = GetCurItemKind();
+            OrderKind selectedKind = GetCurItemKind();
             for (int i = 0; i < count; i++)
             {
                 if (items[i].Kind == kind)
@@ -334,7 +334,7 @@ namespace Quarriers
                             // again by kind.
                             for (int j = 0; j < items.Count; j++)
                             {
-                                if (ioi == items[j].Kind)
+                                if (selectedKind == items[j].Kind)
                                 {
                                     this.itemIndex = j;
                                     break;
