@@ -256,13 +256,13 @@ namespace Quarriers
             {
                 if (kind == OrderKind.Player)
                 {
-                    items.Add(new Item(10, (int)10 * 10, 0, kind ,string.Empty));
+                    items.Add(new Item(10, 10 * 10, 0, kind ,string.Empty));
 
                 }
                 else if (kind == OrderKind.Teleporter)
                 {
                     // Cost follows 30*10+100 = 400.
-                    items.Add(new Item(30, (int)30 * 10 + 100, 15, kind, "Attack"));//Teleport
+                    items.Add(new Item(30, 30 * 10 + 100, 15, kind, "Attack"));//Teleport
 
                 }
                 else if (kind == OrderKind.Battery)
