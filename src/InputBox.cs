@@ -26,8 +26,8 @@ namespace Quarriers
         /// Stick repeat delay, so holding the stick moves the grid selection at most once every 0.5
         /// s.
         /// </summary>
-        System.TimeSpan LeftRightWait = System.TimeSpan.FromSeconds(0.5);
-        System.TimeSpan LeftRightTimer = System.TimeSpan.Zero;
+        System.TimeSpan stickRepeatWait = System.TimeSpan.FromSeconds(0.5);
+        System.TimeSpan stickRepeatTimer = System.TimeSpan.Zero;
         float feedout = 1.0f;
         bool IsFeedout = true;
         bool isDispCursor = true;
@@ -87,26 +87,26 @@ namespace Quarriers
 
             // Starts the grid selection on the character under the cursor. A character not in the
             // grid gives -1 and leaves selectIndex as it is.
-            int sp = 0;
+            int gridIndex = 0;
             if (cursorPosition < inputString.Length)
-                sp = selectStr.IndexOf(inputString[cursorPosition].ToString());
+                gridIndex = selectStr.IndexOf(inputString[cursorPosition].ToString());
 
-            if (selectIndex != sp && sp >= 0)
-                selectIndex = sp;
+            if (selectIndex != gridIndex && gridIndex >= 0)
+                selectIndex = gridIndex;
 
             int len = selectStr.Length;
 
             // Columns per row, rounded up so that no character is left out.
-            int w = len / LineNum;
+            int rowLength = len / LineNum;
             if (len % LineNum != 0)
-                w++;
+                rowLength++;
 
             ScaledSpriteBatch spriteBatch = (ScaledSpriteBatch)Game.Services.GetService(typeof(ScaledSpriteBatch));
             Vector2 size = drawFont.MeasureString("_") * spriteBatch.ScaleVector;
             // Draw spaces the columns at 2x the glyph width, and so does the panel.
             size.X = size.X * 2f;
 
-            textureDisplayWidth = (int)(size.X * w);
+            textureDisplayWidth = (int)(size.X * rowLength);
             // The panel is never narrower than the guide image drawn under it.
             if (textureDisplayWidth < inputGuideTexture.Width)
                 textureDisplayWidth = inputGuideTexture.Width;
@@ -149,13 +149,13 @@ namespace Quarriers
             PlayerIndex playerIndex;
             int len = selectStr.Length;
 
-            int w = len / LineNum;
+            int rowLength = len / LineNum;
             if (len % LineNum != 0)
-                w++;
+                rowLength++;
 
             //タイマの更新
-            if (LeftRightTimer > System.TimeSpan.Zero)
-                LeftRightTimer -= gameTime.ElapsedGameTime;
+            if (stickRepeatTimer > System.TimeSpan.Zero)
+                stickRepeatTimer -= gameTime.ElapsedGameTime;
 
             bool isLeft = false;
             bool isRight = false;
@@ -171,9 +171,9 @@ namespace Quarriers
                 leftStick *= new Vector2(1f, -1f);
 
                 // One step per repeat interval. The timer starts again on every accepted move.
-                if (leftStick != Vector2.Zero && LeftRightTimer <= System.TimeSpan.Zero)
+                if (leftStick != Vector2.Zero && stickRepeatTimer <= System.TimeSpan.Zero)
                 {
-                    LeftRightTimer = LeftRightWait;
+                    stickRepeatTimer = stickRepeatWait;
                     // Only the dominant axis counts, so a diagonal push moves in one direction
                     // only.
                     if (Math.Abs(leftStick.X) > Math.Abs(leftStick.Y))
@@ -211,9 +211,9 @@ namespace Quarriers
                 // ends. Each step replaces the character under the cursor.
                 if (inputString.Length > 0)
                 {
-                    int sp = selectStr.IndexOf(inputString[cursorPosition].ToString());
-                    if (selectIndex != sp && sp >= 0)
-                        selectIndex = sp;
+                    int gridIndex = selectStr.IndexOf(inputString[cursorPosition].ToString());
+                    if (selectIndex != gridIndex && gridIndex >= 0)
+                        selectIndex = gridIndex;
 
                     selectIndex++;
                     if (selectIndex >= len)
@@ -234,9 +234,9 @@ namespace Quarriers
             {
                 if (inputString.Length > 0)
                 {
-                    int sp = selectStr.IndexOf(inputString[cursorPosition].ToString());
-                    if (selectIndex != sp && sp >= 0)
-                        selectIndex = sp;
+                    int gridIndex = selectStr.IndexOf(inputString[cursorPosition].ToString());
+                    if (selectIndex != gridIndex && gridIndex >= 0)
+                        selectIndex = gridIndex;
 
                     selectIndex--;
                     if (selectIndex < 0)
@@ -257,28 +257,28 @@ namespace Quarriers
                 inputString = selectStr[selectIndex].ToString();
             if (isUp)
             {
-                int sp = selectStr.IndexOf(inputString[cursorPosition].ToString());
+                int gridIndex = selectStr.IndexOf(inputString[cursorPosition].ToString());
 
-                if (selectIndex != sp && sp >= 0)
-                    selectIndex = sp;
+                if (selectIndex != gridIndex && gridIndex >= 0)
+                    selectIndex = gridIndex;
 
-                // Up and down move one row (w positions) and stop at the grid edge instead of
+                // Up and down move one row (rowLength positions) and stop at the grid edge instead of
                 // wrapping.
-                if (selectIndex - w >= 0)
-                    selectIndex -= w;
+                if (selectIndex - rowLength >= 0)
+                    selectIndex -= rowLength;
 
                 inputString = inputString.Remove(cursorPosition, 1);
                 inputString = inputString.Insert(cursorPosition, selectStr[selectIndex].ToString());
             }
             if (isDown)
             {
-                int sp = selectStr.IndexOf(inputString[cursorPosition].ToString());
+                int gridIndex = selectStr.IndexOf(inputString[cursorPosition].ToString());
 
-                if (selectIndex != sp && sp >= 0)
-                    selectIndex = sp;
+                if (selectIndex != gridIndex && gridIndex >= 0)
+                    selectIndex = gridIndex;
 
-                if (selectIndex + w < len)
-                    selectIndex += w;
+                if (selectIndex + rowLength < len)
+                    selectIndex += rowLength;
 
 
                 inputString = inputString.Remove(cursorPosition, 1);
@@ -309,9 +309,9 @@ namespace Quarriers
                     inputString += str;
                 }
 
-                int r = selectStr.IndexOf(inputString[cursorPosition].ToString());
-                if (selectIndex != r && r >= 0)
-                    selectIndex = r;
+                int gridIndex = selectStr.IndexOf(inputString[cursorPosition].ToString());
+                if (selectIndex != gridIndex && gridIndex >= 0)
+                    selectIndex = gridIndex;
             }
 
             //単語の取り消し
@@ -326,9 +326,9 @@ namespace Quarriers
                         cursorPosition--;
                 }
 
-                int r = selectStr.IndexOf(inputString[cursorPosition].ToString());
-                if (selectIndex != r && r >= 0)
-                    selectIndex = r;
+                int gridIndex = selectStr.IndexOf(inputString[cursorPosition].ToString());
+                if (selectIndex != gridIndex && gridIndex >= 0)
+                    selectIndex = gridIndex;
             }
 
             //入力終了
@@ -359,42 +359,42 @@ namespace Quarriers
 
             int len = selectStr.Length;
 
-            int w = len / LineNum;
+            int rowLength = len / LineNum;
             if (len % LineNum != 0)
-                w++;
+                rowLength++;
 
             Vector2 size = drawFont.MeasureString("_") * spriteBatch.ScaleVector;
             size.X = size.X * 2f;
 
-            Vector2 rPos = new Vector2(position.X, position.Y + size.Y + 5f);
+            Vector2 panelPosition = new Vector2(position.X, position.Y + size.Y + 5f);
 
             // In the lower part of the screen the grid panel is drawn above the text line instead
             // of below it.
             if (position.Y > (400f * spriteBatch.ScaleVector.Y)) 
-                rPos.Y = rPos.Y - (texture.Height * spriteBatch.ScaleVector.Y + (size.Y + 5f));
+                panelPosition.Y = panelPosition.Y - (texture.Height * spriteBatch.ScaleVector.Y + (size.Y + 5f));
 
             spriteBatch.Draw(texture,
-                new Rectangle((int)rPos.X, (int)rPos.Y, textureDisplayWidth, height),
+                new Rectangle((int)panelPosition.X, (int)panelPosition.Y, textureDisplayWidth, height),
                 null,
                 Color.White);
 
-            int cnt = 0;
-            // Lays out selectStr row by row. cnt is the index into selectStr, and it matches
+            int charIndex = 0;
+            // Lays out selectStr row by row. charIndex is the index into selectStr, and it matches
             // selectIndex for the highlight.
             for (int i = 0; i < LineNum; i++)
             {
-                for (int j = 0; j < w; j++)
+                for (int j = 0; j < rowLength; j++)
                 {
-                    Color clr = Color.LightBlue;
-                    if (cnt == selectIndex)
-                        clr = Color.Yellow;
-                    spriteBatch.DrawString(drawFont, selectStr[cnt].ToString(),
-                        new Vector2(textureX + (j * size.X), rPos.Y + (i * size.Y)), clr);
-                    cnt++;
-                    if (cnt >= len)
+                    Color color = Color.LightBlue;
+                    if (charIndex == selectIndex)
+                        color = Color.Yellow;
+                    spriteBatch.DrawString(drawFont, selectStr[charIndex].ToString(),
+                        new Vector2(textureX + (j * size.X), panelPosition.Y + (i * size.Y)), color);
+                    charIndex++;
+                    if (charIndex >= len)
                         break;
                 }
-                if (cnt >= len)
+                if (charIndex >= len)
                     break;
             }
 
@@ -406,22 +406,22 @@ namespace Quarriers
 
             // The cursor is drawn after the text up to cursorPosition, so it sits under the
             // current character.
-            string subString = inputString.Substring(0, cursorPosition);
-            Vector2 subVec = drawFont.MeasureString(subString) * spriteBatch.ScaleVector;
+            string textBeforeCursor = inputString.Substring(0, cursorPosition);
+            Vector2 cursorOffset = drawFont.MeasureString(textBeforeCursor) * spriteBatch.ScaleVector;
 
             //カーソルの描画
-            spriteBatch.DrawString(drawFont, "_", new Vector2(position.X + subVec.X, position.Y + 5), Color.White * feedout);
+            spriteBatch.DrawString(drawFont, "_", new Vector2(position.X + cursorOffset.X, position.Y + 5), Color.White * feedout);
 
             width = inputGuideTexture.Width;
             // The guide image holds two bands stacked vertically. The top band is the default and
             // the bottom band is for Japanese.
             height = inputGuideTexture.Height / 2;
-            int spriteNum = 0;
-            if (language == Language.Japanese) spriteNum = 1;
+            int guideBand = 0;
+            if (language == Language.Japanese) guideBand = 1;
 
             spriteBatch.Draw(inputGuideTexture,
-                            new Rectangle((int)textureX, (int)(rPos.Y + (4f* size.Y)), width, height),
-                            new Rectangle(0, height * spriteNum, width, height),
+                            new Rectangle((int)textureX, (int)(panelPosition.Y + (4f* size.Y)), width, height),
+                            new Rectangle(0, height * guideBand, width, height),
                             Color.White);
 
             spriteBatch.End();
