@@ -117,10 +117,10 @@ namespace Quarriers
 
                 // Extra floors are listed only when all six tutorial floors have a clear flag that
                 // is not zero.
-                bool isExist = true;
+                bool isExtraListed = true;
                 for (int i = 0; i < 6; ++i) {
                     if (clearInfo.tutorial[i] == 0) {
-                        isExist = false;
+                        isExtraListed = false;
                         break;
                     }
                 }
@@ -166,31 +166,31 @@ namespace Quarriers
                 MenuEntries.Add(monster2MenuEntry);
                 MenuEntries.Add(monster3MenuEntry);
 
-                if (isExist) {
+                if (isExtraListed) {
                     for (int i = 0; i < 10; ++i) {
-                        bool isExistExtra = false;
+                        bool isExtraOpen = false;
                         // Each extra entry is packed as one bit, eight to a byte, so i / 8 picks
                         // the byte and the column. i % 8 picks the bit and the row. For example, i
-                        // = 9 gives Index 1 and Bit 1, which is the second column, second row,
+                        // = 9 gives byteIndex 1 and bit 1, which is the second column, second row,
                         // mask 0x02.
-                        int Index = i / 8;
-                        int Bit = i % 8;
-                        byte data = (byte)(1 << Bit);
-                        // Only the first four bytes of extra are read here, and with i < 10 Index
+                        int byteIndex = i / 8;
+                        int bit = i % 8;
+                        byte mask = (byte)(1 << bit);
+                        // Only the first four bytes of extra are read here, and with i < 10 byteIndex
                         // is only 0 or 1.
-                        if (0 <= Index && Index < 4) {
+                        if (0 <= byteIndex && byteIndex < 4) {
                             // This reads HighScoreScreen.saveData directly, not the local
                             // clearInfo. With all six tutorials cleared it is assumed to be
                             // non-null.
-                            if ((HighScoreScreen.saveData.clearInfo.extra[Index] & data) != 0) {
-                                isExistExtra = true;
+                            if ((HighScoreScreen.saveData.clearInfo.extra[byteIndex] & mask) != 0) {
+                                isExtraOpen = true;
                             }
                         }
                         string name = "Extra " + (i + 1);
-                        MenuEntry extraMenuEntry = new MenuEntry(name, isExistExtra);
+                        MenuEntry extraMenuEntry = new MenuEntry(name, isExtraOpen);
                         extraMenuEntry.Position = new Vector2(
-                            positionX + ScreenManager.MenuFont.MeasureString(name).X / 2 + 180 * Index, 
-                            positionY + height * (7+Bit));
+                            positionX + ScreenManager.MenuFont.MeasureString(name).X / 2 + 180 * byteIndex, 
+                            positionY + height * (7+bit));
                         extraMenuEntry.Selected += ExtraMenuEntrySelected;
                         MenuEntries.Add(extraMenuEntry);
                     }
@@ -588,16 +588,16 @@ namespace Quarriers
                 }
 
                 if ( fieldSelect == 3 ) {
-                    int playerIndex1 = 0;
+                    int colorSlot = 0;
                     // Colour changes go to the second player's slot when the pressing pad matches
                     // playerIndex[1], and to the first otherwise.
                     if ((int)playerIndex == this.playerIndex[1]) {
-                        playerIndex1 = 1;
+                        colorSlot = 1;
                     }
-                    colorSelect[playerIndex1]++;
+                    colorSelect[colorSlot]++;
                     // Colours cycle through 1 to 4 in both directions.
-                    if ( colorSelect[playerIndex1] > 4 ) {
-                        colorSelect[playerIndex1] = 1;
+                    if ( colorSelect[colorSlot] > 4 ) {
+                        colorSelect[colorSlot] = 1;
                     }
                     AudioManager.PlaySound("Select");
                 }
@@ -624,13 +624,13 @@ namespace Quarriers
                 }
 
                 if ( fieldSelect == 3 ) {
-                    int playerIndex1 = 0;
+                    int colorSlot = 0;
                     if ((int)playerIndex == this.playerIndex[1]) {
-                        playerIndex1 = 1;
+                        colorSlot = 1;
                     }
-                    colorSelect[playerIndex1]--;
-                    if ( colorSelect[playerIndex1] < 1 ) {
-                        colorSelect[playerIndex1] = 4;
+                    colorSelect[colorSlot]--;
+                    if ( colorSelect[colorSlot] < 1 ) {
+                        colorSelect[colorSlot] = 4;
                     }
                     AudioManager.PlaySound("Select");
                 }
@@ -718,25 +718,25 @@ namespace Quarriers
                         }
                     }
                 } else {
-                    bool isController = false;
+                    bool isPadUnplugged = false;
                     for ( int i = 0; i < 4; ++i ) {
                         for ( int j = 0; j < 2; ++j ) {
                             // When a stored pad is found disconnected, both slots are reassigned
                             // from the connected pads, in pad order.
                             if ( playerIndex[j] == i && !input.CurrentGamePadStates[i].IsConnected ) {
-                                isController = true;
+                                isPadUnplugged = true;
                                 break;
                             }
                         }
                     }
-                    if ( isController ) {
-                        int playingPlayerNum = 0;
+                    if ( isPadUnplugged ) {
+                        int assignedNum = 0;
                         for ( int i = 0; i < 4; ++i ) {
                             if ( input.CurrentGamePadStates[i].IsConnected ) {
-                                playerIndex[playingPlayerNum] = i;
-                                playerNames[playingPlayerNum] = "Player" + (playingPlayerNum + 1);
-                                playingPlayerNum++;
-                                if (playingPlayerNum >= 2) {
+                                playerIndex[assignedNum] = i;
+                                playerNames[assignedNum] = "Player" + (assignedNum + 1);
+                                assignedNum++;
+                                if (assignedNum >= 2) {
                                     break;
                                 }
                             }
@@ -797,7 +797,7 @@ namespace Quarriers
             Vector2 size = Vector2.Zero;
 
             Color disabledColor = Color.Gray;
-            Color bkgndColor = Color.LightBlue;
+            Color labelColor = Color.LightBlue;
 
             if (difficultyMode == DifficultyMode.Editor) {
 
@@ -810,7 +810,7 @@ namespace Quarriers
                 float dispPositionX = startPositionX - font.MeasureString(tempString).X * 2;
                 float dispPositionY = ScreenManager.GraphicsDevice.Viewport.Height / 7;
 
-                spriteBatch.DrawString(font, tempString, new Vector2((int)dispPositionX, (int)dispPositionY), bkgndColor);
+                spriteBatch.DrawString(font, tempString, new Vector2((int)dispPositionX, (int)dispPositionY), labelColor);
 
                 // The Target cursor is drawn on slot 0 and also whenever the save picker is open,
                 // so the copy source stays marked.
@@ -819,30 +819,30 @@ namespace Quarriers
                     spriteBatch.Draw(targetTexture, targetRectangle, Color.White);
                 }
 
-                string tempName = HighScoreScreen.GetEditMapName();
-                if (tempName != "") {
+                string targetName = HighScoreScreen.GetEditMapName();
+                if (targetName != "") {
                     dispCount++;
                 }
 
-                spriteBatch.DrawString(font, GetDispString(tempName, font, (int)size.X), new Vector2((int)startPositionX, (int)dispPositionY), Color.White);
+                spriteBatch.DrawString(font, GetDispString(targetName, font, (int)size.X), new Vector2((int)startPositionX, (int)dispPositionY), Color.White);
 
                 dispPositionY = ScreenManager.GraphicsDevice.Viewport.Height / 4;
                 tempString = "Save Data";
-                spriteBatch.DrawString(font, tempString, new Vector2((int)dispPositionX, (int)dispPositionY), bkgndColor);
+                spriteBatch.DrawString(font, tempString, new Vector2((int)dispPositionX, (int)dispPositionY), labelColor);
 
                 for (int i = 0; i < 16; ++i) {
                     tempString = "-";
-                    float tempPositionX = startPositionX;
-                    int tempI = i;
+                    float columnPositionX = startPositionX;
+                    int row = i;
                     // Slots 9 to 16 are drawn in a second column offset by 1.3 box widths. Rows
                     // restart at 0.
                     if (i >= 8) {
-                        tempPositionX = startPositionX + size.X * 1.3f;
-                        tempI = i - 8;
+                        columnPositionX = startPositionX + size.X * 1.3f;
+                        row = i - 8;
                     }
 
                     if (SelectIndex == i + 1) {
-                        Rectangle targetRectangle = new Rectangle((int)tempPositionX, (int)(dispPositionY + size.Y * tempI), (int)size.X, (int)size.Y);
+                        Rectangle targetRectangle = new Rectangle((int)columnPositionX, (int)(dispPositionY + size.Y * row), (int)size.X, (int)size.Y);
                         if (isSaveDataSelect) {
                             spriteBatch.Draw(saveTexture, targetRectangle, Color.White);
                         } else {
@@ -850,7 +850,7 @@ namespace Quarriers
                         }
                     }
 
-                    position = new Vector2(tempPositionX, dispPositionY + size.Y * tempI);
+                    position = new Vector2(columnPositionX, dispPositionY + size.Y * row);
 
                     if (editDataName != null) {
                         if (editDataName[i] != null) {
@@ -899,19 +899,19 @@ namespace Quarriers
                     spriteBatch.DrawString(font, tempString, position, Color.White);
                 }
             } else if( difficultyMode != DifficultyMode.Tutorial ) {
-                float width = ScreenManager.GraphicsDevice.Viewport.Width / 2;
-                float height = ScreenManager.GraphicsDevice.Viewport.Height / 2;
+                float halfWidth = ScreenManager.GraphicsDevice.Viewport.Width / 2;
+                float halfHeight = ScreenManager.GraphicsDevice.Viewport.Height / 2;
                 Color color = Color.LightCyan;
 
                 Language language = ScreenManager.language;
                 Vector2 textPos = new Vector2(120, 100);
 
                 if (language == Language.English) {
-                    string hoge = "The collision between a spacecraft and a comet";
-                    spriteBatch.DrawString(storyFont, hoge, textPos, color * TransitionAlpha);
+                    string storyLine = "The collision between a spacecraft and a comet";
+                    spriteBatch.DrawString(storyFont, storyLine, textPos, color * TransitionAlpha);
                 } else {
-                    string hoge = "宇宙船と彗星との衝突が発生した。";
-                    spriteBatch.DrawString(storyFontJpn, hoge, textPos, color * TransitionAlpha);
+                    string storyLine = "宇宙船と彗星との衝突が発生した。";
+                    spriteBatch.DrawString(storyFontJpn, storyLine, textPos, color * TransitionAlpha);
 
                 }
                 textPos.Y += 30;
@@ -919,33 +919,33 @@ namespace Quarriers
                 // The English text runs one line longer. In Japanese the third line is left blank,
                 // and the line above has a branch that is never taken.
                 if ( language == Language.English ) {
-                    string hoge = "happened.";
-                    if (language == Language.Japanese) hoge = "";
-                    spriteBatch.DrawString(storyFont, hoge, textPos, color * TransitionAlpha);
+                    string storyLine = "happened.";
+                    if (language == Language.Japanese) storyLine = "";
+                    spriteBatch.DrawString(storyFont, storyLine, textPos, color * TransitionAlpha);
                 } else {
-                    string hoge = "脱出カプセルは、ある惑星の深い裂け目に落ちてしまった。";
-                    spriteBatch.DrawString(storyFontJpn, hoge, textPos, color * TransitionAlpha);
+                    string storyLine = "脱出カプセルは、ある惑星の深い裂け目に落ちてしまった。";
+                    spriteBatch.DrawString(storyFontJpn, storyLine, textPos, color * TransitionAlpha);
 
                 }
                 textPos.Y += 30;
 
                 if ( language == Language.English ) {
-                    string hoge = "Escape pods fell into a chasm on a planet.";
-                    spriteBatch.DrawString(storyFont, hoge, textPos, color * TransitionAlpha);
+                    string storyLine = "Escape pods fell into a chasm on a planet.";
+                    spriteBatch.DrawString(storyFont, storyLine, textPos, color * TransitionAlpha);
                 }
                 textPos.Y += 30;
 
                 if ( language == Language.English ) {
-                    string hoge = "Place a radio beacon to call for help on the ground.";
-                    spriteBatch.DrawString(storyFont, hoge, textPos, color * TransitionAlpha);
+                    string storyLine = "Place a radio beacon to call for help on the ground.";
+                    spriteBatch.DrawString(storyFont, storyLine, textPos, color * TransitionAlpha);
                 } else {
-                    string hoge = "助けを呼ぶためのビーコンを地上に設置しなければならない。";
-                    spriteBatch.DrawString(storyFontJpn, hoge, textPos, color * TransitionAlpha);
+                    string storyLine = "助けを呼ぶためのビーコンを地上に設置しなければならない。";
+                    spriteBatch.DrawString(storyFontJpn, storyLine, textPos, color * TransitionAlpha);
                 }
 
                 textPos.Y += 30;
 
-                Vector2 textureTopLeftPos = new Vector2(width + 30, 70);
+                Vector2 textureTopLeftPos = new Vector2(halfWidth + 30, 70);
 
                 spriteBatch.Draw(
                     storyTexture,
@@ -955,16 +955,16 @@ namespace Quarriers
 
                 // The story animation is five frames stacked vertically. storyCount picks the row.
                 int animationHeight = storyAnimationTexture.Height / 5;
-                Rectangle hogeRect = new Rectangle(0, storyCount * animationHeight, storyAnimationTexture.Width, animationHeight);
+                Rectangle animationFrame = new Rectangle(0, storyCount * animationHeight, storyAnimationTexture.Width, animationHeight);
                 spriteBatch.Draw(
                     storyAnimationTexture,
                     new Vector2(textureTopLeftPos.X + 60, textureTopLeftPos.Y + 30),
-                    hogeRect,
+                    animationFrame,
                     Color.White * TransitionAlpha
                 );
 
                 // Only the top half of startTexture is drawn.
-                Vector2 guideTexturePosition = new Vector2(width - startTexture.Width / 2, ScreenManager.GraphicsDevice.Viewport.Height - 110);
+                Vector2 guideTexturePosition = new Vector2(halfWidth - startTexture.Width / 2, ScreenManager.GraphicsDevice.Viewport.Height - 110);
                 spriteBatch.Draw(
                     startTexture,
                     guideTexturePosition,
@@ -975,28 +975,28 @@ namespace Quarriers
                 size = font.MeasureString(tempString);
                 float startPositionX = (ScreenManager.GraphicsDevice.Viewport.Width - size.X) / 2.5f;
                 float positionX = startPositionX - font.MeasureString(tempString).X * 2;
-                float positionY = height - size.Y * 1.5f;
+                float positionY = halfHeight - size.Y * 1.5f;
 
                 if ( playerNum == 1 ) {
                     // One-player layout: the instruction picture plus four copies of the mode's
                     // icon at fixed offsets into that picture.
-                    Vector2 guideTexturePosition2 = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2 - instructionTexture.Width / 2, height - 20);
-                    spriteBatch.Draw(instructionTexture, guideTexturePosition2,
+                    Vector2 instructionPosition = new Vector2(ScreenManager.GraphicsDevice.Viewport.Width / 2 - instructionTexture.Width / 2, halfHeight - 20);
+                    spriteBatch.Draw(instructionTexture, instructionPosition,
                         new Rectangle(instructionTexture.Bounds.X, instructionTexture.Bounds.Y, instructionTexture.Bounds.Width, instructionTexture.Bounds.Height),
                         Color.White * TransitionAlpha);
 
-                    int tempSize = 48;
-                    Vector2[] dispPosition = 
+                    int iconSize = 48;
+                    Vector2[] iconPositions = 
                     {
-                        new Vector2(guideTexturePosition2.X + 126, guideTexturePosition2.Y + 199),
-                        new Vector2(guideTexturePosition2.X + 288, guideTexturePosition2.Y + 66 ),
-                        new Vector2(guideTexturePosition2.X + 369, guideTexturePosition2.Y + 200),
-                        new Vector2(guideTexturePosition2.X + 911, guideTexturePosition2.Y + 38 ),
+                        new Vector2(instructionPosition.X + 126, instructionPosition.Y + 199),
+                        new Vector2(instructionPosition.X + 288, instructionPosition.Y + 66 ),
+                        new Vector2(instructionPosition.X + 369, instructionPosition.Y + 200),
+                        new Vector2(instructionPosition.X + 911, instructionPosition.Y + 38 ),
                     };
 
                     for ( int i = 0; i < 4; ++i ) {
-                        spriteBatch.Draw( playerListTexture, dispPosition[i],
-                            new Rectangle( ((int)difficultyMode - 1) * tempSize, 0, tempSize, tempSize ),
+                        spriteBatch.Draw( playerListTexture, iconPositions[i],
+                            new Rectangle( ((int)difficultyMode - 1) * iconSize, 0, iconSize, iconSize ),
                             Color.White * TransitionAlpha );
                     }
                 } else {
@@ -1005,63 +1005,63 @@ namespace Quarriers
                     int swapTextMaxWidth = (int)(font.MeasureString("Swap Monster").X);
                     // 選択フィールド背景表示
                     tempString = "Frame";
-                    positionY = height + size.Y;
+                    positionY = halfHeight + size.Y;
                     if (fieldSelect == 1) {
                         Rectangle targetRectangle = new Rectangle((int)positionX, (int)positionY, swapTextMaxWidth, (int)size.Y);
                         spriteBatch.Draw(saveTexture, targetRectangle, Color.White);
                     }
                     
-                    spriteBatch.DrawString(font, tempString, new Vector2(positionX, positionY), bkgndColor);
+                    spriteBatch.DrawString(font, tempString, new Vector2(positionX, positionY), labelColor);
 
                     tempString = "Swap Monster";
-                    positionY = height + size.Y * 2;
+                    positionY = halfHeight + size.Y * 2;
                     if (fieldSelect == 2) {
                         Rectangle targetRectangle = new Rectangle((int)positionX, (int)positionY, swapTextMaxWidth, (int)size.Y);
                         spriteBatch.Draw(saveTexture, targetRectangle, Color.White);
                     }
-                    spriteBatch.DrawString(font, tempString, new Vector2(positionX, positionY), bkgndColor);
+                    spriteBatch.DrawString(font, tempString, new Vector2(positionX, positionY), labelColor);
 
                     // size now measures "Swap Monster". The Y values below therefore use its
                     // height, not the height of "1Player".
                     size = font.MeasureString(tempString);
                     float positionX2 = positionX + size.X + 30;
-                    positionY = height+size.Y;
+                    positionY = halfHeight+size.Y;
 
-                    Color hogeColor;
+                    Color optionColor;
                     for (int i = 0; i < 3; ++i) {
-                        hogeColor = disabledColor;
+                        optionColor = disabledColor;
                         if(frameSelect == i) {
-                            hogeColor = Color.White;
+                            optionColor = Color.White;
                         }
                         tempString = frameNum[i].ToString();
-                        spriteBatch.DrawString(font, tempString, new Vector2(positionX2 + i * 80, positionY), hogeColor);
+                        spriteBatch.DrawString(font, tempString, new Vector2(positionX2 + i * 80, positionY), optionColor);
                     }
                     
-                    positionY = height + size.Y*2;
+                    positionY = halfHeight + size.Y*2;
                     tempString = "Off";
-                    hogeColor = Color.White;
+                    optionColor = Color.White;
                     if (swapSelect) {
-                        hogeColor = disabledColor;
+                        optionColor = disabledColor;
                     }
-                    spriteBatch.DrawString(font, tempString, new Vector2(positionX2, positionY), hogeColor);
+                    spriteBatch.DrawString(font, tempString, new Vector2(positionX2, positionY), optionColor);
 
                     tempString = "On";
-                    hogeColor = Color.White;
+                    optionColor = Color.White;
                     if (!swapSelect) {
-                        hogeColor = disabledColor;
+                        optionColor = disabledColor;
                     }
-                    spriteBatch.DrawString(font, tempString, new Vector2(positionX2 + 80, positionY), hogeColor);
+                    spriteBatch.DrawString(font, tempString, new Vector2(positionX2 + 80, positionY), optionColor);
 
                     tempString = "Color";
-                    positionY = height + size.Y * 3;
+                    positionY = halfHeight + size.Y * 3;
                     if (fieldSelect == 3) {
                         Rectangle targetRectangle = new Rectangle((int)positionX, (int)positionY, swapTextMaxWidth, (int)size.Y);
                         spriteBatch.Draw(saveTexture, targetRectangle, Color.White);
                     }
                     
-                    spriteBatch.DrawString(font, tempString, new Vector2(positionX, positionY), bkgndColor);
+                    spriteBatch.DrawString(font, tempString, new Vector2(positionX, positionY), labelColor);
                     
-                    int tempSize = 48;
+                    int iconSize = 48;
                     for ( int i = 0; i < 2; ++i ) {
                         swapTextMaxWidth = (int)(nameFont.MeasureString(playerNames[i]).X);
 
@@ -1071,10 +1071,10 @@ namespace Quarriers
                         spriteBatch.DrawString(nameFont, playerNames[i],
                             new Vector2(dispPositionX - swapTextMaxWidth / 2, positionY), Color.White * TransitionAlpha);
 
-                        Vector2 dispPosition = new Vector2( dispPositionX - 24, positionY + size.Y );
-                        Rectangle tempRectangle = new Rectangle( (colorSelect[i] - 1) * tempSize, 0, tempSize, tempSize );
-                        spriteBatch.Draw( playerListTexture, dispPosition,
-                            tempRectangle,
+                        Vector2 iconPosition = new Vector2( dispPositionX - 24, positionY + size.Y );
+                        Rectangle iconRectangle = new Rectangle( (colorSelect[i] - 1) * iconSize, 0, iconSize, iconSize );
+                        spriteBatch.Draw( playerListTexture, iconPosition,
+                            iconRectangle,
                             Color.White * TransitionAlpha );
                     }
                 }
@@ -1103,20 +1103,20 @@ namespace Quarriers
 
             // One player always gets frameNum[2] (20) whatever frameSelect holds. Two players get
             // the chosen entry, 3, 10 or 20.
-            int frameChanged = frameSelect;
+            int frameChoice = frameSelect;
             if (playerNum == 1) {
-                frameChanged = 2;
+                frameChoice = 2;
             }
             // Both slots are cast even for one player. playerIndex[1] may be -1 after the second
             // pad is unplugged, and the cast keeps -1 as a PlayerIndex value.
-            PlayerIndex[] tempPlayerIndex = { (PlayerIndex)playerIndex[0], (PlayerIndex)playerIndex[1] };
+            PlayerIndex[] playerIndices = { (PlayerIndex)playerIndex[0], (PlayerIndex)playerIndex[1] };
 
             gameplayScreen.SetStartInfo(
                 difficultyMode,
                 playerNum,
-                tempPlayerIndex,
+                playerIndices,
                 new DifficultyMode[] { (DifficultyMode)colorSelect[0], (DifficultyMode)colorSelect[1] },
-                frameNum[frameChanged],
+                frameNum[frameChoice],
                 swapSelect
             );
 
