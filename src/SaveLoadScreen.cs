@@ -102,8 +102,8 @@ namespace Quarriers
 
         public override void LoadContent()
         {
-            SpriteFont fonts16px = ScreenManager.Game.Content.Load<SpriteFont>("Fonts/GameScreenFont16px");
-            SpriteFont fonts24px = ScreenManager.Game.Content.Load<SpriteFont>("Fonts/GameScreenFont24px");
+            SpriteFont font16px = ScreenManager.Game.Content.Load<SpriteFont>("Fonts/GameScreenFont16px");
+            SpriteFont font24px = ScreenManager.Game.Content.Load<SpriteFont>("Fonts/GameScreenFont24px");
             font36px = ScreenManager.Game.Content.Load<SpriteFont>("Fonts/GameScreenFont36px");
             font = Load<SpriteFont>(@"Fonts\MenuFont");
 
@@ -121,13 +121,13 @@ namespace Quarriers
 
             if (ScreenManager.language == Language.Japanese)
             {
-                fontMessage = fonts16px;
+                fontMessage = font16px;
             }
             else
             {
-                fontMessage = fonts24px;
+                fontMessage = font24px;
             }
-            fontScore = fonts16px;
+            fontScore = font16px;
 
             safeArea = this.SafeArea;
 
@@ -456,8 +456,8 @@ namespace Quarriers
                 {
                     if (SelectIndex == 0 || isSaveDataSelect)
                     {
-                        Rectangle information = new Rectangle((int)posX, (int)posY, (int)size.X, (int)size.Y);
-                        spriteBatch.Draw(targetTexture, information, Color.White);
+                        Rectangle cursorRectangle = new Rectangle((int)posX, (int)posY, (int)size.X, (int)size.Y);
+                        spriteBatch.Draw(targetTexture, cursorRectangle, Color.White);
                     }
 
                     spriteBatch.DrawString(font, HighScoreScreen.GetTargetSaveMapName(), new Vector2((int)posX, (int)posY), Color.White);
@@ -515,14 +515,14 @@ new Rectangle(0,
                     {
                         // Row i sits at posY + size.Y * i. With a 30 px measured height, slot 3 (i
                         // = 2) is drawn 60 px below posY.
-                        Rectangle information = new Rectangle((int)x, (int)(posY + size.Y * y), (int)size.X, (int)size.Y);
+                        Rectangle cursorRectangle = new Rectangle((int)x, (int)(posY + size.Y * y), (int)size.X, (int)size.Y);
                         if (isSaveDataSelect)
                         {
-                            spriteBatch.Draw(saveTexture, information, Color.White);
+                            spriteBatch.Draw(saveTexture, cursorRectangle, Color.White);
                         }
                         else
                         {
-                            spriteBatch.Draw(targetTexture, information, Color.White);
+                            spriteBatch.Draw(targetTexture, cursorRectangle, Color.White);
                         }
                     }
 
@@ -560,16 +560,16 @@ new Rectangle(0,
                 }
 
                 //Draw Guide
-                Vector2 guideTextureposition = new Vector2(halfWidth - (guideTexture.Width / 2), ScreenManager.GraphicsDevice.Viewport.Height - 110);
+                Vector2 guideTexturePosition = new Vector2(halfWidth - (guideTexture.Width / 2), ScreenManager.GraphicsDevice.Viewport.Height - 110);
                 // The guide texture is split into five equal frames. Frame 0 is load mode and
                 // frame 1 is save mode, so a 500 px texture uses y = 100 when saving.
                 int frameHeight = guideTexture.Height / 5;
-                int selecttarget = 0;
+                int frameTop = 0;
                 if (isSaveDataSelect)
                 {
-                    selecttarget = frameHeight;
+                    frameTop = frameHeight;
                 }
-                spriteBatch.Draw(guideTexture, guideTextureposition, new Rectangle(0, selecttarget, guideTexture.Bounds.Width, frameHeight), Color.White * TransitionAlpha);
+                spriteBatch.Draw(guideTexture, guideTexturePosition, new Rectangle(0, frameTop, guideTexture.Bounds.Width, frameHeight), Color.White * TransitionAlpha);
 
                 // Also shown while a save file exists but its slot names haven't been read yet.
                 if (isLoading || (editDataName == null && HighScoreScreen.IsFileExist))
