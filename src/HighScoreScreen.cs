@@ -572,7 +572,7 @@ namespace Quarriers
         /// </summary>
         public static void PutHighScore(string name, int score, TimeSpan time, DifficultyMode difficulty, bool isSaveMap)
         {
-            int d = (int)difficulty - 1;
+            int difficultyIndex = (int)difficulty - 1;
             for (int kind = 0; kind < kindNum; kind++)
             {
                 int rank = GetRank((HighScoreKind)kind, score, time, difficulty);
@@ -582,17 +582,17 @@ namespace Quarriers
 
                 for (int i = lineNum - 1; i > rank; i--)
                 {
-                    saveData.highScoreLines[kind, d, i] = saveData.highScoreLines[kind, d, i - 1];
-                    Buffer.BlockCopy(saveData.highScoreMap, GetMapOffset(kind, d, i - 1), saveData.highScoreMap, GetMapOffset(kind, d, i), Constants.highScoreMapSize);
+                    saveData.highScoreLines[kind, difficultyIndex, i] = saveData.highScoreLines[kind, difficultyIndex, i - 1];
+                    Buffer.BlockCopy(saveData.highScoreMap, GetMapOffset(kind, difficultyIndex, i - 1), saveData.highScoreMap, GetMapOffset(kind, difficultyIndex, i), Constants.highScoreMapSize);
                 }
-                saveData.highScoreLines[kind, d, rank] = new HighScoreLine(name, score, difficulty, time);
+                saveData.highScoreLines[kind, difficultyIndex, rank] = new HighScoreLine(name, score, difficulty, time);
 
                 byte[] map = new byte[Constants.highScoreMapSize];
                 if (isSaveMap && TargetMapData != null)
                     map = TargetMapData;
-                Buffer.BlockCopy(map, 0, saveData.highScoreMap, GetMapOffset(kind, d, rank), Constants.highScoreMapSize);
+                Buffer.BlockCopy(map, 0, saveData.highScoreMap, GetMapOffset(kind, difficultyIndex, rank), Constants.highScoreMapSize);
 
-                currentHighScoreIndex[kind] = GetLineIndex(kind, d, rank);
+                currentHighScoreIndex[kind] = GetLineIndex(kind, difficultyIndex, rank);
             }
         }
 
