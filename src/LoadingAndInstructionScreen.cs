@@ -49,7 +49,7 @@ namespace Quarriers
         int[] colorSelect = { 1, 1 };
 
         int[] playerIndex = new int[2];
-        GamePadState[] gamePadState = new GamePadState[4];
+        GamePadState[] gamePadState = new GamePadState[InputState.MaxInputs];
 
         int storyCount = 0;
         int SelectIndex = 0;
@@ -178,7 +178,7 @@ namespace Quarriers
                         byte mask = (byte)(1 << bit);
                         // Only the first four bytes of extra are read here, and with i < 10 byteIndex
                         // is only 0 or 1.
-                        if (0 <= byteIndex && byteIndex < 4) {
+                        if (0 <= byteIndex && byteIndex < Constants.extraSize) {
                             // This reads HighScoreScreen.saveData directly, not the local
                             // clearInfo. With all six tutorials cleared it is assumed to be
                             // non-null.
@@ -532,7 +532,7 @@ namespace Quarriers
                     if (HighScoreScreen.saveData.editData != null) {
                         // Each slot takes 216 bytes in EditData. A zero first byte is treated as
                         // an empty slot and written without asking.
-                        if (HighScoreScreen.EditData[(SelectIndex - 1)*216] == 0) {
+                        if (HighScoreScreen.EditData[(SelectIndex - 1)*Constants.editDataSize] == 0) {
                             isSaving = true;
                             HighScoreScreen.CopyTargetToSaveData(SelectIndex - 1);
                             ChangeIndex = SelectIndex;
@@ -688,7 +688,7 @@ namespace Quarriers
             // 2Pのコントローラーが新たに刺されたとき
             if ( !isTwoController && IsTwoController( input ) ) {
                 isTwoController = true;
-                for ( int i = 0; i < 4; ++i ) {
+                for ( int i = 0; i < InputState.MaxInputs; ++i ) {
                     if ( input.CurrentGamePadStates[i].IsConnected ) {
                         playerIndex[1] = i;
                         playerNum = 2;
@@ -708,7 +708,7 @@ namespace Quarriers
                         playerNum = 1;
 
                         // 1Pのコントローラーを採用する
-                        for ( int i = 0; i < 4; ++i ) {
+                        for ( int i = 0; i < InputState.MaxInputs; ++i ) {
                             if ( input.CurrentGamePadStates[i].IsConnected ) {
                                 playerIndex[0] = i;
                                 playerIndex[1] = -1;
@@ -719,7 +719,7 @@ namespace Quarriers
                     }
                 } else {
                     bool isPadUnplugged = false;
-                    for ( int i = 0; i < 4; ++i ) {
+                    for ( int i = 0; i < InputState.MaxInputs; ++i ) {
                         for ( int j = 0; j < 2; ++j ) {
                             // When a stored pad is found disconnected, both slots are reassigned
                             // from the connected pads, in pad order.
@@ -731,7 +731,7 @@ namespace Quarriers
                     }
                     if ( isPadUnplugged ) {
                         int assignedNum = 0;
-                        for ( int i = 0; i < 4; ++i ) {
+                        for ( int i = 0; i < InputState.MaxInputs; ++i ) {
                             if ( input.CurrentGamePadStates[i].IsConnected ) {
                                 playerIndex[assignedNum] = i;
                                 playerNames[assignedNum] = "Player" + (assignedNum + 1);
@@ -755,7 +755,7 @@ namespace Quarriers
 
             int connectedControllerNum = 0;
 
-            for ( int i = 0; i < 4; ++i ) {
+            for ( int i = 0; i < InputState.MaxInputs; ++i ) {
                 if ( input.CurrentGamePadStates[i].IsConnected ) {
                     connectedControllerNum++;
                 }
@@ -830,7 +830,7 @@ namespace Quarriers
                 tempString = "Save Data";
                 spriteBatch.DrawString(font, tempString, new Vector2((int)dispPositionX, (int)dispPositionY), labelColor);
 
-                for (int i = 0; i < 16; ++i) {
+                for (int i = 0; i < Constants.editNum; ++i) {
                     tempString = "-";
                     float columnPositionX = startPositionX;
                     int row = i;
