@@ -168,10 +168,10 @@ namespace Quarriers
                     {
                         // Allocated only once EditData exists. Until then Draw keeps showing "-"
                         // and "Loading...".
-                        editDataName = new string[8];
+                        editDataName = new string[Constants.mapDataSize];
                     }
 
-                    for (int i = 0; i < 8; i++)
+                    for (int i = 0; i < Constants.mapDataSize; i++)
                     {
                         editDataName[i] = HighScoreScreen.GetSaveMapName(i);
                     }
@@ -504,7 +504,7 @@ new Rectangle(0,
                 spriteBatch.DrawString(font, text, new Vector2((int)left, (int)posY), Color.LightBlue);
 
                 // Names
-                for (int i = 0; i < 8; i++)
+                for (int i = 0; i < Constants.mapDataSize; i++)
                 {
                     float x = posX;
                     float y = i;
