@@ -238,8 +238,7 @@ namespace Quarriers
 
                 if (isSaveDataSelect && messageBox.isEnable)
                 {
-                    bool result = messageBox.HandleInput(gameTime, input);
-                    if (result)
+                    if (messageBox.HandleInput(gameTime, input))
                     {
                         isSaving = true;
 
