@@ -8,7 +8,7 @@ namespace Quarriers
 {
     public partial class GameplayScreen
     {
-        #region Buble
+        #region Bullet
 
         /// <summary>
         /// Resolves every live bullet for this frame. Bullets that stop are collected in
@@ -123,24 +123,24 @@ namespace Quarriers
                             matrixPos = this.GetBlockPoint(bullet.NextBounds.Center.GetVector());
                             if (creature != null)
                             {
-                                FragmentKind fKind = FragmentKind.Quarrying;
+                                FragmentKind fragmentKind = FragmentKind.Quarrying;
                                 int floorScore = 0;
                                 // Score by type. The checks run from most to least specific, so a
                                 // subclass must come before its base class; for example, a
                                 // BossWing that derives from another monster type is scored 500
                                 // rather than by its base. An unknown creature gives a Quarrying
                                 // fragment and 0 points.
-                                if (creature is BossWing) { fKind = FragmentKind.Red; floorScore = 500; }
-                                else if (creature is RedMonster) { fKind = FragmentKind.Red; floorScore = 300; }
-                                else if (creature is YellowMonster) { fKind = FragmentKind.Yellow; floorScore = 200; }
-                                else if (creature is GreenMonster) { fKind = FragmentKind.Green; floorScore = 100; }
+                                if (creature is BossWing) { fragmentKind = FragmentKind.Red; floorScore = 500; }
+                                else if (creature is RedMonster) { fragmentKind = FragmentKind.Red; floorScore = 300; }
+                                else if (creature is YellowMonster) { fragmentKind = FragmentKind.Yellow; floorScore = 200; }
+                                else if (creature is GreenMonster) { fragmentKind = FragmentKind.Green; floorScore = 100; }
                                 creatureRect = creature.Bounds;
 
                                 Fragment fragment = new Fragment(
                                     this.ScreenManager.Game,
                                     this,
                                     this.fragmentsTexture,
-                                    fKind: fKind,
+                                    fKind: fragmentKind,
                                     point: matrixPos,
                                     isSecond: bullet.IsSecond);
 
@@ -275,14 +275,14 @@ namespace Quarriers
                     {
                         foreach (Creature creature in this.creatures)
                         {
-                            bool isRemkea = false;
+                            bool isHit = false;
                             // A bullet already stopped by this creature scan stops it from
                             // trapping a second monster.
                             if (!bullet.isShooting) { break; }
                             if (!creature.IsQuarrying)
                             {
-                                isRemkea = creature.CentralCollisionArea.HasCollision(bullet.Bounds);
-                                if (isRemkea && creature.GetState() != CreatureState.Dead)
+                                isHit = creature.CentralCollisionArea.HasCollision(bullet.Bounds);
+                                if (isHit && creature.GetState() != CreatureState.Dead)
                                 {
                                     // Bosses are not trapped. A boss ignores its own shot, and
                                     // that break leaves the bullet flying. Any other bullet is
@@ -365,21 +365,21 @@ namespace Quarriers
         /// </summary>
         private void DropUpperObjectBlock(Point matrixPos, bool isSecond)
         {
-            for (int maxa = 1; maxa < 100; maxa++)
+            for (int rowOffset = 1; rowOffset < 100; rowOffset++)
             {
                 // Rows above the top come back as None from the bounds check, which ends the walk.
-                OrderKind blockOrder = this.GetBlockKind(matrixPos.X, matrixPos.Y - maxa);
+                OrderKind blockOrder = this.GetBlockKind(matrixPos.X, matrixPos.Y - rowOffset);
                 if (blockOrder == OrderKind.QuarryingBlock || blockOrder == OrderKind.Rock)
                 {
-                    this.floorMatrix[matrixPos.Y - maxa, matrixPos.X] = (int)OrderKind.None;
-                    Texture2D t2d = this.blockTexture;
-                    if (blockOrder == OrderKind.Rock) { t2d = this.rockTexture; }
+                    this.floorMatrix[matrixPos.Y - rowOffset, matrixPos.X] = (int)OrderKind.None;
+                    Texture2D texture = this.blockTexture;
+                    if (blockOrder == OrderKind.Rock) { texture = this.rockTexture; }
                     Block block = new Block(
                         this.ScreenManager.Game,
                         this,
-                        t2d,
+                        texture,
                         new Vector2(matrixPos.X * GameplayScreen.BlockPixel,
-                                    (matrixPos.Y - maxa) * GameplayScreen.BlockPixel),
+                                    (matrixPos.Y - rowOffset) * GameplayScreen.BlockPixel),
                         isInBattery: true,
                         isSetLeft: false,
                         isSecond: isSecond);
@@ -412,7 +412,7 @@ namespace Quarriers
                 // sharing that column keeps the stack above it supported.
                 for (int loop = 0; loop < 2; loop++)
                 {
-                    bool isInMove = false;
+                    bool isColumnCovered = false;
                     foreach (Creature creature in this.quarryingCreatures)
                     {
                         Rectangle rect = creature.Bounds;
@@ -420,11 +420,11 @@ namespace Quarriers
                         if (loop == 1) { targetX = creature.Bounds.Right; }
                         if (this.GetBlockPoint(new Vector2(targetX, height)) == matrixPos[loop])
                         {
-                            isInMove = true;
+                            isColumnCovered = true;
                             break;
                         }
                     }
-                    if (!isInMove)
+                    if (!isColumnCovered)
                     {
                         this.DropUpperObjectBlock(matrixPos[loop], isSecond);
                     }
@@ -555,7 +555,7 @@ namespace Quarriers
                 // so fallenObjects is not changed during the foreach.
                 int count = 0;
                 TexturedDrawableGameComponent[] deleteFallen = new TexturedDrawableGameComponent[this.fallenObjects.Count];
-                int swapMonstercount = 0;
+                int swapMonsterCount = 0;
                 // At most 10 crushed monsters are swapped per falling block. Any extra ones are
                 // scored and hit but not swapped.
                 Creature[] swapMonster = new Creature[10];
@@ -604,10 +604,10 @@ namespace Quarriers
                                         deleteFallen[count] = fallen;
                                         count++;
                                         // The boss is cast with `as`. If a boss type does not
-                                        // derive from GreenMonster, greenMoster is null and the
+                                        // derive from GreenMonster, greenMonster is null and the
                                         // next line throws.
-                                        GreenMonster greenMoster = creature as GreenMonster;
-                                        if (greenMoster.HitBlockBoss() && !creature.IsInMotion)
+                                        GreenMonster greenMonster = creature as GreenMonster;
+                                        if (greenMonster.HitBlockBoss() && !creature.IsInMotion)
                                         {
                                             score.floorScore += 500;
                                             HitPoint hit = new HitPoint(
@@ -641,10 +641,10 @@ namespace Quarriers
 
                                     creature.HitBlock();
                                     fallenBlock.Crush(TimeSpan.FromSeconds(0.5));
-                                    if (swapMonstercount < 10)
+                                    if (swapMonsterCount < 10)
                                     {
-                                        swapMonster[swapMonstercount] = creature;
-                                        swapMonstercount++;
+                                        swapMonster[swapMonsterCount] = creature;
+                                        swapMonsterCount++;
                                     }
                                 }
                             }
@@ -652,11 +652,11 @@ namespace Quarriers
                     }
 
                     // This runs once per falling block, for the monsters that block crushed.
-                    for (int swapCount = 0; swapCount < swapMonstercount; swapCount++)
+                    for (int swapCount = 0; swapCount < swapMonsterCount; swapCount++)
                     {
                         this.SwapMonster(swapMonster[swapCount]);
                     }
-                    swapMonstercount = 0;
+                    swapMonsterCount = 0;
 
                     // A trapped monster that is falling hurts players and knocks other monsters,
                     // but it is never removed here and gives no score.
@@ -711,11 +711,11 @@ namespace Quarriers
 
             Energy[] deleteEnergies = new Energy[this.energyList.Count];
             int energyCount = 0;
-            bool playerGet = false;
+            bool isTakenByPlayer = false;
             foreach (Energy energy in this.energyList)
             {
-                playerGet = false;
-                for (int number = 0; number < this.playerNum && !playerGet; number++)
+                isTakenByPlayer = false;
+                for (int number = 0; number < this.playerNum && !isTakenByPlayer; number++)
                 {
                     if (energy.Bounds.HasCollision(player[number].Bounds))
                     {
@@ -730,7 +730,7 @@ namespace Quarriers
                                 player[number].HP = 4;
                                 deleteEnergies[energyCount] = energy;
                                 energyCount++;
-                                playerGet = true;
+                                isTakenByPlayer = true;
                                 score.firstAidBoxNum++; //メディカルキット獲得数記録
 
                                 HitPoint hit = new HitPoint(
@@ -766,14 +766,14 @@ namespace Quarriers
                                 }
                                 deleteEnergies[energyCount] = energy;
                                 energyCount++;
-                                playerGet = true;
+                                isTakenByPlayer = true;
                             }
                             else if (player[number].GetEnergy(energy.BulletNum))
                             {
                                 AudioManager.PlaySound("GetEnergy");
                                 deleteEnergies[energyCount] = energy;
                                 energyCount++;
-                                playerGet = true;
+                                isTakenByPlayer = true;
                             }
                             else if (gameDifficultyLevel == DifficultyMode.Alpha ||
                                 gameDifficultyLevel == DifficultyMode.Beta ||
@@ -783,7 +783,7 @@ namespace Quarriers
                                 AudioManager.PlaySound("Conversion");
                                 deleteEnergies[energyCount] = energy;
                                 energyCount++;
-                                playerGet = true;
+                                isTakenByPlayer = true;
                                 score.energyConversionNum++; //エネルギー再変換数記録
 
                                 HitPoint hit = new HitPoint(
@@ -801,7 +801,7 @@ namespace Quarriers
 
                 // Ammo and health that no player took this frame can be eaten by a monster, except
                 // BossWing and BossBig; the first monster that takes it ends the search.
-                if (playerGet == false && !(energy is Teleporter || energy is Battery))
+                if (isTakenByPlayer == false && !(energy is Teleporter || energy is Battery))
                 {
                     foreach (Creature creature in this.creatures)
                     {
@@ -857,17 +857,17 @@ namespace Quarriers
         private OrderKind HasCollision(Rectangle targetRect, GameTime gameTime)
         {
             OrderKind result = OrderKind.None;
-            OrderKind number = OrderKind.None;
-            Vector2[] vectorRight ={new Vector2(targetRect.Left, targetRect.Top),//左上
+            OrderKind kind = OrderKind.None;
+            Vector2[] corners ={new Vector2(targetRect.Left, targetRect.Top),//左上
                                     new Vector2(targetRect.Right-1, targetRect.Top),//右上
                                     new Vector2(targetRect.Left,targetRect.Bottom-1),//左下
                                     new Vector2(targetRect.Right-1,targetRect.Bottom-1)};//右下
             for (int loop = 0; loop < 4; loop++)
             {
-                number = this.GetBlockKind(vectorRight[loop]);
-                if (number != OrderKind.None)
+                kind = this.GetBlockKind(corners[loop]);
+                if (kind != OrderKind.None)
                 {
-                    result = number;
+                    result = kind;
                     break;
                 }
             }
