@@ -24,21 +24,21 @@ namespace Quarriers
                 // Targets are gathered into an array before removal, because removing from
                 // energyList inside its own foreach would invalidate the enumerator. Teleporters
                 // are kept in the list.
-                Energy[] n = new Energy[this.energyList.Count];
+                Energy[] removeTargets = new Energy[this.energyList.Count];
                 int j = 0;
 
                 foreach (Energy energy in this.energyList)
                 {
                     if (!(energy is Teleporter))
                     {
-                        n[j] = energy;
+                        removeTargets[j] = energy;
                         j++;
                     }
                 }
                 for (int i = 0; i < j; i++)
                 {
-                    this.ScreenManager.Game.Components.Remove(n[i]);
-                    this.energyList.Remove(n[i]);
+                    this.ScreenManager.Game.Components.Remove(removeTargets[i]);
+                    this.energyList.Remove(removeTargets[i]);
                 }
 
                 // The teleporter survives the reset, so only its battery count goes back to zero.
@@ -57,9 +57,9 @@ namespace Quarriers
             }
             if (this.quarryingCreatures.Count > 0)
             {
-                foreach (Creature cre in this.quarryingCreatures)
+                foreach (Creature quarryingCreature in this.quarryingCreatures)
                 {
-                    this.ScreenManager.Game.Components.Remove(cre);
+                    this.ScreenManager.Game.Components.Remove(quarryingCreature);
                 }
                 this.quarryingCreatures.Clear();
             }
@@ -138,7 +138,7 @@ namespace Quarriers
                 new Vector2((futureRect.Left+futureRect.Right)/2,futureRect.Top),
                 new Vector2((futureRect.Left+futureRect.Right)/2,futureRect.Bottom)
             };
-            WalkingDirection[] wkDir = new WalkingDirection[6]{
+            WalkingDirection[] probeDirections = new WalkingDirection[6]{
                 WalkingDirection.LeftUp,
                 WalkingDirection.RightUp,
                 WalkingDirection.LeftDown,
@@ -152,7 +152,7 @@ namespace Quarriers
 
                 if (targetRect != Rectangle.Empty)
                 {
-                    ret.SetValid(wkDir[n], targetRect);
+                    ret.SetValid(probeDirections[n], targetRect);
                 }
             }
             return ret;
@@ -166,12 +166,12 @@ namespace Quarriers
             Vector2 ret = Vector2.Zero;
             ValidDirection direction = GetCollisionDirection(futureRect);
             Rectangle targetRect = Rectangle.Empty;
-            float xx = 0;
+            float landingX = 0;
 
             if ((direction.LeftDown) || (direction.RightDown))
             {
                 // When the same side is hit at both top and bottom, the snap uses the block under
-                // the bottom centre. If that spot is empty, targetRect stays Empty, xx becomes 0
+                // the bottom centre. If that spot is empty, targetRect stays Empty, landingX becomes 0
                 // and no position is returned.
                 if ((direction.LeftDown && direction.LeftUp) || (direction.RightDown && direction.RightUp))//橋の向こう
                 {
@@ -181,7 +181,7 @@ namespace Quarriers
                     {
                         targetRect = GetCollisionBlockRect(centerVec);
                     }
-                    xx = targetRect.Left;
+                    landingX = targetRect.Left;
                 }
                 else
                 {
@@ -195,11 +195,11 @@ namespace Quarriers
                     {
                         targetRect = GetCollisionBlockRectJump(new Vector2(futureRect.Right, futureRect.Bottom));
                     }
-                    xx = futureRect.Left;
+                    landingX = futureRect.Left;
                 }
                 if (targetRect != Rectangle.Empty)
                 {
-                    ret = new Vector2(xx, targetRect.Top);
+                    ret = new Vector2(landingX, targetRect.Top);
                 }
             }
             return ret;
@@ -256,10 +256,10 @@ namespace Quarriers
         {
             bool ret = false;
 
-            foreach (Creature m in creatures)
+            foreach (Creature creature in creatures)
             {
                 int playerNumber = 0;
-                if (m.IsSecond == true)
+                if (creature.IsSecond == true)
                 {
                     playerNumber = 1;
                 }
@@ -267,13 +267,13 @@ namespace Quarriers
                 // absent: distance is set to 800 and the target vector to zero.
                 if (this.player[playerNumber].DefaultPoint == Point.Zero)
                 {
-                    m.DistanceFromPlayer = 800;
-                    m.playerCenterVector = Vector2.Zero;
+                    creature.DistanceFromPlayer = 800;
+                    creature.playerCenterVector = Vector2.Zero;
                 }
                 else
                 {
-                    m.DistanceFromPlayer = Vector2.Distance(this.player[playerNumber].Bounds.Center.GetVector(), m.Bounds.Center.GetVector());
-                    m.playerCenterVector = this.player[playerNumber].Bounds.Center.GetVector();
+                    creature.DistanceFromPlayer = Vector2.Distance(this.player[playerNumber].Bounds.Center.GetVector(), creature.Bounds.Center.GetVector());
+                    creature.playerCenterVector = this.player[playerNumber].Bounds.Center.GetVector();
                 }
             }
 
@@ -345,18 +345,18 @@ namespace Quarriers
                                 this.fallenObjects.Add(creature);
 
                                 Point blockPoint = this.GetBlockPoint(creature.Bounds.Center.GetVector());
-                                int num = 0;
+                                int dropSlot = 0;
                                 // In two-player mode the field is split at column 10. A creature
                                 // falling in columns 10 and up is recorded in slot 1, otherwise in
                                 // slot 0.
                                 if (this.playerNum == 2 && 10 <= blockPoint.X)
                                 {
-                                    num = 1;
+                                    dropSlot = 1;
                                 }
 
-                                this.upperDropRect[num] = creature.Bounds;
-                                this.upperDropPoint[num] = this.GetBlockPoint(creature.Bounds.Center.GetVector());
-                                this.upperDropTimer[num] = TimeSpan.FromMilliseconds(50);
+                                this.upperDropRect[dropSlot] = creature.Bounds;
+                                this.upperDropPoint[dropSlot] = this.GetBlockPoint(creature.Bounds.Center.GetVector());
+                                this.upperDropTimer[dropSlot] = TimeSpan.FromMilliseconds(50);
                             }
                         }
                     }
@@ -493,8 +493,8 @@ namespace Quarriers
                     // collide with the block it came from.
                     this.floorMatrix[point.Y, point.X] = 0;
                     AudioManager.PlaySound("BrokenBlock");
-                    Fragment f = new Fragment(this.ScreenManager.Game, this, fragmentsTexture, kind, point, isSecond);
-                    this.ScreenManager.Game.Components.Add(f);
+                    Fragment fragment = new Fragment(this.ScreenManager.Game, this, fragmentsTexture, kind, point, isSecond);
+                    this.ScreenManager.Game.Components.Add(fragment);
                     break;
                 }
             }
@@ -641,8 +641,8 @@ namespace Quarriers
                         {
                             if (playerFoundRect.HasCollision(creature.Bounds))//プレイヤー1
                             {
-                                GreenMonster gm = creature as GreenMonster;
-                                gm.SetChase(this.player[0].Position);
+                                GreenMonster greenMonster = creature as GreenMonster;
+                                greenMonster.SetChase(this.player[0].Position);
                             }
                         }
                         if (creature is BossWing)
@@ -668,21 +668,21 @@ namespace Quarriers
             //クォーリー削除
             if (0 < this.quarryingCreatures.Count)
             {
-                int num = 0;
+                int finishedCount = 0;
                 // Creatures no longer quarrying are collected first and removed afterwards,
                 // because the list cannot change during its foreach.
-                Creature[] cs = new Creature[this.quarryingCreatures.Count];
-                foreach (Creature cre in this.quarryingCreatures)
+                Creature[] finishedCreatures = new Creature[this.quarryingCreatures.Count];
+                foreach (Creature quarryingCreature in this.quarryingCreatures)
                 {
-                    if (!cre.IsQuarrying)
+                    if (!quarryingCreature.IsQuarrying)
                     {
-                        cs[num] = cre;
-                        num++;
+                        finishedCreatures[finishedCount] = quarryingCreature;
+                        finishedCount++;
                     }
                 }
-                for (int n = 0; n < num; n++)
+                for (int n = 0; n < finishedCount; n++)
                 {
-                    this.quarryingCreatures.Remove(cs[n]);
+                    this.quarryingCreatures.Remove(finishedCreatures[n]);
                 }
             }
         }
