@@ -217,48 +217,48 @@ namespace Quarriers
 
             // 移動処理
             PlayerIndex playerIndexSet;
-            Vector2 input0 = Vector2.Zero;
-            Vector2 input1 = Vector2.Zero;
+            Vector2 moveInput = Vector2.Zero;
+            Vector2 aimInput = Vector2.Zero;
 
-            Rectangle[] l_player = { Rectangle.Empty, Rectangle.Empty };
-            float[] rightPlayerOldDirecition;
+            Rectangle[] nextBounds = { Rectangle.Empty, Rectangle.Empty };
+            float[] jumpDirectionX;
             Vector2[] move = { Vector2.Zero, Vector2.Zero };
 
-            rightPlayerOldDirecition = new float[]{0, 0};
+            jumpDirectionX = new float[]{0, 0};
 
             #region preProcess
-            bool hideMessageDispState = false;
+            bool isOrderListShown = false;
 
             if (gameDifficultyLevel == DifficultyMode.Editor && orderlist.IsAppear)
-                hideMessageDispState = true;
+                isOrderListShown = true;
 
 
             for (int playerNo = 0; playerNo < playerNum; playerNo++)
             {
-                l_player[playerNo] = player[playerNo].Bounds;
+                nextBounds[playerNo] = player[playerNo].Bounds;
 
                 player[playerNo].SetJumpX(0);
 
                 // キーボード・キーパッド
-                input0 = input.LeftThumbstick(playerIndex[playerNo], out playerIndexSet) * new Vector2(1, -1);
-                if (input0 != Vector2.Zero)
+                moveInput = input.LeftThumbstick(playerIndex[playerNo], out playerIndexSet) * new Vector2(1, -1);
+                if (moveInput != Vector2.Zero)
                 {
-                    player[playerNo].GetMoveVector(input0);
+                    player[playerNo].GetMoveVector(moveInput);
                     if (player[playerNo].IsJump)
-                        rightPlayerOldDirecition[playerNo] = input0.X;
+                        jumpDirectionX[playerNo] = moveInput.X;
 
                     isDrag[playerNo] = false;
                 }
 
                 // ゲームパッド右・キーパッド右
-                input1 = input.RightThumbstick(playerIndex[playerNo], out playerIndexSet) * new Vector2(1, -1);
-                if (input1 != Vector2.Zero)
+                aimInput = input.RightThumbstick(playerIndex[playerNo], out playerIndexSet) * new Vector2(1, -1);
+                if (aimInput != Vector2.Zero)
                 {
                     bool isSecond = false;
                     if (playerNo == 1)
                         isSecond = true;
                     isThumbDrag[playerNo] = true;
-                    dragPosition[playerNo] = new Vector2(player[playerNo].Position.X + 300 * input1.X, player[playerNo].Position.Y + 100 * input1.Y);
+                    dragPosition[playerNo] = new Vector2(player[playerNo].Position.X + 300 * aimInput.X, player[playerNo].Position.Y + 100 * aimInput.Y);
                     dragPosition[playerNo] = GetDisplayPosition(dragPosition[playerNo], isSecond); ;
                 }
                 else
@@ -274,7 +274,7 @@ namespace Quarriers
                 }
 
                 // 移動無し
-                if (input0 == Vector2.Zero && !hideMessageDispState) 
+                if (moveInput == Vector2.Zero && !isOrderListShown) 
                 {
                     float xSign = 0;
                     float ySign = 0;
@@ -287,11 +287,11 @@ namespace Quarriers
                     if (input.IsKeyDown(Keys.Down, ControllingPlayer, out playerIndexSet))
                         ySign++;
 
-                    input0 = new Vector2(xSign, ySign);
+                    moveInput = new Vector2(xSign, ySign);
                 }
 
                 //ドラッグ処理
-                if (input0 == Vector2.Zero)
+                if (moveInput == Vector2.Zero)
                 {
                     float sign = 0;
                     bool isDragEnabled = true;
@@ -301,18 +301,18 @@ namespace Quarriers
                     {
                         if (isDragEnabled)
                         {
-                            Vector2 temp = GetDisplayPosition(player[0].Bounds.Center.GetVector());
-                            float xTemp = input.CurrentMouseState.X - temp.X;
-                            if (xTemp > 0)
+                            Vector2 playerDisplayCenter = GetDisplayPosition(player[0].Bounds.Center.GetVector());
+                            float mouseOffsetX = input.CurrentMouseState.X - playerDisplayCenter.X;
+                            if (mouseOffsetX > 0)
                                 sign = 1.0f;
-                            if (xTemp < 0)
+                            if (mouseOffsetX < 0)
                                 sign = -1.0f;
-                            input0 = new Vector2(sign, 0);
+                            moveInput = new Vector2(sign, 0);
 
                             if (player[0].IsJump)
                             {
-                                input0.X = 0;
-                                rightPlayerOldDirecition[0] = sign;
+                                moveInput.X = 0;
+                                jumpDirectionX[0] = sign;
                             }
                         }
                     }
@@ -328,13 +328,13 @@ namespace Quarriers
                         Speed[playerNo] += 0.2f;
                     }
 
-                    if (input0.X == 0)
+                    if (moveInput.X == 0)
                     {
                         IsAcceleration[playerNo] = false;
                         Speed[playerNo] = 0.0f;
                     }
                 }
-                else if (input0.X != 0)
+                else if (moveInput.X != 0)
                 {
                     IsAcceleration[playerNo] = true;
                     Speed[playerNo] = 1.0f;
@@ -348,12 +348,12 @@ namespace Quarriers
                 //左クリック中は1P目のみ移動させる
                 if (!isLeftButtonDown || (isLeftButtonDown && playerNo == 0))
                 {
-                    move[playerNo] = input0 * Speed[playerNo] * ScreenManager.SpriteBatch.ScaleVector;
+                    move[playerNo] = moveInput * Speed[playerNo] * ScreenManager.SpriteBatch.ScaleVector;
                     move[playerNo].X = (int)move[playerNo].X;
                     
                     //ジャンプ
                     player[playerNo].SetJumpX(move[playerNo].X); 
-                    l_player[playerNo].X += (int)move[playerNo].X;
+                    nextBounds[playerNo].X += (int)move[playerNo].X;
                 }
 
                 #endregion
@@ -367,12 +367,12 @@ namespace Quarriers
                     move[playerNo] = new Vector2((int)player[playerNo].NextPosition.X, (int)player[playerNo].NextPosition.Y) - player[playerNo].Position;
 
                     // 画面の表示地域を、プレイヤの真上に上げる
-                    if (move[playerNo].Y < 0 && (l_player[playerNo].Y - MapLeftUp[playerNo].Y) <= 7 * TileHeight && 0 < MapLeftUp[playerNo].Y)
+                    if (move[playerNo].Y < 0 && (nextBounds[playerNo].Y - MapLeftUp[playerNo].Y) <= 7 * TileHeight && 0 < MapLeftUp[playerNo].Y)
                     {
                         MapLeftUp[playerNo].Y += move[playerNo].Y;
                     }
                     // 画面の表示地域を、プレイヤの真下に下げる
-                    if (0 < move[playerNo].Y && 10 * TileHeight <= (l_player[playerNo].Y - MapLeftUp[playerNo].Y) && MapLeftUp[playerNo].Y < 12 * (FrameSize - 1) * TileHeight)
+                    if (0 < move[playerNo].Y && 10 * TileHeight <= (nextBounds[playerNo].Y - MapLeftUp[playerNo].Y) && MapLeftUp[playerNo].Y < 12 * (FrameSize - 1) * TileHeight)
                     {
                         MapLeftUp[playerNo].Y += move[playerNo].Y;
                     }
@@ -381,29 +381,29 @@ namespace Quarriers
 
                     if (move[playerNo].X == 0)
                     {
-                        if (rightPlayerOldDirecition[playerNo] > 0)
+                        if (jumpDirectionX[playerNo] > 0)
                         {
                             move[playerNo].X = 1;
                         }
-                        if (rightPlayerOldDirecition[playerNo] < 0)
+                        if (jumpDirectionX[playerNo] < 0)
                         {
                             move[playerNo].X = -1;
                         }
                     }
 
-                    float x2 = l_player[playerNo].X + move[playerNo].X;
-                    float y2 = l_player[playerNo].Y + move[playerNo].Y;
+                    float x2 = nextBounds[playerNo].X + move[playerNo].X;
+                    float y2 = nextBounds[playerNo].Y + move[playerNo].Y;
 
-                    l_player[playerNo].X = (int)x2;
-                    l_player[playerNo].Y = (int)y2;
+                    nextBounds[playerNo].X = (int)x2;
+                    nextBounds[playerNo].Y = (int)y2;
                 }
                 #endregion
 
                 #region 移動可能域
                 // 移動可能域から外れないようにする
-                if (l_player[playerNo].Left <= moveArea[playerNo].Left)
+                if (nextBounds[playerNo].Left <= moveArea[playerNo].Left)
                     move[playerNo].X = moveArea[playerNo].Left - player[playerNo].Bounds.Left;
-                if (l_player[playerNo].Right >= moveArea[playerNo].Right)
+                if (nextBounds[playerNo].Right >= moveArea[playerNo].Right)
                     move[playerNo].X = moveArea[playerNo].Right - (player[playerNo].Bounds.Right + 1);
                 #endregion
 
@@ -416,7 +416,7 @@ namespace Quarriers
                     // 当たり判定
                     Vector2 pos = player[playerNo].Position + move[playerNo];
                     OrderKind collision = OrderKind.None;
-                    collision = HasCollision(l_player[playerNo], gameTime);
+                    collision = HasCollision(nextBounds[playerNo], gameTime);
 
                     if (collision != OrderKind.None)
                     {
@@ -425,17 +425,17 @@ namespace Quarriers
                         {
                             bool isJumpEnding = false;
                             Vector2 nextPoint = Vector2.Zero;
-                            CollisionKind xy = CollisionKind.Top;
+                            CollisionKind collisionKind = CollisionKind.Top;
 
                             // 1. 自分の周りにあって、どの方向に衝突しているかチェック
                             {
-                                xy = GetCollisionKind(l_player[playerNo], player[playerNo].Bounds); // どこにぶつかったか
+                                collisionKind = GetCollisionKind(nextBounds[playerNo], player[playerNo].Bounds); // どこにぶつかったか
                             }
 
                             // 2-1. 地面に着地 -> プレイヤー位置補正
                             if (move[playerNo].Y > 0)
                             {
-                                nextPoint = GetLandingPosition(l_player[playerNo]);
+                                nextPoint = GetLandingPosition(nextBounds[playerNo]);
                                 if (nextPoint != Vector2.Zero)
                                 {
                                     move[playerNo].Y = nextPoint.Y - (player[playerNo].Bounds.Top + player[playerNo].Bounds.Height);
@@ -449,19 +449,19 @@ namespace Quarriers
                                 }
                             }
                             // 2-2. 天井に衝突 -> 終了
-                            else if (xy == CollisionKind.Top)
+                            else if (collisionKind == CollisionKind.Top)
                             {
                                 isJumpEnding = true;
                             }
                             // 2-3. 横面に衝突 -> X方向の移動量を止める
-                            else if (xy == CollisionKind.Side)
+                            else if (collisionKind == CollisionKind.Side)
                             {
                                 move[playerNo].X = 0;
                             }
                             // 2-4. 上にジャンプで衝突 -> ずれてジャンプを続ける
                             else
                             {
-                                nextPoint = GetJumpUpSlide(l_player[playerNo]);
+                                nextPoint = GetJumpUpSlide(nextBounds[playerNo]);
                                 if (nextPoint != Vector2.Zero && collision != OrderKind.QuarryingMonster)
                                 {
                                     move[playerNo].X = nextPoint.X - player[playerNo].Position.X;
@@ -473,7 +473,7 @@ namespace Quarriers
                             }
 
                             // 横面に衝突していない場合はジャンプ終了
-                            if (xy != CollisionKind.Side)
+                            if (collisionKind != CollisionKind.Side)
                             {
                                 if (isJumpEnding)
                                 {
@@ -485,7 +485,7 @@ namespace Quarriers
                             }
 
                             // デッドロック回避
-                            if (xy == CollisionKind.Side)
+                            if (collisionKind == CollisionKind.Side)
                             {
                                 if (isJumpEnding)
                                 {
@@ -516,13 +516,13 @@ namespace Quarriers
         /// <summary>
         /// playerを指定するとそれに対応するプレイヤーのインデックスを戻す。
         /// </summary>
-        /// <param name="player">Player指定</param>
+        /// <param name="targetPlayerIndex">Player指定</param>
         /// <returns>プレイヤーを取得する添え字</returns>
-        int GetTargetIndex(PlayerIndex player)
+        int GetTargetIndex(PlayerIndex targetPlayerIndex)
         {
             for (int i = 0; i < playerNum; i++)
             {
-                if (playerIndex[i] == player)
+                if (playerIndex[i] == targetPlayerIndex)
                     return i;
             }
 
