@@ -39,34 +39,34 @@ namespace Quarriers
             vertex[1] = new Vector2(rect.X, rect.Y + rect.Height);
             vertex[2] = new Vector2(rect.X + rect.Width, rect.Y + rect.Height);
             vertex[3] = new Vector2(rect.X + rect.Width, rect.Y);
-            // Edge 1 (bottom edge) keeps the enum's default value because vdir[1] is never
+            // Edge 1 (bottom edge) keeps the enum's default value because edgeDirections[1] is never
             // assigned.
-            WalkingDirection[] vdir = new WalkingDirection[4];
-            vdir[0] = WalkingDirection.Left;
-            vdir[2] = WalkingDirection.Right;
-            vdir[3] = WalkingDirection.Up;
-            // vdir[1]はdefault   
+            WalkingDirection[] edgeDirections = new WalkingDirection[4];
+            edgeDirections[0] = WalkingDirection.Left;
+            edgeDirections[2] = WalkingDirection.Right;
+            edgeDirections[3] = WalkingDirection.Up;
+            // edgeDirections[1]はdefault   
 
-            int i0 = 1;
+            int nextVertex = 1;
             for (int i = 0; i < 4; i++)
             {
                 // Wraps the second vertex index so the last edge closes back to vertex 0.
-                if (i0 > 3)
+                if (nextVertex > 3)
                 {
-                    i0 = 0;
+                    nextVertex = 0;
                 }
-                Vector2 simP1 = vertex[i];
-                Vector2 simP2 = vertex[i0];
+                Vector2 edgeStart = vertex[i];
+                Vector2 edgeEnd = vertex[nextVertex];
                 // Standard two-segment test: each pair of cross products must have opposite signs,
                 // meaning the endpoints of each segment lie on opposite sides of the other's line.
-                if (((now.X - next.X) * (simP1.Y - now.Y) + (now.Y - next.Y) * (now.X - simP1.X))
-                                                 * ((now.X - next.X) * (simP2.Y - now.Y) + (now.Y - next.Y) * (now.X - simP2.X)) < 0
-                    && ((simP1.X - simP2.X) * (now.Y - simP1.Y) + (simP1.Y - simP2.Y) * (simP1.X - now.X))
-                                                                * ((simP1.X - simP2.X) * (next.Y - simP1.Y) + (simP1.Y - simP2.Y) * (simP1.X - next.X)) < 0)
+                if (((now.X - next.X) * (edgeStart.Y - now.Y) + (now.Y - next.Y) * (now.X - edgeStart.X))
+                                                 * ((now.X - next.X) * (edgeEnd.Y - now.Y) + (now.Y - next.Y) * (now.X - edgeEnd.X)) < 0
+                    && ((edgeStart.X - edgeEnd.X) * (now.Y - edgeStart.Y) + (edgeStart.Y - edgeEnd.Y) * (edgeStart.X - now.X))
+                                                                * ((edgeStart.X - edgeEnd.X) * (next.Y - edgeStart.Y) + (edgeStart.Y - edgeEnd.Y) * (edgeStart.X - next.X)) < 0)
                 {
-                    return vdir[i];
+                    return edgeDirections[i];
                 }
-                i0++;
+                nextVertex++;
             }
             return WalkingDirection.None;
         }
@@ -99,13 +99,13 @@ namespace Quarriers
             Rectangle gamePlayerFoundArea = Rectangle.Empty;
             int x1 = 0;
             int x2 = 0;
-            Point playerBPt = GetBlockPoint(player[0].Position);
-            if (playerBPt != Point.Zero)
+            Point playerBlock = GetBlockPoint(player[0].Position);
+            if (playerBlock != Point.Zero)
             {
                 int i = 0;
-                for (i = playerBPt.X; i < 20; i++) // パールの右移動
+                for (i = playerBlock.X; i < 20; i++) // パールの右移動
                 {
-                    if (GetBlockKind(i, playerBPt.Y) != OrderKind.None) // パールの位置と同じ場所のブロックを調べる
+                    if (GetBlockKind(i, playerBlock.Y) != OrderKind.None) // パールの位置と同じ場所のブロックを調べる
                     {
                         break;
                     }
@@ -113,9 +113,9 @@ namespace Quarriers
                 // If no block is found, i ends at 20, so the right edge is the full 20-block
                 // width.
                 x2 = i * BlockPixel;
-                for (i = playerBPt.X; 0 <= i; i--) // パールの左移動
+                for (i = playerBlock.X; 0 <= i; i--) // パールの左移動
                 {
-                    if (GetBlockKind(i, playerBPt.Y) != OrderKind.None) // パールの位置と同じ場所のブロックを調べる
+                    if (GetBlockKind(i, playerBlock.Y) != OrderKind.None) // パールの位置と同じ場所のブロックを調べる
                     {
                         break;
                     }
@@ -139,21 +139,21 @@ namespace Quarriers
         private Vector2 GetNoisePosition(Bullet bullet, Rectangle nearWallRect)
         {
             Vector2 noisePos = bullet.Bounds.Center.GetVector();
-            Vector2 dirK = bullet.NextBounds.GetVector() - bullet.Bounds.GetVector();
+            Vector2 travel = bullet.NextBounds.GetVector() - bullet.Bounds.GetVector();
 
-            if (dirK.X > 0)
+            if (travel.X > 0)
             {
                 noisePos.X -= 20;
             }
-            if (dirK.X < 0)
+            if (travel.X < 0)
             {
                 noisePos.X +=20 ;
             }
-            if (dirK.Y > 0)
+            if (travel.Y > 0)
             {
                 noisePos.Y -= 20;
             }
-            if (dirK.Y < 0)
+            if (travel.Y < 0)
             {
                 noisePos.Y += 20;
             }
@@ -172,20 +172,20 @@ namespace Quarriers
                 // Guards the division below when playerNum is zero.
                 return new Rectangle(0, 0, 960, 576 * FrameSize);
             }
-            int dX = 960 / playerNum;
-            Rectangle returnRect = new Rectangle(0, 0, dX, 576 * FrameSize);
+            int areaWidth = 960 / playerNum;
+            Rectangle returnRect = new Rectangle(0, 0, areaWidth, 576 * FrameSize);
             if (bullet.IsSecond == true)
             {
-                returnRect.X += dX;
+                returnRect.X += areaWidth;
             }
             return returnRect;
         }
 
-        private void Shoot(Creature Creature, Vector2 endGamePos)
+        private void Shoot(Creature creature, Vector2 endGamePos)
         {
             // 射撃
-            Vector2 startGamePos = Creature.Bounds.Center.GetVector() ;
-            Shoot(Creature, startGamePos, endGamePos, 0);
+            Vector2 startGamePos = creature.Bounds.Center.GetVector() ;
+            Shoot(creature, startGamePos, endGamePos, 0);
         }
 
         private void Shoot(Creature creature, Vector2 startGamePos, Vector2 endGamePos, int targetPlayer)
@@ -199,11 +199,11 @@ namespace Quarriers
             }
             if (canShoot == true)
             {
-                Vector2 leftTopVect = endGamePos - startGamePos;
+                Vector2 shotDirection = endGamePos - startGamePos;
                 // Bullets from player index 1 are flagged as belonging to the second half of the
                 // screen.
                 bool isPlayer2nd = targetPlayer == 1 ? true : false;
-                Bullet bullet = new Bullet(ScreenManager.Game, this, bulletTexture, startGamePos, leftTopVect, creature, isPlayer2nd);
+                Bullet bullet = new Bullet(ScreenManager.Game, this, bulletTexture, startGamePos, shotDirection, creature, isPlayer2nd);
                 ScreenManager.Game.Components.Add(bullet);
                 bullets.Add(bullet);
                 AudioManager.PlaySound("ThrowKunai");
@@ -290,24 +290,24 @@ namespace Quarriers
                 if (isSwap)
                 {
                     bool isMonsterRight = true;
-                    int playerIndex = 1;
+                    int otherPlayer = 1;
                     int minX = 10;
                     int maxX = 20;
                     if (monster.IsSecond == true)
                     {
-                        playerIndex = 0;
+                        otherPlayer = 0;
                         minX = 0;
                         maxX = 10;
                         isMonsterRight = false;
                     }
-                    Point playerBP = GetBlockPoint(player[playerIndex].Position);
+                    Point otherPlayerBlock = GetBlockPoint(player[otherPlayer].Position);
                     // Up to 20 random tries; if every picked block holds a Health bit, no monster
                     // is spawned.
                     for (int i = 0; i < 20; i++)
                     {
                         // Rows 2 to 6 blocks above the target player (the upper bound of
                         // Random.Next is exclusive); they can be negative near the top.
-                        Point p = new Point(random.Next(minX, maxX), random.Next(playerBP.Y - 6, playerBP.Y - 1));
+                        Point p = new Point(random.Next(minX, maxX), random.Next(otherPlayerBlock.Y - 6, otherPlayerBlock.Y - 1));
                         OrderKind os = GetBlockKind(p.X, p.Y);
                         // A cell is usable only if none of its bits overlap OrderKind.Health.
                         if ((os & OrderKind.Health) == 0)
@@ -382,8 +382,8 @@ namespace Quarriers
                     // Floor index of the first player's position, with 576 pixels per floor; each
                     // floor below the top counts 50 less. With FrameSize 3 and the player on floor
                     // 1, (3-1)*50 = 100 is added.
-                    int Floor = (int)(player[0].Position.Y / 576f);// main Position
-                    score.floorScore += (FrameSize - Floor) * 50;
+                    int floorIndex = (int)(player[0].Position.Y / 576f);// main Position
+                    score.floorScore += (FrameSize - floorIndex) * 50;
                     FinalScore = score.TotalScore;
                 }
                 if (userInputToExit)
@@ -444,12 +444,12 @@ namespace Quarriers
         /// </summary>
         private int CheckUserWon()
         {
-            int returnFlag = -1;
+            int winnerIndex = -1;
             if (gameDifficultyLevel == DifficultyMode.Editor || gameDifficultyLevel == DifficultyMode.Tutorial)
             {
                 if (player[0].Disappeared)
                 {
-                    returnFlag = 0;
+                    winnerIndex = 0;
                 }
             }
             else
@@ -458,12 +458,12 @@ namespace Quarriers
                 {
                     if (GetBlockPoint(player[i].Position).Y < GameConstants.GoalLine && !player[i].IsJump)
                     {
-                        returnFlag = i;
+                        winnerIndex = i;
                         break;
                     }
                 }
             }
-            return returnFlag;
+            return winnerIndex;
         }
 
         private void DrawStartupString(ScaledSpriteBatch spriteBatch)
@@ -536,9 +536,9 @@ namespace Quarriers
 
             return direction;
         }
-        public int GetDirectionIndex(Vector2 momentDirection)
+        public int GetDirectionIndex(Vector2 movementDirection)
         {
-            WalkingDirection direction = GetDirection(momentDirection);
+            WalkingDirection direction = GetDirection(movementDirection);
             // Looks only at the first 8 entries of directionArray; a direction not found there
             // maps to index 0.
             for (int i = 0; i < 8; i++)
