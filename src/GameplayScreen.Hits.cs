@@ -396,7 +396,7 @@ namespace Quarriers
             // A monster whose left edge is on a 48-pixel boundary fills exactly one column, so one
             // column walk is enough. Otherwise it spans two columns, and each is dropped unless
             // another trapped monster still covers that column at the same height.
-            if (creatureRect.Left % 48 == 0)
+            if (creatureRect.Left % GameplayScreen.BlockPixel == 0)
             {
                 this.DropUpperObjectBlock(point, isSecond);
             }
@@ -443,8 +443,8 @@ namespace Quarriers
 
             // With 48-pixel columns, Left 100 and Right 148 give columns 2 and 3. The 20 here
             // matches the 20-column matrix width.
-            int left = creatureRect.Left / 48;
-            int right = creatureRect.Right / 48;
+            int left = creatureRect.Left / GameplayScreen.BlockPixel;
+            int right = creatureRect.Right / GameplayScreen.BlockPixel;
 
 
             for (int loop = 0; loop < 20; loop++)
