@@ -307,26 +307,26 @@ namespace Quarriers
                     {
                         // Rows 2 to 6 blocks above the target player (the upper bound of
                         // Random.Next is exclusive); they can be negative near the top.
-                        Point p = new Point(random.Next(minX, maxX), random.Next(otherPlayerBlock.Y - 6, otherPlayerBlock.Y - 1));
-                        OrderKind os = GetBlockKind(p.X, p.Y);
+                        Point spawnCell = new Point(random.Next(minX, maxX), random.Next(otherPlayerBlock.Y - 6, otherPlayerBlock.Y - 1));
+                        OrderKind cellKind = GetBlockKind(spawnCell.X, spawnCell.Y);
                         // A cell is usable only if none of its bits overlap OrderKind.Health.
-                        if ((os & OrderKind.Health) == 0)
+                        if ((cellKind & OrderKind.Health) == 0)
                         {
                             if (monster is BossWing)
                             {
-                                CreateBossWing(p.X, p.Y, Vector2.Zero, isMonsterRight);
+                                CreateBossWing(spawnCell.X, spawnCell.Y, Vector2.Zero, isMonsterRight);
                             }
                             else if (monster is RedMonster)
                             {
-                                CreateRedMonster(p.X, p.Y, Vector2.Zero, isMonsterRight, BossKind.None);
+                                CreateRedMonster(spawnCell.X, spawnCell.Y, Vector2.Zero, isMonsterRight, BossKind.None);
                             }
                             else if (monster is YellowMonster)
                             {
-                                CreateYellowMonster(p.X, p.Y, Vector2.Zero, isMonsterRight, BossKind.None);
+                                CreateYellowMonster(spawnCell.X, spawnCell.Y, Vector2.Zero, isMonsterRight, BossKind.None);
                             }
                             else if (monster is GreenMonster)
                             {
-                                CreateMonster(p.X, p.Y, true, isMonsterRight, BossKind.None);
+                                CreateMonster(spawnCell.X, spawnCell.Y, true, isMonsterRight, BossKind.None);
                             }
                             break;
                         }

@@ -368,20 +368,20 @@ namespace Quarriers
                 Vector2 velocity = new Vector2(0, 0);
                 if (creature != null)
                 {
-                    Creature m = creature;
+                    Creature monster = creature;
 
                     // Velocity is read only in moving states. Any other state tests the current
                     // bounds with zero velocity.
-                    if ((m.GetState() == CreatureState.Chase)
-                        || (m.GetState() == CreatureState.Caution)
-                        || (m.GetState() == CreatureState.Normal)
-                        || (m.GetState() == CreatureState.Return)
-                        || (m.GetState() == CreatureState.Move)
-                        || (m.GetState() == CreatureState.Escape))
+                    if ((monster.GetState() == CreatureState.Chase)
+                        || (monster.GetState() == CreatureState.Caution)
+                        || (monster.GetState() == CreatureState.Normal)
+                        || (monster.GetState() == CreatureState.Return)
+                        || (monster.GetState() == CreatureState.Move)
+                        || (monster.GetState() == CreatureState.Escape))
                     {
-                        velocity = m.GetVelocity();
+                        velocity = monster.GetVelocity();
                     }
-                    Rectangle rec = m.Bounds;
+                    Rectangle rec = monster.Bounds;
                     rec.X += (int)velocity.X;
                     rec.Y += (int)velocity.Y;
 
@@ -404,47 +404,47 @@ namespace Quarriers
                     if (isCollision)
                     {
                         Vector2[] vec = null;
-                        if (m is BossWing)
+                        if (monster is BossWing)
                         {
-                            if (m.GetState() == CreatureState.Chase)
+                            if (monster.GetState() == CreatureState.Chase)
                             {
-                                vec = new Vector2[] { this.GetDetourPos(m.Bounds.Center.GetVector(), this.player[0].Position) };
+                                vec = new Vector2[] { this.GetDetourPos(monster.Bounds.Center.GetVector(), this.player[0].Position) };
                             }
                             else
                             {
-                                vec = new Vector2[] { this.GetRandomTargetBossWing(m.Position, m.IsSecond) };
+                                vec = new Vector2[] { this.GetRandomTargetBossWing(monster.Position, monster.IsSecond) };
                             }
-                            m.SetState(CreatureState.Normal);
+                            monster.SetState(CreatureState.Normal);
                         }
-                        else if (m is BossBig)
+                        else if (monster is BossBig)
                         {
                             // BossBig breaks one block it runs into and keeps its route. It picks
                             // a new random target only when nothing breakable is there.
-                            if (!this.BreakBlock(rec, m.IsSecond))
+                            if (!this.BreakBlock(rec, monster.IsSecond))
                             {
-                                vec = new Vector2[] { this.GetRandomTargetBossBig(m.Position, m.IsSecond) };
-                                m.SetState(CreatureState.Normal);
+                                vec = new Vector2[] { this.GetRandomTargetBossBig(monster.Position, monster.IsSecond) };
+                                monster.SetState(CreatureState.Normal);
                             }
                         }
-                        else if (m is BossTurret)
+                        else if (monster is BossTurret)
                         {
-                            vec = new Vector2[] { this.GetRandomTargetBossTurret(m.Position, m.IsSecond) };
+                            vec = new Vector2[] { this.GetRandomTargetBossTurret(monster.Position, monster.IsSecond) };
                         }
                         else
                         {
-                            vec = new Vector2[] { this.GetRandomTarget(m.Position, m.IsSecond) };
+                            vec = new Vector2[] { this.GetRandomTarget(monster.Position, monster.IsSecond) };
                         }
                         // vec stays null only when BossBig broke a block. Velocity is still zeroed
                         // for this frame.
                         if (vec != null)
                         {
-                            m.routine = new Routine(vec, 1, RoutineType.RoutineTypeOnce);
+                            monster.routine = new Routine(vec, 1, RoutineType.RoutineTypeOnce);
                         }
                         velocity = Vector2.Zero;
                     }
-                    m.SetVelocity(velocity);
-                    m.SetDirection(velocity);
-                    m.isSlow = false;
+                    monster.SetVelocity(velocity);
+                    monster.SetDirection(velocity);
+                    monster.isSlow = false;
                 }
             }
         }

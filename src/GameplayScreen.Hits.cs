@@ -710,7 +710,7 @@ namespace Quarriers
             if (this.energyList.Count <= 0) { return; }
 
             Energy[] deleteEnergies = new Energy[this.energyList.Count];
-            int energyCount = 0;
+            int deleteEnergyCount = 0;
             bool isTakenByPlayer = false;
             foreach (Energy energy in this.energyList)
             {
@@ -728,8 +728,8 @@ namespace Quarriers
                                 // A health kit always sets HP to 4, whatever the current value,
                                 // and scores 1000.
                                 player[number].HP = 4;
-                                deleteEnergies[energyCount] = energy;
-                                energyCount++;
+                                deleteEnergies[deleteEnergyCount] = energy;
+                                deleteEnergyCount++;
                                 isTakenByPlayer = true;
                                 score.firstAidBoxNum++; //メディカルキット獲得数記録
 
@@ -764,15 +764,15 @@ namespace Quarriers
                                 {
                                     this.teleporter.BatteryNum += 1;
                                 }
-                                deleteEnergies[energyCount] = energy;
-                                energyCount++;
+                                deleteEnergies[deleteEnergyCount] = energy;
+                                deleteEnergyCount++;
                                 isTakenByPlayer = true;
                             }
                             else if (player[number].GetEnergy(energy.BulletNum))
                             {
                                 AudioManager.PlaySound("GetEnergy");
-                                deleteEnergies[energyCount] = energy;
-                                energyCount++;
+                                deleteEnergies[deleteEnergyCount] = energy;
+                                deleteEnergyCount++;
                                 isTakenByPlayer = true;
                             }
                             else if (gameDifficultyLevel == DifficultyMode.Alpha ||
@@ -781,8 +781,8 @@ namespace Quarriers
                                 gameDifficultyLevel == DifficultyMode.Delta)
                             {
                                 AudioManager.PlaySound("Conversion");
-                                deleteEnergies[energyCount] = energy;
-                                energyCount++;
+                                deleteEnergies[deleteEnergyCount] = energy;
+                                deleteEnergyCount++;
                                 isTakenByPlayer = true;
                                 score.energyConversionNum++; //エネルギー再変換数記録
 
@@ -811,8 +811,8 @@ namespace Quarriers
                             {
                                 if (creature.GetEnergy(energy.Bounds))
                                 {
-                                    deleteEnergies[energyCount] = energy;
-                                    energyCount++;
+                                    deleteEnergies[deleteEnergyCount] = energy;
+                                    deleteEnergyCount++;
                                     break;
                                 }
                             }
@@ -822,9 +822,9 @@ namespace Quarriers
 
             }
 
-            if (energyCount > 0)
+            if (deleteEnergyCount > 0)
             {
-                for (int loop = 0; loop < energyCount; loop++)
+                for (int loop = 0; loop < deleteEnergyCount; loop++)
                 {
                     this.ScreenManager.Game.Components.Remove(deleteEnergies[loop]);
                     this.energyList.Remove(deleteEnergies[loop]);
