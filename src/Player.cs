@@ -61,7 +61,7 @@ namespace Quarriers
         TimeSpan BeaconTimer = TimeSpan.FromSeconds(2.0);
         TimeSpan TeleportTimer = TimeSpan.Zero;
 
-        protected TimeSpan lastestChangeTime = TimeSpan.Zero;
+        protected TimeSpan latestChangeTime = TimeSpan.Zero;
         protected TimeSpan AnimationInterval = TimeSpan.FromSeconds(0.3);
         protected int AnimationCounter;
         WalkingDirection beaconDirection = WalkingDirection.Right;
@@ -133,11 +133,11 @@ namespace Quarriers
                 if (isJump)
                 {
                     // Tenths of a second since the jump began. Example: 1.25 s gives 12.5.
-                    float seconds = (float)JumpTimer.TotalMilliseconds / 100.0f;
+                    float tenths = (float)JumpTimer.TotalMilliseconds / 100.0f;
                     // Vertical offset is speed.Y*t - t*t with gravity 1, and screen Y grows
                     // downward. Example: speed.Y 10, t 2.5 gives Y - 18.75. X moves a constant
                     // speed.X each read.
-                    Vector2 newPosition = new Vector2(position.X + speed.X, position.Y - (speed.Y * seconds - 1.0f * seconds * seconds));
+                    Vector2 newPosition = new Vector2(position.X + speed.X, position.Y - (speed.Y * tenths - 1.0f * tenths * tenths));
                     return newPosition;
                 }
                 return position;
@@ -176,7 +176,7 @@ namespace Quarriers
         public bool IsJump { get { return isJump; } }
         #endregion
 
-        public Player(Game game, GameplayScreen gamePlayScreen, Texture2D teleportTexture, bool wakeup, int count, DifficultyMode mode)
+        public Player(Game game, GameplayScreen gamePlayScreen, Texture2D teleportTexture, bool wakeup, int playerNo, DifficultyMode mode)
             : base(game, gamePlayScreen)
         {
             // Drawn near the top of the draw order so the player appears over most other
@@ -194,9 +194,9 @@ namespace Quarriers
                 WakeupTimer = TimeSpan.Zero;
                 wokeUp = true;
             }
-            // A count above zero selects the "Second" animation set and sets isSecond, which
+            // A playerNo above zero selects the "Second" animation set and sets isSecond, which
             // GetDispPosition receives when drawing.
-            if(count > 0)
+            if(playerNo > 0)
             {
                 isSecond = true;
                 switch (mode)
@@ -474,7 +474,7 @@ namespace Quarriers
             float scaleX = gamePlayScreen.DispScale.X;
             float scaleY = gamePlayScreen.DispScale.Y;
             float rotation = 0;
-            float wektorScale = 0f;
+            float positionScale = 0f;
             Vector2 adjustment = Vector2.Zero;
             Vector2 dispPos = Vector2.Zero;
             // Nothing is drawn until a default spawn point is assigned. HitMonster uses the same
@@ -485,14 +485,14 @@ namespace Quarriers
                 if (gamePlayScreen.IsActive && HP <= 0)
                 {
                     scaledSpriteBatch.Begin();
-                    dispPos = GetDispPosition(rotation, wektorScale, isSecond);
+                    dispPos = GetDispPosition(rotation, positionScale, isSecond);
                     AnimationDefinitions[BodyAnimationKey].Draw(scaledSpriteBatch, dispPos, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None);
                     scaledSpriteBatch.End();
                 }
                 if (gamePlayScreen.IsActive && HP > 0 && eraseHeight <= 0 && gamePlayScreen.OpeningState == OpeningState.Wakeup)
                 {
                     scaledSpriteBatch.Begin();
-                    dispPos = GetDispPosition(rotation, wektorScale, isSecond);
+                    dispPos = GetDispPosition(rotation, positionScale, isSecond);
                     AnimationDefinitions[BodyAnimationKey].Draw(scaledSpriteBatch, dispPos, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None);
                     if (beacon)
                     {
@@ -518,7 +518,7 @@ namespace Quarriers
                 return;
             }
             scaledSpriteBatch.Begin();
-            dispPos = GetDispPosition(rotation, wektorScale, isSecond);
+            dispPos = GetDispPosition(rotation, positionScale, isSecond);
             float scale = gamePlayScreen.DispScale.X;
             if (lastVelocity.X < 0)
             {
@@ -584,10 +584,10 @@ namespace Quarriers
             }
             else
             {
-                Point sprayTextureSize = AnimationDefinitions[BodyAnimationKey].frameSize;
+                Point bodyFrameSize = AnimationDefinitions[BodyAnimationKey].frameSize;
                 // A teleport texture the size of the body frame is drawn with its top eraseHeight
                 // rows cut off, so the figure vanishes from the top down.
-                scaledSpriteBatch.Draw(teleportTexture, new Vector2(dispPos.X, dispPos.Y + eraseHeight), new Rectangle(0, (int)(eraseHeight), sprayTextureSize.X, (int)(sprayTextureSize.Y - eraseHeight)), Color.White);
+                scaledSpriteBatch.Draw(teleportTexture, new Vector2(dispPos.X, dispPos.Y + eraseHeight), new Rectangle(0, (int)(eraseHeight), bodyFrameSize.X, (int)(bodyFrameSize.Y - eraseHeight)), Color.White);
             }
             scaledSpriteBatch.End();
         }
@@ -676,7 +676,7 @@ namespace Quarriers
             return moveVector;
         }
 
-        private void DetermineDirection(Vector2 movement, ref WalkingDirection tempDirection, ref Vector2 smokeAdjustment)
+        private void DetermineDirection(Vector2 movement, ref WalkingDirection tempDirection, ref Vector2 sprayOffset)
         {
             if (movement == Vector2.Zero)
             {
@@ -686,82 +686,82 @@ namespace Quarriers
             // 0.25 to count as diagonal.
             if (Math.Abs(movement.X) > Math.Abs(movement.Y))
             {
-                DetermineDirectionDominantX(movement, ref tempDirection, ref smokeAdjustment);
+                DetermineDirectionDominantX(movement, ref tempDirection, ref sprayOffset);
                 return;
             }
-            DetermineDirectionDominantY(movement, ref tempDirection, ref smokeAdjustment);
+            DetermineDirectionDominantY(movement, ref tempDirection, ref sprayOffset);
         }
 
-        private void DetermineDirectionDominantX(Vector2 movement, ref WalkingDirection tempDirection, ref Vector2 smokeAdjustment)
+        private void DetermineDirectionDominantX(Vector2 movement, ref WalkingDirection tempDirection, ref Vector2 sprayOffset)
         {
             if (movement.X > 0)
             {
                 if (movement.Y > 0.25f)
                 {
                     tempDirection = WalkingDirection.RightDown;
-                    smokeAdjustment = new Vector2(UIConstants.SprayRightOffset, UIConstants.SprayDownOffset);
+                    sprayOffset = new Vector2(UIConstants.SprayRightOffset, UIConstants.SprayDownOffset);
                     return;
                 }
                 if (movement.Y < -0.25f)
                 {
                     tempDirection = WalkingDirection.RightUp;
-                    smokeAdjustment = new Vector2(UIConstants.SprayRightOffset, UIConstants.SprayUpOffset);
+                    sprayOffset = new Vector2(UIConstants.SprayRightOffset, UIConstants.SprayUpOffset);
                     return;
                 }
                 tempDirection = WalkingDirection.Right;
-                smokeAdjustment = new Vector2(UIConstants.SprayRightOffset, UIConstants.SprayMiddleOffset);
+                sprayOffset = new Vector2(UIConstants.SprayRightOffset, UIConstants.SprayMiddleOffset);
                 return;
             }
             if (movement.Y > 0.25f)
             {
                 tempDirection = WalkingDirection.LeftDown;
-                smokeAdjustment = new Vector2(-UIConstants.SprayLeftOffset, UIConstants.SprayDownOffset);
+                sprayOffset = new Vector2(-UIConstants.SprayLeftOffset, UIConstants.SprayDownOffset);
                 return;
             }
             if (movement.Y < -0.25f)
             {
                 tempDirection = WalkingDirection.LeftUp;
-                smokeAdjustment = new Vector2(-UIConstants.SprayLeftOffset, UIConstants.SprayUpOffset);
+                sprayOffset = new Vector2(-UIConstants.SprayLeftOffset, UIConstants.SprayUpOffset);
                 return;
             }
             tempDirection = WalkingDirection.Left;
-            smokeAdjustment = new Vector2(-UIConstants.SprayLeftOffset, UIConstants.SprayMiddleOffset);
+            sprayOffset = new Vector2(-UIConstants.SprayLeftOffset, UIConstants.SprayMiddleOffset);
         }
 
-        private void DetermineDirectionDominantY(Vector2 movement, ref WalkingDirection tempDirection, ref Vector2 smokeAdjustment)
+        private void DetermineDirectionDominantY(Vector2 movement, ref WalkingDirection tempDirection, ref Vector2 sprayOffset)
         {
             if (movement.Y > 0)
             {
                 if (movement.X > 0.25f)
                 {
                     tempDirection = WalkingDirection.RightDown;
-                    smokeAdjustment = new Vector2(UIConstants.SprayRightOffset, UIConstants.SprayDownOffset);
+                    sprayOffset = new Vector2(UIConstants.SprayRightOffset, UIConstants.SprayDownOffset);
                     return;
                 }
                 if (movement.X < -0.25f)
                 {
                     tempDirection = WalkingDirection.LeftDown;
-                    smokeAdjustment = new Vector2(-UIConstants.SprayLeftOffset, UIConstants.SprayDownOffset);
+                    sprayOffset = new Vector2(-UIConstants.SprayLeftOffset, UIConstants.SprayDownOffset);
                     return;
                 }
                 tempDirection = WalkingDirection.Down;
-                smokeAdjustment = Vector2.Zero;
+                sprayOffset = Vector2.Zero;
                 return;
             }
             if (movement.X > 0.25f)
             {
                 tempDirection = WalkingDirection.RightUp;
-                smokeAdjustment = new Vector2(UIConstants.SprayRightOffset, UIConstants.SprayUpOffset);
+                sprayOffset = new Vector2(UIConstants.SprayRightOffset, UIConstants.SprayUpOffset);
                 return;
             }
             if (movement.X < -0.25f)
             {
                 tempDirection = WalkingDirection.LeftUp;
-                smokeAdjustment = new Vector2(-UIConstants.SprayLeftOffset, UIConstants.SprayUpOffset);
+                sprayOffset = new Vector2(-UIConstants.SprayLeftOffset, UIConstants.SprayUpOffset);
                 return;
             }
             tempDirection = WalkingDirection.Up;
-            smokeAdjustment = Vector2.Zero;
+            sprayOffset = Vector2.Zero;
         }
 
         private Vector2 GetVelocity(WalkingDirection dir)
@@ -850,7 +850,7 @@ namespace Quarriers
         {
             Vector2 extractPosition = position;
             int adjust = (int)gamePlayScreen.WallWidth;
-            bool tryRed = false;
+            bool isPushedOut = false;
             Vector2 centerPosition, tempPosition;
             OrderKind kind;
             // When the block is offset sideways, the player is placed one wall width on the far
@@ -858,12 +858,12 @@ namespace Quarriers
             if (hitRect.X - position.X > 0)
             {
                 extractPosition.X = hitRect.X - adjust;
-                tryRed = true;
+                isPushedOut = true;
             }
             else if (hitRect.X - position.X < 0)
             {
                 extractPosition.X = hitRect.X + adjust;
-                tryRed = true;
+                isPushedOut = true;
             }
             else
             {
@@ -875,19 +875,19 @@ namespace Quarriers
                 if ((byte)kind >> 4 == 0)
                 {
                     extractPosition.X += adjust;
-                    tryRed = true;
+                    isPushedOut = true;
                 }
-                if (!tryRed)
+                if (!isPushedOut)
                 {
                     tempPosition = new Vector2(centerPosition.X - adjust, centerPosition.Y);
                     kind = gamePlayScreen.GetBlockKind(tempPosition);
                     if ((byte)kind >> 4 == 0)
                     {
                         extractPosition.X -= adjust;
-                        tryRed = true;
+                        isPushedOut = true;
                     }
                 }
-                if (!tryRed)
+                if (!isPushedOut)
                 {
                     // With no side to escape to, HP is set to 1, and the hit below takes it to 0.
                     HP = 1;
@@ -897,7 +897,7 @@ namespace Quarriers
             position = extractPosition;
             // The hit counts when trapped, or when the push moved the player more than 3 px. Small
             // pushes only adjust the position.
-            if (!tryRed || Math.Abs(diff) > 3)
+            if (!isPushedOut || Math.Abs(diff) > 3)
             {
                 Stung(occurTime);
                 HP -= 1;
