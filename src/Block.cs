@@ -25,7 +25,7 @@ namespace Quarriers
         private int frameCount;
 
         //切り崩しの継続アニメーションの設定用のインターバル
-        TimeSpan changeInterval = TimeSpan.FromSeconds(0.2);
+        TimeSpan frameTimer = TimeSpan.FromSeconds(0.2);
 
         TimeSpan crushTimer = TimeSpan.Zero;
 
@@ -130,14 +130,14 @@ namespace Quarriers
                 }
             }
 
-            if (changeInterval > TimeSpan.Zero)
+            if (frameTimer > TimeSpan.Zero)
             {
-                changeInterval -= gameTime.ElapsedGameTime;
+                frameTimer -= gameTime.ElapsedGameTime;
                 // Steps through frames 0 to 3 every 0.2 s. Reaching 4 (about 0.8 s) starts the
                 // fall, so every non-rock block drops unless isDrop is cleared elsewhere.
-                if (changeInterval <= TimeSpan.Zero && frameCount < 4)
+                if (frameTimer <= TimeSpan.Zero && frameCount < 4)
                 {
-                    changeInterval = TimeSpan.FromSeconds(0.2);
+                    frameTimer = TimeSpan.FromSeconds(0.2);
                     frameCount++;
                     if (frameCount >= 4)
                     {
@@ -163,22 +163,22 @@ namespace Quarriers
             }
 
             scaledSpriteBatch.Begin();
-            Vector2 newPosition = gamePlayScreen.GetDisplayPosition(position,isSecond);
+            Vector2 displayPosition = gamePlayScreen.GetDisplayPosition(position,isSecond);
 
             if (IsRock)
             {
-                scaledSpriteBatch.Draw(texture, newPosition, Color.White);
+                scaledSpriteBatch.Draw(texture, displayPosition, Color.White);
             }
             else
             {
-                int n = frameCount;
+                int frame = frameCount;
                 // A cut block always shows the last frame (index 4), whatever frameCount is.
                 if (isCutOff)
                 {
-                    n = 4;
+                    frame = 4;
                 }
-                Rectangle brect = new Rectangle(Bounds.Width * n, 0, Bounds.Width, Bounds.Height);
-                scaledSpriteBatch.Draw(texture, newPosition, brect, Color.White);
+                Rectangle srcRect = new Rectangle(Bounds.Width * frame, 0, Bounds.Width, Bounds.Height);
+                scaledSpriteBatch.Draw(texture, displayPosition, srcRect, Color.White);
             }
             scaledSpriteBatch.End();
         }
