@@ -96,35 +96,35 @@ namespace Quarriers
             // Only drawn when it is within the 720-pixel-high screen.
             if (0 <= pos.Y && pos.Y < 720f)
             {
-                float j = texture.Width / 2;
+                float frameWidth = texture.Width / 2;
                 // Health uses a single-frame texture, so it uses the full width.
                 if (this is Health)
-                    j = texture.Width;
+                    frameWidth = texture.Width;
 
-                int k = 0;
+                int frame = 0;
                 // A count above 10 (only reachable by merging) selects the second frame.
                 if (bulletNum > 10)
-                    k = 1;
+                    frame = 1;
 
-                Rectangle r = new Rectangle(k * (int)j, 0, (int)j, texture.Height);
+                Rectangle srcRect = new Rectangle(frame * (int)frameWidth, 0, (int)frameWidth, texture.Height);
                 scaledSpriteBatch.Draw(texture, pos,
-                    r, Color.White,
+                    srcRect, Color.White,
                     0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0f);
 
-                bool d = true;
+                bool isInfoShown = true;
                 if (!isSecond && !gamePlayScreen.IsDispInformation[0])
-                    d = false;
+                    isInfoShown = false;
                 if (isSecond && !gamePlayScreen.IsDispInformation[1])
-                    d = false;
+                    isInfoShown = false;
 
                 if (bulletNum > 0 && !(this is Health))
                 {
-                    if (d)
+                    if (isInfoShown)
                     {
                         string str = bulletNum.ToString();
-                        float strX = gamePlayScreen.font14px.MeasureString(str).X / 2f;
+                        float halfStrWidth = gamePlayScreen.font14px.MeasureString(str).X / 2f;
                         scaledSpriteBatch.DrawString(gamePlayScreen.font14px,
-                        str, new Vector2(pos.X + (j / 2f - strX), pos.Y - 20f), Color.White);
+                        str, new Vector2(pos.X + (frameWidth / 2f - halfStrWidth), pos.Y - 20f), Color.White);
                     }
                 }
             }
@@ -144,7 +144,7 @@ namespace Quarriers
 
         public bool Drop(float bottom, List<Energy> list, bool check)
         {
-            bool isDroped = false;
+            bool isDropped = false;
             bool isOverlap = false;
 
             //y 最大200と制限
@@ -161,23 +161,23 @@ namespace Quarriers
                 //落とす
                 position.Y += gamePlayScreen.wallHeight;
 
-                if (!isDroped)
-                    isDroped = true;
+                if (!isDropped)
+                    isDropped = true;
             }
 
             // check forces an overlap test even when the pickup did not move.
-            if (isDroped || check)
+            if (isDropped || check)
             {
-                foreach (Energy ei in list)
+                foreach (Energy other in list)
                 {
-                    if (ei == this) continue;
+                    if (other == this) continue;
 
-                    if (ei.Bounds.HasCollision(Bounds))
+                    if (other.Bounds.HasCollision(Bounds))
                     {
                         isOverlap = true;
                         // Merges this count into the first overlapping pickup. The caller removes
                         // this one when Drop returns true.
-                        ei.bulletNum += bulletNum;
+                        other.bulletNum += bulletNum;
                         AudioManager.PlaySound("EnergyLost");
                         break;
                     }
