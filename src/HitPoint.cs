@@ -74,8 +74,8 @@ namespace Quarriers
 
             string point = Point.ToString();
             // The second player's field maps to a different screen position.
-            Vector2 fixedpos = gamePlayScreen.GetDisplayPosition(position, isSecond);
-            scaledSpriteBatch.DrawString(Font, point, new Vector2(fixedpos.X, fixedpos.Y - Height * rate), Color.Pink * feedout);
+            Vector2 displayPosition = gamePlayScreen.GetDisplayPosition(position, isSecond);
+            scaledSpriteBatch.DrawString(Font, point, new Vector2(displayPosition.X, displayPosition.Y - Height * rate), Color.Pink * feedout);
             scaledSpriteBatch.End();
             base.Draw(gameTime);
         }

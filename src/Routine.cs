@@ -31,7 +31,7 @@ namespace Quarriers
         // 次の移動目標座標セット
         public bool NextPosition()
         {
-            bool r = true;
+            bool advanced = true;
 
             // Up to three advances are made to skip waypoints equal to Vector2.Zero. If three in a
             // row are zero, the target stays on one.
@@ -49,14 +49,14 @@ namespace Quarriers
                 else if (targetPosition + 1 < positionNum)
                     targetPosition++;
                 else
-                    r = false;
+                    advanced = false;
 
                 if (GetTargetVector() != Vector2.Zero)
                     break;
             }
             // This is false only for a non-looping routine already at its last point, and the
             // target then stays there.
-            return r;
+            return advanced;
 
         }
 
