@@ -14,10 +14,10 @@ namespace Quarriers
 		#region スプライトシート用追加フィールド
 
         //タイルシート用テクスチャの取得
-        private Texture2D animatedCharacter;
+        private Texture2D sheetTexture;
         public Texture2D AnimationCharacter
         {
-            get { return animatedCharacter; }
+            get { return sheetTexture; }
         }
 
         //フレームシートのサイズ
@@ -101,7 +101,7 @@ namespace Quarriers
         /// </summary>
         public ScaledAnimation(Texture2D frameSheet, Point size, Point frameSheetSize)
         {
-            animatedCharacter = frameSheet;
+            sheetTexture = frameSheet;
             frameSize = size;
             sheetSize = frameSheetSize;
         }
@@ -158,52 +158,52 @@ namespace Quarriers
 		/// <summary>
 		/// Spriteを描画
 		/// </summary>
-		/// <param name="ScaledSpriteBatch"></param>
+		/// <param name="spriteBatch"></param>
 		/// <param name="position"></param>
 		/// <param name="spriteEffect"></param>
-		public void Draw(ScaledSpriteBatch ScaledSpriteBatch, Vector2 position, SpriteEffects spriteEffect)
+		public void Draw(ScaledSpriteBatch spriteBatch, Vector2 position, SpriteEffects spriteEffect)
         {
-            Draw(ScaledSpriteBatch, position, 0.0f, 1.0f, spriteEffect);
+            Draw(spriteBatch, position, 0.0f, 1.0f, spriteEffect);
         }
 		/// <summary>
 		/// Spriteを描画
 		/// </summary>
-		/// <param name="ScaledSpriteBatch"></param>
+		/// <param name="spriteBatch"></param>
 		/// <param name="position"></param>
 		/// <param name="scale"></param>
 		/// <param name="spriteEffect"></param>
-        public void Draw(ScaledSpriteBatch ScaledSpriteBatch, Vector2 position, float scale, SpriteEffects spriteEffect)
+        public void Draw(ScaledSpriteBatch spriteBatch, Vector2 position, float scale, SpriteEffects spriteEffect)
         {
-            Draw(ScaledSpriteBatch, position, 0.0f, Vector2.Zero, scale, spriteEffect);
+            Draw(spriteBatch, position, 0.0f, Vector2.Zero, scale, spriteEffect);
 		}
 		/// <summary>
 		/// Spriteを描画
 		/// </summary>
-		/// <param name="ScaledSpriteBatch"></param>
+		/// <param name="spriteBatch"></param>
 		/// <param name="position"></param>
 		/// <param name="rotation"></param>
 		/// <param name="scale"></param>
 		/// <param name="spriteEffect"></param>
-        public void Draw(ScaledSpriteBatch ScaledSpriteBatch, Vector2 position, float rotation, float scale, SpriteEffects spriteEffect)
+        public void Draw(ScaledSpriteBatch spriteBatch, Vector2 position, float rotation, float scale, SpriteEffects spriteEffect)
         {
-            Draw(ScaledSpriteBatch, position, rotation, Vector2.Zero, scale, spriteEffect);
+            Draw(spriteBatch, position, rotation, Vector2.Zero, scale, spriteEffect);
         }
 		/// <summary>
 		/// Spriteを描画
 		/// </summary>
-		/// <param name="ScaledSpriteBatch"></param>
+		/// <param name="spriteBatch"></param>
 		/// <param name="position"></param>
 		/// <param name="rotation"></param>
 		/// <param name="origin"></param>
 		/// <param name="scale"></param>
 		/// <param name="spriteEffect"></param>
-        public void Draw(ScaledSpriteBatch ScaledSpriteBatch, Vector2 position, float rotation, Vector2 origin, float scale, SpriteEffects spriteEffect)
+        public void Draw(ScaledSpriteBatch spriteBatch, Vector2 position, float rotation, Vector2 origin, float scale, SpriteEffects spriteEffect)
         {
             Point now = currentFrame;
             // The source cell is picked by column and row using frameSize, which Creature widens
             // by 2 pixels, so the 2-pixel margins line up across the sheet.
             Rectangle drawRect = new Rectangle(frameSize.X * now.X, frameSize.Y * now.Y, frameSize.X, frameSize.Y);
-            ScaledSpriteBatch.Draw(animatedCharacter, position + Offset, 
+            spriteBatch.Draw(sheetTexture, position + Offset, 
                 drawRect, baseColor, rotation, origin, scale, spriteEffect, 0);
         }
 
