@@ -163,7 +163,7 @@ namespace Quarriers
             //フレームの表示
             if (IsDispFrame) {
                 // Frame draws whenever IsDispFrame is set, whatever isEnable is.
-                scaledSpriteBatch.Draw(texture, ((GraphicsDevice)scaledSpriteBatch.GraphicsDevice).Viewport.Bounds,
+                scaledSpriteBatch.Draw(texture, scaledSpriteBatch.GraphicsDevice.Viewport.Bounds,
                     null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 0f);
             }
             

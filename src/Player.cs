@@ -355,7 +355,7 @@ namespace Quarriers
                     // Aiming frames start at index 5 and are offset by the direction's enum value.
                     // Right then goes back to the idle loop.
                     AnimationDefinitions[BodyAnimationKey].PlayFromFrameIndex(5 + (int)shootDirection, 0);
-                    if ((int)shootDirection == (int)ShootDirection.Right)
+                    if (shootDirection == ShootDirection.Right)
                     {
                         AnimationDefinitions[BodyAnimationKey].PlayFromFrameIndex(0, 3);
                     }
