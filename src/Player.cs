@@ -182,7 +182,7 @@ namespace Quarriers
             // Drawn near the top of the draw order so the player appears over most other
             // components. Update sets this again every frame.
             DrawOrder = int.MaxValue - 10;
-            HP = 4;
+            HP = maxHP;
             position = new Vector2(gamePlayScreen.WallWidth * 8, gamePlayScreen.WallHeight * 238);
             DefaultPoint = new Point();
             this.teleportTexture = teleportTexture;
@@ -575,7 +575,7 @@ namespace Quarriers
                     Rectangle drawRect = new Rectangle((int)dispPos.X + widthAdjust, (int)dispPos.Y + heightAdjust, eyeWidth, eyeHeight);
                     // The face sheet is a grid of 18 px cells. The column is the aim direction,
                     // and the row is the damage taken (4-HP), so HP must be between 1 and 4.
-                    Rectangle selectRect = new Rectangle((int)shootDirection * eyeWidth, (int)((4.0f - HP) * eyeHeight), eyeWidth, eyeHeight);
+                    Rectangle selectRect = new Rectangle((int)shootDirection * eyeWidth, (int)((maxHP - HP) * eyeHeight), eyeWidth, eyeHeight);
                     if (wokeUp)
                     {
                         scaledSpriteBatch.Draw(faceTexture, drawRect, selectRect, Color.White, 0.0f, Vector2.Zero, lastEffect, 0.0f);
@@ -1005,7 +1005,7 @@ namespace Quarriers
         public void SetDefault()
         {
             SetPosition(new Vector2(DefaultPoint.X * gamePlayScreen.wallWidth, DefaultPoint.Y * gamePlayScreen.wallHeight));
-            HP = 4;
+            HP = maxHP;
             energyCount = 0;
         }
 
@@ -1018,7 +1018,7 @@ namespace Quarriers
             beingDestroyed = true;
             DestroyedTimer = TimeSpan.FromSeconds(2.9);
             AnimationDefinitions[BodyAnimationKey].PlayFromFrameIndex(0, 3);
-            HP = 4;
+            HP = maxHP;
             energyCount = 0;
             shootDirection = ShootDirection.Right;
         }
