@@ -174,8 +174,8 @@ namespace Quarriers
         #endregion
 
         #region SetString
-        public void SetString(bool enable, string str, string floor, SpriteFont font, bool backGround) {
-            SetString(enable, str, floor, font, backGround, TimeSpan.Zero, false);
+        public void SetString(bool enable, string str, string str2, SpriteFont font, bool backGround) {
+            SetString(enable, str, str2, font, backGround, TimeSpan.Zero, false);
         }
         /// <summary>
         /// Text, font and timing change only when enabling; disabling keeps the old values. A zero
