@@ -13,7 +13,7 @@ namespace Quarriers
 {
 	public partial class GameplayScreen : GameScreen
 	{
-		#region Initialization
+		#region Drawing
 		private void DrawInformation(ScaledSpriteBatch spriteBatch)
 		{
 			int sw = spriteBatch.GraphicsDevice.Viewport.Width / 2;
@@ -199,11 +199,11 @@ namespace Quarriers
 				bool l = false;
 				if (targetPlayer == 1) l = true;
 				Vector2 pos = GetDisplayPosition(startPos, l);
-				player[targetPlayer].RA=drawLine(spriteBatch,(int)pos.X , (int)pos.Y , (int)endPos.X , (int)endPos.Y , Color.White, DrawLineWidth);
+				player[targetPlayer].RA=DrawRotatedLine(spriteBatch,(int)pos.X , (int)pos.Y , (int)endPos.X , (int)endPos.Y , Color.White, DrawLineWidth);
 			}
 		}
 
-		private double drawLine(ScaledSpriteBatch spriteBatch,int x1, int y1, int x2, int y2, Color lineColor, int lineWidth)
+		private double DrawRotatedLine(ScaledSpriteBatch spriteBatch,int x1, int y1, int x2, int y2, Color lineColor, int lineWidth)
 		{
 			double w = 0;
 			double angle = 0;
@@ -238,7 +238,7 @@ namespace Quarriers
 
 		#endregion
 
-		#region Update
+		#region Level End
 
 
 		

@@ -457,7 +457,7 @@ namespace Quarriers
                 new Point(9, width - 2)};
             for (int i = 0; i < 4; i++)
             {
-                returnMatrix[capsulePoints[i].Y, capsulePoints[i].X] = cupsuleKind[i];
+                returnMatrix[capsulePoints[i].Y, capsulePoints[i].X] = capsuleKind[i];
             }
             //player's capsule
             CreateEnergy(6, width - 2, config.EnergyBulletNum);
@@ -774,7 +774,7 @@ namespace Quarriers
                 new Point(5, width - 2)};
             for (int i = 0; i < 4; i++)
             {
-                returnMatrix[capsulePoints[i].Y, capsulePoints[i].X] = cupsuleKind[i];
+                returnMatrix[capsulePoints[i].Y, capsulePoints[i].X] = capsuleKind[i];
             }
             //playing capsule
             CreateEnergy(6, width - 2, 10);
@@ -927,7 +927,7 @@ namespace Quarriers
                 new Point(9, width - 2)};
             for (int i = 0; i < 4; i++)
             {
-                returnMatrix[capsulePoints[i].Y, capsulePoints[i].X] = cupsuleKind[i];
+                returnMatrix[capsulePoints[i].Y, capsulePoints[i].X] = capsuleKind[i];
             }
             //playing capsule
             CreateEnergy(6, width - 2, 10);

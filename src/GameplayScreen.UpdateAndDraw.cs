@@ -929,7 +929,7 @@ namespace Quarriers
             if (playerNum == 2)
             {
                 int x = (int)(DispLeftUp.X + 480);
-                drawLine(this.ScreenManager.SpriteBatch, x, (int)DispLeftUp.Y, x, (int)DispLeftUp.Y + 576, Color.White, 1);
+                DrawRotatedLine(this.ScreenManager.SpriteBatch, x, (int)DispLeftUp.Y, x, (int)DispLeftUp.Y + 576, Color.White, 1);
             }
 
             if (IsUserWon && gameDifficultyLevel != DifficultyMode.Tutorial && gameDifficultyLevel != DifficultyMode.Editor)

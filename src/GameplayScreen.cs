@@ -58,7 +58,7 @@ namespace Quarriers
         string BGMName;
 
         WalkingDirection[] capsuleDirection = {WalkingDirection.LeftUp, WalkingDirection.RightUp, WalkingDirection.LeftDown, WalkingDirection.RightDown };
-        byte[] cupsuleKind = { 2, 3, 4, 5 };
+        byte[] capsuleKind = { 2, 3, 4, 5 };
         public FloorIndex floorIndex;
         public int dayIndex;  
         public int waveIndex;
@@ -227,7 +227,7 @@ namespace Quarriers
         Vector2 [] dragPosition = new Vector2[] { Vector2.Zero, Vector2.Zero };
         Rectangle signalRect = Rectangle.Empty;
         int DrawLineWidth = 3;
-        float [] kakudo = new float [2];
+        float [] aimAngle = new float [2];
         TimeSpan longTapInterval = TimeSpan.FromSeconds(0.15);
         TimeSpan[] longTapTimer = new TimeSpan[] { TimeSpan.FromSeconds(0.15), TimeSpan.FromSeconds(0.15) };
         TimeSpan DragLineTimer = TimeSpan.Zero;
@@ -442,7 +442,7 @@ namespace Quarriers
             }
             if (!isInputBox)
             {
-                #region GamepadComlex
+                #region GamepadComplex
                 if (input.IsNewButtonPress(Buttons.A, null, out playerIndexResult))
                 {
                     targetIndex = GetTargetIndex(playerIndexResult);
@@ -467,7 +467,7 @@ namespace Quarriers
                     }
                     Shoot(null, player[targetIndex].Bounds.Center.GetVector(), GetGamePosition(dragPosition[targetIndex], isSwap), targetIndex);
                 }
-                #endregion GamepadComlex
+                #endregion GamepadComplex
             }
             
             if (gameDifficultyLevel == DifficultyMode.Editor)
@@ -540,7 +540,7 @@ namespace Quarriers
                     {
                         // Each frame that a shoulder button is held turns the aim by one degree
                         // and switches aiming on for that player.
-                        kakudo[i] -= 1;
+                        aimAngle[i] -= 1;
                         if (!isDrag[i])
                         {
                             isDrag[i] = true;
@@ -548,7 +548,7 @@ namespace Quarriers
                     }
                     if (input.IsShiftRightOn(playerIndex[i]))
                     {
-                        kakudo[i] += 1;
+                        aimAngle[i] += 1;
                         if (!isDrag[i])
                         {
                             isDrag[i] = true;
@@ -649,7 +649,7 @@ namespace Quarriers
                         if( i == 1 ){
                             isSecond = true;
                         }
-                        dragPosition[i] = GetDragPosition(player[i].Bounds.Center.GetVector(), kakudo[i], isSecond);
+                        dragPosition[i] = GetDragPosition(player[i].Bounds.Center.GetVector(), aimAngle[i], isSecond);
                     }
                 }
             }
@@ -661,14 +661,14 @@ namespace Quarriers
             input.Update(this);
         }
 
-        private Vector2 GetDragPosition(Vector2 playerPos, float kakudo, bool isSecond)
+        private Vector2 GetDragPosition(Vector2 playerPos, float angle, bool isSecond)
         {
             // The aim point lies 300 screen pixels from the player at the given angle, measured in
             // degrees. For example, 90 degrees gives an offset of (0, 300), which points down the
             // screen because screen Y grows downward.
             Vector2 result = GetDisplayPosition(playerPos , isSecond);
             float leng = 300;
-            double radian = 2 * Math.PI * (kakudo / 360);
+            double radian = 2 * Math.PI * (angle / 360);
             float y = (float)(leng * Math.Sin(radian));
             float x = (float)(leng * Math.Cos(radian));
             result = new Vector2(result.X + x, result.Y + y);
