@@ -16,15 +16,15 @@ namespace Quarriers
 		#region Drawing
 		private void DrawInformation(ScaledSpriteBatch spriteBatch)
 		{
-			int sw = spriteBatch.GraphicsDevice.Viewport.Width / 2;
+			int halfScreenWidth = spriteBatch.GraphicsDevice.Viewport.Width / 2;
 			
 			for (int i = 0; i < playerNum; i++)
 			{
 				// The panel is anchored to the right edge of the 960-wide play area. In two-player
 				// mode player 0's copy is moved 480 left into its own half.
-				Vector2 p2 = new Vector2(DispLeftUp.X+960-informationTexture.Width, DispLeftUp.Y);
+				Vector2 panelPosition = new Vector2(DispLeftUp.X+960-informationTexture.Width, DispLeftUp.Y);
 
-				if (playerNum == 2 && i == 0) p2.X -= 480;
+				if (playerNum == 2 && i == 0) panelPosition.X -= 480;
 
 				int ofs = i * BlockPixel * 10;
 				//タイル数が20なので　10タイルあたりの描画のため
@@ -74,11 +74,11 @@ namespace Quarriers
 						// is used while information is shown, and row 0 (line 83) when it is
 						// hidden.
 						dispLifeRect = new Rectangle(0, informationTexture.Height / 4, informationTexture.Width, informationTexture.Height/4);
-						spriteBatch.Draw(informationTexture, p2, dispLifeRect, Color.White);
+						spriteBatch.Draw(informationTexture, panelPosition, dispLifeRect, Color.White);
 						if (playerNum == 2)
 						{
-							float wid = font16px.MeasureString(playerNames[i]).X;
-							Vector2 pPos = new Vector2(p2.X+ informationTexture.Width/2-wid/2f, p2.Y+40);
+							float nameWidth = font16px.MeasureString(playerNames[i]).X;
+							Vector2 pPos = new Vector2(panelPosition.X+ informationTexture.Width/2-nameWidth/2f, panelPosition.Y+40);
 							spriteBatch.DrawString(font16px, playerNames[i], pPos, Color.White);
 
 						}
@@ -87,11 +87,11 @@ namespace Quarriers
 				else
 				{
 					Rectangle dispLifeRect = new Rectangle(0,0, informationTexture.Width, informationTexture.Height / 4);
-					spriteBatch.Draw(informationTexture, p2, dispLifeRect, Color.White);
+					spriteBatch.Draw(informationTexture, panelPosition, dispLifeRect, Color.White);
 					if (playerNum == 2)
 					{
-						float wid = font16px.MeasureString(playerNames[i]).X;
-						Vector2 pPos = new Vector2(p2.X + informationTexture.Width / 2 - wid / 2f, p2.Y + 40);
+						float nameWidth = font16px.MeasureString(playerNames[i]).X;
+						Vector2 pPos = new Vector2(panelPosition.X + informationTexture.Width / 2 - nameWidth / 2f, panelPosition.Y + 40);
 						spriteBatch.DrawString(font16px, playerNames[i], pPos, Color.White);
 					}
 				}
@@ -104,8 +104,8 @@ namespace Quarriers
 
 			// The tile size is truncated to an integer before dividing, so the first visible tile
 			// index always matches the integer tile grid used for the modulo offsets below.
-			int mouseTileX = (int)(leftup.X / (int)width);
-			int mouseTileY = (int)(leftup.Y / (int)height);
+			int startTileX = (int)(leftup.X / (int)width);
+			int startTileY = (int)(leftup.Y / (int)height);
 
 			int hMax = matrixWidth;
 			int vMax = 13;
@@ -116,19 +116,19 @@ namespace Quarriers
 			float offsetX = (leftup.X % (int)width);
 			float offsetY = (leftup.Y % (int)height);
 
-			if (mouseTileX + hMax > 20)hMax = matrixWidth - mouseTileX;
+			if (startTileX + hMax > 20)hMax = matrixWidth - startTileX;
 			// Past the last map row the loop draws one extra row. The y < MaxBlockSizeY guard
 			// below gives that row the default chip (type 2, index 0) instead of reading outside
 			// floorMatrix.
-			if (mouseTileY + vMax > MaxBlockSizeY) vMax = MaxBlockSizeY - mouseTileY + 1;
+			if (startTileY + vMax > MaxBlockSizeY) vMax = MaxBlockSizeY - startTileY + 1;
 			
 			
 
-			for (int x = mouseTileX; x < mouseTileX + hMax; x++)
+			for (int x = startTileX; x < startTileX + hMax; x++)
 			{
-				for (int y = mouseTileY; y < mouseTileY + vMax; y++)
+				for (int y = startTileY; y < startTileY + vMax; y++)
 				{
-					Rectangle dispRect = new Rectangle((int)(basePos.X + x * width - offsetX), (int)(basePos.Y  + (y - mouseTileY) * height - offsetY), (int)width, (int)height);
+					Rectangle dispRect = new Rectangle((int)(basePos.X + x * width - offsetX), (int)(basePos.Y  + (y - startTileY) * height - offsetY), (int)width, (int)height);
 					// This default is used only for the extra row beyond the map bottom.
 					int floorType = 2;										//マップチップの種類
 					int floorTextureIndex = 0;								//マップチップの
@@ -152,82 +152,82 @@ namespace Quarriers
 				if (player[0].HP <= 0 || player[1].HP <= 0) return;
 
 			}
-			bool l = false;
-			if (isUserWon[1]) l = true;
-			Rectangle ss = signalTexture.Bounds;
-			Vector2 pos = GetDisplayPosition(new Vector2(signalRect.X, signalRect.Y), l);
+			bool isSecond = false;
+			if (isUserWon[1]) isSecond = true;
+			Rectangle sourceRect = signalTexture.Bounds;
+			Vector2 pos = GetDisplayPosition(new Vector2(signalRect.X, signalRect.Y), isSecond);
 			
 			
-			float offx = 0;
+			float cutWidth = 0;
 			float width = signalRect.Width;
 				
 			// When the second player has won, the signal is drawn in the right half. Any part left
 			// of the screen centre is cut off, and the source rectangle is cropped by the same
 			// proportion. For example, with a 100-wide signalRect, a 200-wide texture and 30
-			// pixels past the centre, ss.X becomes 60.
+			// pixels past the centre, sourceRect.X becomes 60.
 			if (isUserWon[1])
 			{
-				float ww =spriteBatch.GraphicsDevice.Viewport.Width / 2;
-				if (pos.X < ww)
+				float centerX =spriteBatch.GraphicsDevice.Viewport.Width / 2;
+				if (pos.X < centerX)
 				{
-					offx = ww - pos.X;
-					ss.X = (int)(signalTexture.Width * offx / signalRect.Width);
-					ss.Width =ss.Width- ss.X;
-					pos.X = ww;
-					width = signalRect.Width - offx;
+					cutWidth = centerX - pos.X;
+					sourceRect.X = (int)(signalTexture.Width * cutWidth / signalRect.Width);
+					sourceRect.Width =sourceRect.Width- sourceRect.X;
+					pos.X = centerX;
+					width = signalRect.Width - cutWidth;
 				}
 			}
 			else if (playerNum == 2)
 			{
 				// In two-player mode the signal is clipped at the screen centre on its right side,
 				// so it never spills into the other player's half.
-				float w = spriteBatch.GraphicsDevice.Viewport.Width / 2;
-				if (pos.X + signalRect.Width > w)
+				float centerX = spriteBatch.GraphicsDevice.Viewport.Width / 2;
+				if (pos.X + signalRect.Width > centerX)
 				{
-					width=w-pos.X;
-					ss.Width = (int)(signalTexture.Width * width / signalRect.Width);
+					width=centerX-pos.X;
+					sourceRect.Width = (int)(signalTexture.Width * width / signalRect.Width);
 				}
 
 			}
-			spriteBatch.Draw(signalTexture, new Rectangle((int)pos.X, (int)pos.Y, (int)width, signalRect.Height), ss, Color.White);
+			spriteBatch.Draw(signalTexture, new Rectangle((int)pos.X, (int)pos.Y, (int)width, signalRect.Height), sourceRect, Color.White);
 		}
 
 		private void DrawLine(ScaledSpriteBatch spriteBatch,Vector2 startPos, Vector2 endPos,int targetPlayer)
 		{
 			if (endPos != Vector2.Zero)//ゼロだと線がたくさん描かれてしまった。
 			{
-				bool l = false;
-				if (targetPlayer == 1) l = true;
-				Vector2 pos = GetDisplayPosition(startPos, l);
+				bool isSecond = false;
+				if (targetPlayer == 1) isSecond = true;
+				Vector2 pos = GetDisplayPosition(startPos, isSecond);
 				player[targetPlayer].RA=DrawRotatedLine(spriteBatch,(int)pos.X , (int)pos.Y , (int)endPos.X , (int)endPos.Y , Color.White, DrawLineWidth);
 			}
 		}
 
 		private double DrawRotatedLine(ScaledSpriteBatch spriteBatch,int x1, int y1, int x2, int y2, Color lineColor, int lineWidth)
 		{
-			double w = 0;
+			double length = 0;
 			double angle = 0;
-			int PCS_x = 0;
-			int PCS_y = 0;
-			PCS_x = x2 - x1;
-			PCS_y = y2 - y1;
-			w = Math.Sqrt(PCS_x * PCS_x + PCS_y * PCS_y);//斜辺を求めます。
+			int dx = 0;
+			int dy = 0;
+			dx = x2 - x1;
+			dy = y2 - y1;
+			length = Math.Sqrt(dx * dx + dy * dy);//斜辺を求めます。
 
 			// Asin only covers -90..90 degrees, so for leftward or vertical deltas the angle is
 			// mirrored with PI - asin to point into the left half-plane.
-			if (PCS_x <= 0)
+			if (dx <= 0)
 			{
-				angle = Math.PI - Math.Asin(PCS_y/w);
+				angle = Math.PI - Math.Asin(dy/length);
 			}
 			else
 			{
-				angle = Math.Asin(PCS_y / w);
+				angle = Math.Asin(dy / length);
 			}
 			lineDrawArea.X = x1;
 			lineDrawArea.Y = y1;
 			// The sprite is stretched to the hypotenuse length and rotated about lineCenter. The
 			// returned angle is stored in the player's RA.
-			lineDrawArea.Width = (int)(w);
+			lineDrawArea.Width = (int)(length);
 			lineDrawArea.Height = lineWidth;
 
 			spriteBatch.Draw(linePoint1, lineDrawArea,lineSrcArea, lineColor,(float)angle, lineCenter,SpriteEffects.None, 0.0f);
@@ -459,13 +459,13 @@ namespace Quarriers
 			// Each player gets an equal slice of the 960-wide area. With two players the slices
 			// are x = 0 and x = 480, each 480 wide. With one player the single slice covers all
 			// 960.
-			int interval = 960 / playerNum;
+			int sliceWidth = 960 / playerNum;
 
 
 			for (int i = 0; i < playerNum; i++)
 			{
 				
-				moveArea[i] = new Rectangle((int)((i) * (width - interval)), (int)DispLeftUp.Y, interval, 576);
+				moveArea[i] = new Rectangle((int)((i) * (width - sliceWidth)), (int)DispLeftUp.Y, sliceWidth, 576);
 				
 				
 			}

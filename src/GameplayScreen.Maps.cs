@@ -303,43 +303,43 @@ namespace Quarriers
             //Enable to divide borad2 by 3
             if (FrameSize * 12 > 30)
             {
-                int baseJ = 15;
-                int height2 = 3;
-                int width2 = 11;
+                int pocketWidth = 15;
+                int pocketHeight = 3;
+                int pocketTop = 11;
                 // A pocket 15 columns wide at rows 11..13, starting at a random column from 0 to 5
                 // so it fits inside 20.
-                int baseY = random.Next(0, height - baseJ + 1);
-                int endY = width2 + height2 - 1;
-                for (int j = width2; j < width2 + height2; j++)
+                int pocketLeft = random.Next(0, height - pocketWidth + 1);
+                int pocketBottom = pocketTop + pocketHeight - 1;
+                for (int j = pocketTop; j < pocketTop + pocketHeight; j++)
                 {
-                    for (int i = baseY; i < baseY + baseJ; i++)
+                    for (int i = pocketLeft; i < pocketLeft + pocketWidth; i++)
                     {
                         returnMatrix[j, i] = 0;
                         saveFloorMatrix[j, i] = returnMatrix[j, i];
                     }
                 }
                 //close gap on backside of floor2
-                for (int i = baseY; i < baseY + baseJ; i++)
+                for (int i = pocketLeft; i < pocketLeft + pocketWidth; i++)
                 {
                     if (i != floorY &&
-                        saveFloorMatrix[width2 + height2 + 1, i] != 176 &&
-                        saveFloorMatrix[width2 + height2 + 1, i] != 192)
+                        saveFloorMatrix[pocketTop + pocketHeight + 1, i] != 176 &&
+                        saveFloorMatrix[pocketTop + pocketHeight + 1, i] != 192)
                     {
                         // Row 14 is re-rocked as an exposed top under the pocket. The corridor
                         // column is left open.
-                        returnMatrix[width2 + height2, i] = 17;
-                        if (returnMatrix[width2 + height2 + 1, i] == 17)
+                        returnMatrix[pocketTop + pocketHeight, i] = 17;
+                        if (returnMatrix[pocketTop + pocketHeight + 1, i] == 17)
                         {
-                            returnMatrix[width2 + height2 + 1, i] = 16;
+                            returnMatrix[pocketTop + pocketHeight + 1, i] = 16;
                         }
-                        saveFloorMatrix[width2 + height2, i] = returnMatrix[width2 + height2, i];
-                        saveFloorMatrix[width2 + height2 + 1, i] = returnMatrix[width2 + height2 + 1, i];
+                        saveFloorMatrix[pocketTop + pocketHeight, i] = returnMatrix[pocketTop + pocketHeight, i];
+                        saveFloorMatrix[pocketTop + pocketHeight + 1, i] = returnMatrix[pocketTop + pocketHeight + 1, i];
                     }
                 }
 
                 // The first boss sits at the pocket's start column and the second at floorY+2.
                 // Each has its energy pickups in the following columns.
-                int[] baseXs = new int[] { baseY, floorY + 2 };
+                int[] bossColumns = new int[] { pocketLeft, floorY + 2 };
                 for (int i = 0; i < 2; i++)
                 {
                     int energyNum = 3;
@@ -348,12 +348,12 @@ namespace Quarriers
                     {
                         energyNum = 2;
                     }
-                    CreateMonster(baseXs[i], endY, true, boss[i]);
-                    saveFloorMatrix[endY, baseXs[i]] = 192; //still the floor
-                    for (int j = (baseXs[i] + 1); j < (baseXs[i] + 1 + energyNum); j++)
+                    CreateMonster(bossColumns[i], pocketBottom, true, boss[i]);
+                    saveFloorMatrix[pocketBottom, bossColumns[i]] = 192; //still the floor
+                    for (int j = (bossColumns[i] + 1); j < (bossColumns[i] + 1 + energyNum); j++)
                     {
-                        CreateEnergy(j, endY, 5);
-                        saveFloorMatrix[endY, j] = 176;
+                        CreateEnergy(j, pocketBottom, 5);
+                        saveFloorMatrix[pocketBottom, j] = 176;
                     }
                 }
             }
@@ -479,17 +479,17 @@ namespace Quarriers
 
             // Defaults for other frame counts. Three frames get no health and 5 monsters; ten
             // frames get one health item and 15 monsters.
-            int ExistHealthNum = 3;
-            int ExistBoss = 30;
+            int healthNum = 3;
+            int monsterNum = 30;
             if (FrameSize == 3)
             {
-                ExistHealthNum = 0;
-                ExistBoss = 5;
+                healthNum = 0;
+                monsterNum = 5;
             }
             if (FrameSize == 10)
             {
-                ExistHealthNum = 1;
-                ExistBoss = 15;
+                healthNum = 1;
+                monsterNum = 15;
             }
 
             // Because of the copy at the end, edits to the top half must all happen before it.
@@ -570,7 +570,7 @@ namespace Quarriers
 
             //Add Monsters randomly
             int nExistDirection = 0;
-            for (int iGenerateMonster = 0; iGenerateMonster < ExistBoss; iGenerateMonster++)
+            for (int iGenerateMonster = 0; iGenerateMonster < monsterNum; iGenerateMonster++)
             {
                 bool isComplete = false;
                 bool isAddedEnergy = false;
@@ -662,53 +662,53 @@ namespace Quarriers
             //Enable to divide borad2 by 3
             if (FrameSize * 12 > 30)
             {
-                int baseJ = 7;
-                int height2 = 3;
-                int width2 = 11;
-                int baseY = random.Next(0, height - baseJ + 1);
-                int endY = width2 + height2 - 1;
-                for (int j = width2; j < width2 + height2; j++)
+                int pocketWidth = 7;
+                int pocketHeight = 3;
+                int pocketTop = 11;
+                int pocketLeft = random.Next(0, height - pocketWidth + 1);
+                int pocketBottom = pocketTop + pocketHeight - 1;
+                for (int j = pocketTop; j < pocketTop + pocketHeight; j++)
                 {
-                    for (int i = baseY; i < baseY + baseJ; i++)
+                    for (int i = pocketLeft; i < pocketLeft + pocketWidth; i++)
                     {
                         returnMatrix[j, i] = 0;
                     }
                 }
                 //close gap on backside of floor2
-                for (int i = baseY; i < baseY + baseJ; i++)
+                for (int i = pocketLeft; i < pocketLeft + pocketWidth; i++)
                 {
                     if (i != floorY)
                     {
-                        returnMatrix[width2 + height2, i] = 17;
-                        if (returnMatrix[width2 + height2 + 1, i] == 17)
+                        returnMatrix[pocketTop + pocketHeight, i] = 17;
+                        if (returnMatrix[pocketTop + pocketHeight + 1, i] == 17)
                         {
-                            returnMatrix[width2 + height2 + 1, i] = 16;
+                            returnMatrix[pocketTop + pocketHeight + 1, i] = 16;
                         }
                     }
                 }
                 //Boss at random
-                int baseXs = baseY;
-                // The boss and its three pickups take columns baseY..baseY+3. If that would reach
+                int bossColumn = pocketLeft;
+                // The boss and its three pickups take columns pocketLeft..pocketLeft+3. If that would reach
                 // the corridor, they start just past it.
-                if (baseY + 3 > floorY)
+                if (pocketLeft + 3 > floorY)
                 {
-                    baseXs = floorY + 1;
+                    bossColumn = floorY + 1;
                 }
-                CreateMonster(baseXs, endY, true, false, config.BossKindMatch);
+                CreateMonster(bossColumn, pocketBottom, true, false, config.BossKindMatch);
                 CreateMonster(
-                    baseXs + height, // because of double height matrix
-                    endY, true, true, config.BossKindMatch);
-                for (int j = (baseXs + 1); j < (baseXs + 1 + 3); j++)
+                    bossColumn + height, // because of double height matrix
+                    pocketBottom, true, true, config.BossKindMatch);
+                for (int j = (bossColumn + 1); j < (bossColumn + 1 + 3); j++)
                 {
-                    CreateEnergy(j, endY, 5);
-                    CreateEnergy(j + height, endY, 5, true);
+                    CreateEnergy(j, pocketBottom, 5);
+                    CreateEnergy(j + height, pocketBottom, 5, true);
                 }
             }
 
             //Add Cares
-            if (ExistHealthNum > 0)
+            if (healthNum > 0)
             {
-                int dividedHealth = (FrameSize - 2) / ExistHealthNum;
+                int dividedHealth = (FrameSize - 2) / healthNum;
                 if (dividedHealth <= 0)
                 {
                     dividedHealth = FrameSize;
@@ -750,7 +750,7 @@ namespace Quarriers
                     else
                         nExistDirection = 0;
 
-                    if (existHealthNum >= ExistHealthNum)
+                    if (existHealthNum >= healthNum)
                     {
                         break;
                     }
@@ -820,11 +820,11 @@ namespace Quarriers
             }
             int matrixIndex = 0;
             byte[] targetData = HighScoreScreen.TargetMapData;
-            // 13 equals endY (11 + 3 - 1) in GenerateMap, the row where the two bosses were
+            // 13 equals pocketBottom (11 + 3 - 1) in GenerateMap, the row where the two bosses were
             // stored. Monster markers on this row take boss kinds in turn, and any other row gets
             // boss[0].
             const int BossRow = 13;
-            int nBossNum = 0;
+            int bossKindIndex = 0;
             for (int i = 8; i < width - 4; i++)
             {
                 for (int j = 0; j < height; j += 2)
@@ -867,13 +867,13 @@ namespace Quarriers
                             returnMatrix[i, j + k] = 0;
                             if (i == BossRow)
                             {
-                                CreateMonster(j + k, i, true, boss[nBossNum]);
-                                nBossNum++;
+                                CreateMonster(j + k, i, true, boss[bossKindIndex]);
+                                bossKindIndex++;
                                 // Any further monster markers on the boss row reuse the second
                                 // boss kind instead of running past the two-entry array.
-                                if (nBossNum > 1)
+                                if (bossKindIndex > 1)
                                 {
-                                    nBossNum = 1;
+                                    bossKindIndex = 1;
                                 }
                             }
                             else

@@ -301,8 +301,8 @@ namespace Quarriers
 		{
 			// Sized to fallenObjects.Count, so at most one entry per object; each object is added
 			// at most once because the creature loop breaks after landing it.
-			TexturedDrawableGameComponent[] dropBlock = new TexturedDrawableGameComponent[fallenObjects.Count];
-			int dropIndex = 0;
+			TexturedDrawableGameComponent[] landedObjects = new TexturedDrawableGameComponent[fallenObjects.Count];
+			int landedCount = 0;
 			int removeIndex = 0;
 
 			foreach (TexturedDrawableGameComponent d in fallenObjects)
@@ -347,8 +347,8 @@ namespace Quarriers
 									floorMatrix[cutOffPosition.Y, cutOffPosition.X] = 18;
 								}
 
-								dropBlock[dropIndex] = d;
-								dropIndex++;
+								landedObjects[landedCount] = d;
+								landedCount++;
 							}
 						}
 					}
@@ -408,8 +408,8 @@ namespace Quarriers
 								// The creature snaps to the top of the supporting cell so a
 								// landing never leaves it overlapping the floor.
 								creature.SetDropPosition(underRect.Top);
-								dropBlock[dropIndex] = d;
-								dropIndex++;
+								landedObjects[landedCount] = d;
+								landedCount++;
 								break;
 							}
 						}
@@ -424,13 +424,13 @@ namespace Quarriers
 						Energy[] removeItem = new Energy[energyList.Count];
 						removeIndex = 0;
 
-						foreach (Energy enr in energyList)
+						foreach (Energy energyItem in energyList)
 						{
-							if (collisionRect.HasCollision(enr.Bounds))
+							if (collisionRect.HasCollision(energyItem.Bounds))
 							{
-								if (!(enr is Teleporter))
+								if (!(energyItem is Teleporter))
 								{
-									removeItem[removeIndex] = enr;
+									removeItem[removeIndex] = energyItem;
 									removeIndex++;
 
 									AudioManager.PlaySound("EnergyLost");
@@ -449,31 +449,31 @@ namespace Quarriers
 				if (d is Energy) // 落ちているエネルギー
 				{
 					Energy energy = d as Energy;
-					Rectangle enr = energy.Bounds;
+					Rectangle energyBounds = energy.Bounds;
 
 					if (d is Teleporter)
 					{
 						Teleporter tp = d as Teleporter;
-						enr = tp.Bounds;
+						energyBounds = tp.Bounds;
 					}
 
 					if (d is Health)
 					{
 						Health h = d as Health;
-						enr = h.Bounds;
+						energyBounds = h.Bounds;
 					}
 
 					// Energy is tested at a single point under the horizontal centre of its
 					// bounds, unlike blocks and creatures, which use both bottom corners.
-					Vector2 under = new Vector2((float)((enr.Left + enr.Right) / 2), (float)enr.Bottom + energy.DropSpeed);
+					Vector2 under = new Vector2((float)((energyBounds.Left + energyBounds.Right) / 2), (float)energyBounds.Bottom + energy.DropSpeed);
 
 					if ((int)GetBlockKind(under) != 0)
 					{
 						energy.IsDrop = false;
 						Rectangle underRect = GetCollisionBlockRect(under);
 						energy.SetDropPosition(underRect.Top);
-						dropBlock[dropIndex] = d;
-						dropIndex++;
+						landedObjects[landedCount] = d;
+						landedCount++;
 
 						// The limit line is 12 frames of blocks below the top; an item that Drop
 						// reports past it is marked IsOverlap and removed with the landed items.
@@ -490,25 +490,25 @@ namespace Quarriers
 
 			// Landed blocks leave the game components, energy leaves only when IsOverlap is set,
 			// and every landed object leaves fallenObjects.
-			for (int i = 0; i < dropIndex; i++)
+			for (int i = 0; i < landedCount; i++)
 			{
-				if (dropBlock[i] is Block)
+				if (landedObjects[i] is Block)
 				{
-					this.ScreenManager.Game.Components.Remove(dropBlock[i]);
+					this.ScreenManager.Game.Components.Remove(landedObjects[i]);
 				}
 
-				if (dropBlock[i] is Energy)
+				if (landedObjects[i] is Energy)
 				{
-					Energy energy = dropBlock[i] as Energy;
+					Energy energy = landedObjects[i] as Energy;
 
 					if (energy.IsOverlap)
 					{
-						this.ScreenManager.Game.Components.Remove(dropBlock[i]);
+						this.ScreenManager.Game.Components.Remove(landedObjects[i]);
 						energyList.Remove(energy);
 					}
 				}
 
-				fallenObjects.Remove(dropBlock[i]);
+				fallenObjects.Remove(landedObjects[i]);
 			}
 		}
 
@@ -603,58 +603,58 @@ namespace Quarriers
             // both must stay equal for the cell to map back correctly.
             int blockX = (int)(defaultPosition.X / 48);
             int blockY = (int)(defaultPosition.Y / 48);
-            int leftEnd = 20, leftIterator = 0;
-			int rightEnd = 20, rightIterator = 0;
+            int pickEnd = 20, pickStart = 0;
+			int scanEnd = 20, scanStart = 0;
 
             if (playerNum == 2)
             {
                 if (isSecond == true)
                 {
-                    rightIterator = 10;
-                    leftIterator = 10;
+                    scanStart = 10;
+                    pickStart = 10;
                 }
                 else
                 {
-                    rightEnd = 10;
-                    leftEnd = 10;
+                    scanEnd = 10;
+                    pickEnd = 10;
                 }
             }
 
 			// Scans right and stops at the first cell that is blocked (upper nibble set) or has no
 			// floor under it; that column becomes the exclusive upper bound.
-			for (int i = blockX; i < rightEnd; i++)
+			for (int i = blockX; i < scanEnd; i++)
 			{
 				if (((floorMatrix[blockY, i] & 0xf0) != 0) ||
 					((floorMatrix[(blockY + 1), i] & 0xf0) == 0))
 				{
-					leftEnd = i;
+					pickEnd = i;
 					break;
 				}
 			}
 
 			// Scans left in the same way; the first bad cell plus one becomes the inclusive lower
 			// bound.
-			for (int i = blockX; i >= rightIterator; i--)
+			for (int i = blockX; i >= scanStart; i--)
 			{
 				if (((floorMatrix[blockY, i] & 0xf0) != 0) ||
 					((floorMatrix[(blockY + 1), i] & 0xf0) == 0))
 				{
-					leftIterator = (i + 1);
+					pickStart = (i + 1);
 					break;
 				}
 			}
 
 			// If the bounds cross, the target falls back to the start column.
-			if (leftIterator > leftEnd)
+			if (pickStart > pickEnd)
 			{
-				leftIterator = blockX;
-				leftEnd = blockX;
+				pickStart = blockX;
+				pickEnd = blockX;
 			}
 
 			// Random.Next's upper bound is exclusive, so with start column 4, lower bound 2 and
 			// upper bound 7, the result is one of columns 2-6, centred in the cell. When the
 			// bounds are equal, Next returns the lower bound.
-			retValue = new Vector2(random.Next(leftIterator, leftEnd) * BlockPixel + BlockPixel / 2, blockY * BlockPixel + BlockPixel / 2);
+			retValue = new Vector2(random.Next(pickStart, pickEnd) * BlockPixel + BlockPixel / 2, blockY * BlockPixel + BlockPixel / 2);
 
 			return retValue;
 		}
@@ -668,50 +668,50 @@ namespace Quarriers
 			Vector2 retValue = defaultPosition;
             int blockX = (int)(defaultPosition.X / 48);
             int blockY = (int)(defaultPosition.Y / 48);
-			int leftEnd = 20, leftIterator = 0;
-			int rightEnd = 20, rightIterator = 0;
+			int pickEnd = 20, pickStart = 0;
+			int scanEnd = 20, scanStart = 0;
 
 			if (playerNum == 2)
 			{
 				if (isSecond == true)
 				{
-					rightIterator = 10;
-					leftIterator = 10;
+					scanStart = 10;
+					pickStart = 10;
 				}
 				else
 				{
-					rightEnd = 10;
-					leftEnd = 10;
+					scanEnd = 10;
+					pickEnd = 10;
 				}
 			}
 
-			for (int i = blockX; i < rightEnd; i++)
+			for (int i = blockX; i < scanEnd; i++)
 			{
 				if ((floorMatrix[blockY, i] != 0 && floorMatrix[blockY, i] != 1) ||
 					floorMatrix[(blockY + 1), i] == 0 || floorMatrix[(blockY + 1), i] == 1)
 				{
-					leftEnd = i;
+					pickEnd = i;
 					break;
 				}
 			}
 
-			for (int i = blockX; i >= rightIterator; i--)
+			for (int i = blockX; i >= scanStart; i--)
 			{
 				if ((floorMatrix[blockY, i] != 0 && floorMatrix[blockY, i] != 1) ||
 					floorMatrix[(blockY + 1), i] == 0 || floorMatrix[(blockY + 1), i] == 1)
 				{
-					leftIterator = (i + 1);
+					pickStart = (i + 1);
 					break;
 				}
 			}
 
-			if (leftIterator > leftEnd)
+			if (pickStart > pickEnd)
 			{
-				leftIterator = blockX;
-				leftEnd = blockX;
+				pickStart = blockX;
+				pickEnd = blockX;
 			}
 
-			retValue = new Vector2(random.Next(leftIterator, leftEnd) * BlockPixel + BlockPixel / 2, blockY * BlockPixel + BlockPixel);
+			retValue = new Vector2(random.Next(pickStart, pickEnd) * BlockPixel + BlockPixel / 2, blockY * BlockPixel + BlockPixel);
 
 			return retValue;
 		}
@@ -723,55 +723,55 @@ namespace Quarriers
             // The row is taken from one and a half blocks below the given Y plus one, which puts
             // it under the big boss's feet.
             int blockY = (int)((defaultPosition.Y + (BlockPixel * 3) / 2) / BlockPixel + 1);
-            int leftEnd = 20, leftIterator = 0;
-            int rightEnd = 20, rightIterator = 0;
+            int pickEnd = 20, pickStart = 0;
+            int scanEnd = 20, scanStart = 0;
 
             if (playerNum == 2)
             {
                 if (isSecond == true)
                 {
-                    rightIterator = 10;
-                    leftIterator = 10;
+                    scanStart = 10;
+                    pickStart = 10;
                 }
                 else
                 {
-                    rightEnd = 10;
-                    leftEnd = 10;
+                    scanEnd = 10;
+                    pickEnd = 10;
                 }
             }
 
             // The right scan stops at the first pair of adjacent cells whose upper nibble is
             // clear, and both cells of the pair are read, so the loop ends one column early to
             // stay in range.
-            for (int i = blockX; i < rightEnd - 1; i++)
+            for (int i = blockX; i < scanEnd - 1; i++)
             {
                 if ((floorMatrix[blockY, i] & 0xf0) == 0x00 &&
                     (floorMatrix[blockY, (i + 1)] & 0xf0) == 0x00)
                 {
-                    leftEnd = i;
+                    pickEnd = i;
                     break;
                 }
             }
 
-            for (int i = blockX; i >= (rightIterator + 1); i--)
+            for (int i = blockX; i >= (scanStart + 1); i--)
             {
                 if ((floorMatrix[blockY, i] & 0xf0) == 0x00 &&
                     (floorMatrix[blockY, (i - 1)] & 0xf0) == 0x00)
                 {
-                    leftIterator = (i + 1);
+                    pickStart = (i + 1);
                     break;
                 }
             }
 
-            if (leftIterator > leftEnd)
+            if (pickStart > pickEnd)
             {
-                leftIterator = blockX;
-                leftEnd = blockX;
+                pickStart = blockX;
+                pickEnd = blockX;
             }
 
             // The X adds a full BlockPixel, which places the two-cell-wide boss on the boundary
             // between two columns.
-            retValue = new Vector2(random.Next(leftIterator, leftEnd) * BlockPixel + BlockPixel, (blockY - 1) * BlockPixel);
+            retValue = new Vector2(random.Next(pickStart, pickEnd) * BlockPixel + BlockPixel, (blockY - 1) * BlockPixel);
             return retValue;
         }
 
@@ -819,14 +819,14 @@ namespace Quarriers
         public Vector2 GetDetourPos(Vector2 position, Vector2 targetPosition)
 		{
 			Vector2 retValue = position;
-			int direcIndex = GetDirectionIndex(targetPosition - position);
-			Vector2[] checkDirecVect = new Vector2[]{
+			int directionIndex = GetDirectionIndex(targetPosition - position);
+			Vector2[] neighbourPositions = new Vector2[]{
 				new Vector2(position.X, position.Y - BlockPixel), 
                 new Vector2(position.X, position.Y + BlockPixel),
                 new Vector2(position.X + BlockPixel, position.Y), 
                 new Vector2(position.X - BlockPixel, position.Y) };
 
-			// Each row is indexed by GetDirectionIndex and lists the indices into checkDirecVect
+			// Each row is indexed by GetDirectionIndex and lists the indices into neighbourPositions
 			// in order of preference; its 8 rows must match that method's range.
 			int[,] converter = {
                 { 0, 2, 3, 1 },
@@ -841,11 +841,11 @@ namespace Quarriers
 
 			for (int i = 0; i < 4; i++)
 			{
-				byte checkNumber = (byte)GetBlockKind(checkDirecVect[converter[direcIndex, i]]);
+				byte checkNumber = (byte)GetBlockKind(neighbourPositions[converter[directionIndex, i]]);
 
 				if ((checkNumber & 0xf0) == 0)
 				{
-					retValue = checkDirecVect[converter[direcIndex, i]];
+					retValue = neighbourPositions[converter[directionIndex, i]];
 					break;
 				}
 			}
@@ -911,18 +911,18 @@ namespace Quarriers
                     height = tex.Height;
                 }
 
-                int index = 0;
+                int sourceY = 0;
 
                 if (gameDifficultyLevel == DifficultyMode.Editor && orderlist != null && !orderlist.IsAppear)
                 {
-                    index = height;
+                    sourceY = height;
                 }
 
-                var tmp = this.ScreenManager.SpriteBatch.GraphicsDevice.Viewport;
-                float temp = tmp.Width / 2;
+                var viewport = this.ScreenManager.SpriteBatch.GraphicsDevice.Viewport;
+                float centerX = viewport.Width / 2;
 
-                var rect = new Rectangle(0, index, tex.Width, height);
-                var pos = new Vector2(temp - tex.Width / 2, this.ScreenManager.GraphicsDevice.Viewport.Height - 120);
+                var rect = new Rectangle(0, sourceY, tex.Width, height);
+                var pos = new Vector2(centerX - tex.Width / 2, this.ScreenManager.GraphicsDevice.Viewport.Height - 120);
                 this.ScreenManager.SpriteBatch.Draw(tex, pos, rect, Color.White);
             }
 

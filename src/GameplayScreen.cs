@@ -458,14 +458,14 @@ namespace Quarriers
                 if (input.IsNewButtonPress(Buttons.X, null, out playerIndexResult) || input.IsNewButtonPress(Buttons.RightTrigger, null, out playerIndexResult))
                 {
                     targetIndex = GetTargetIndex(playerIndexResult);
-                    bool isSwap = false;
+                    bool isSecond = false;
                     // The second player's aim is turned into game coordinates with the swapped
                     // layout, which matches GetDragPosition below.
                     if (targetIndex == 1)
                     {
-                        isSwap = true;
+                        isSecond = true;
                     }
-                    Shoot(null, player[targetIndex].Bounds.Center.GetVector(), GetGamePosition(dragPosition[targetIndex], isSwap), targetIndex);
+                    Shoot(null, player[targetIndex].Bounds.Center.GetVector(), GetGamePosition(dragPosition[targetIndex], isSecond), targetIndex);
                 }
                 #endregion GamepadComplex
             }
@@ -667,10 +667,10 @@ namespace Quarriers
             // degrees. For example, 90 degrees gives an offset of (0, 300), which points down the
             // screen because screen Y grows downward.
             Vector2 result = GetDisplayPosition(playerPos , isSecond);
-            float leng = 300;
+            float distance = 300;
             double radian = 2 * Math.PI * (angle / 360);
-            float y = (float)(leng * Math.Sin(radian));
-            float x = (float)(leng * Math.Cos(radian));
+            float y = (float)(distance * Math.Sin(radian));
+            float x = (float)(distance * Math.Cos(radian));
             result = new Vector2(result.X + x, result.Y + y);
             return result;
         }
@@ -688,7 +688,7 @@ namespace Quarriers
             // alongside the new ones.
             ClearComponents();
             BossKind[] bossKind = { configuration.BossKind1, configuration.BossKind2 };
-            int normalBossSize = 13;
+            int bossRow = 13;
             int bossKindIndex = 0;
             for (int i = 0; i < verticalBlock; i++)
             {
@@ -713,7 +713,7 @@ namespace Quarriers
                         // Only a marker on row 13 takes the next entry of bossKind. The index
                         // stops at 1, so a third marker on that row reuses BossKind2, while
                         // markers on any other row always use BossKind1.
-                        if (i == normalBossSize)
+                        if (i == bossRow)
                         {
                             CreateMonster(j, i, true, bossKind[bossKindIndex]);
                             bossKindIndex++;
