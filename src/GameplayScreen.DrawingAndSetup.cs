@@ -465,7 +465,7 @@ namespace Quarriers
 			for (int i = 0; i < playerNum; i++)
 			{
 				
-				moveArea[i] = new Rectangle((int)((i) * (width - sliceWidth)), (int)DispLeftUp.Y, sliceWidth, 576);
+				moveArea[i] = new Rectangle(i * (width - sliceWidth), (int)DispLeftUp.Y, sliceWidth, 576);
 				
 				
 			}

@@ -340,7 +340,7 @@ namespace Quarriers
 
 								if (block.IsRock == true)
 								{
-									floorMatrix[cutOffPosition.Y, cutOffPosition.X] = (int)BlockPixel;
+									floorMatrix[cutOffPosition.Y, cutOffPosition.X] = BlockPixel;
 								}
 								else
 								{
