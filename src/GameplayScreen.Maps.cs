@@ -1053,7 +1053,7 @@ namespace Quarriers
                     }
                     else if ((editMatrix[i, j] & 0xF0) == 0x80 && player != null)
                     {
-                        player[0].SetPosition(new Vector2(j * 48, i * 48));
+                        player[0].SetPosition(new Vector2(j * BlockPixel, i * BlockPixel));
                         player[0].DefaultPoint = new Point(j, i);
                     }
                 }

@@ -599,10 +599,10 @@ namespace Quarriers
 		public Vector2 GetRandomTarget(Vector2 defaultPosition, bool isSecond)
 		{
 			Vector2 retValue = defaultPosition;
-            // The divisor 48 is a literal here, while the result is rebuilt with BlockPixel, so
-            // both must stay equal for the cell to map back correctly.
-            int blockX = (int)(defaultPosition.X / 48);
-            int blockY = (int)(defaultPosition.Y / 48);
+            // The divisor is BlockPixel, the same size the result is rebuilt with, so the cell
+            // maps back correctly.
+            int blockX = (int)(defaultPosition.X / BlockPixel);
+            int blockY = (int)(defaultPosition.Y / BlockPixel);
             int pickEnd = 20, pickStart = 0;
 			int scanEnd = 20, scanStart = 0;
 
@@ -666,8 +666,8 @@ namespace Quarriers
 		public Vector2 GetRandomTargetBossTurret(Vector2 defaultPosition, bool isSecond)
 		{
 			Vector2 retValue = defaultPosition;
-            int blockX = (int)(defaultPosition.X / 48);
-            int blockY = (int)(defaultPosition.Y / 48);
+            int blockX = (int)(defaultPosition.X / BlockPixel);
+            int blockY = (int)(defaultPosition.Y / BlockPixel);
 			int pickEnd = 20, pickStart = 0;
 			int scanEnd = 20, scanStart = 0;
 
@@ -719,7 +719,7 @@ namespace Quarriers
         public Vector2 GetRandomTargetBossBig(Vector2 defaultPosition, Boolean isSecond)
         {
             Vector2 retValue = defaultPosition;
-            int blockX = (int)(defaultPosition.X / 48);
+            int blockX = (int)(defaultPosition.X / BlockPixel);
             // The row is taken from one and a half blocks below the given Y plus one, which puts
             // it under the big boss's feet.
             int blockY = (int)((defaultPosition.Y + (BlockPixel * 3) / 2) / BlockPixel + 1);

@@ -112,7 +112,7 @@ namespace Quarriers
         /// corner is (160, 72).
         /// </summary>
         public Vector2 DispLeftUp = new Vector2((1280f - 960f * dispScale.X) / 2f, (720f - 576f * dispScale.Y) / 2f);
-        public float DispBlockPixel = 48 * dispScale.X;
+        public float DispBlockPixel = BlockPixel * dispScale.X;
         public DifficultyMode GameDifficultyLevel
         {
             get { return gameDifficultyLevel; }
@@ -139,7 +139,7 @@ namespace Quarriers
         }
 
         const int BlockPixel = 48;
-        int FrameSize = 20;
+        int FrameSize = GameConstants.NormalFrameSize;
         int MaxBlockSizeY = 240;
         public Vector2[] MapLeftUp = new Vector2[2];
 
@@ -149,7 +149,7 @@ namespace Quarriers
         #region 方向や位置など
         public float wallWidth
         {
-            get { return 48; }
+            get { return BlockPixel; }
         }
 
         public float WallWidth
@@ -174,7 +174,7 @@ namespace Quarriers
 
         public float wallHeight
         {
-            get { return 48; }
+            get { return BlockPixel; }
         }
         
         private float TileWidth
@@ -741,7 +741,7 @@ namespace Quarriers
             }
             // FrameSize is forced back to 20 after the rebuild, so a frame count passed to
             // SetStartInfo only holds until the first Replay.
-            FrameSize = 20;
+            FrameSize = GameConstants.NormalFrameSize;
             MaxBlockSizeY = FrameSize * 12;
             // The view starts at the bottom screen of the map. With 240 rows the top edge is (240
             // - 12) * 48 = 10944 pixels, which leaves the last 12 rows in view.
