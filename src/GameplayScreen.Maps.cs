@@ -198,7 +198,7 @@ namespace Quarriers
                 }
             }
             //Add Monsters randomly
-            int nExistDirection = 0;
+            int scanOrigin = 0;
             for (int iGenerateMonster = 0; iGenerateMonster < config.MonsterNum; iGenerateMonster++)
             {
                 bool isComplete = false;
@@ -209,13 +209,13 @@ namespace Quarriers
                     for (int j = 0; j < height; j++)
                     {
                         int nY = 0;
-                        if (nExistDirection == 0)
+                        if (scanOrigin == 0)
                         {
                             nY = j;
                         }
                         else
                         {
-                            nY = nExistDirection - j;
+                            nY = scanOrigin - j;
                         }
                         // A monster needs an empty cell with a solid cell below it, off the
                         // corridor, and not already reserved.
@@ -229,7 +229,7 @@ namespace Quarriers
                             isComplete = true;
 
                             //hollow half of line
-                            if (nExistDirection == 0 && nY < (height - 1))
+                            if (scanOrigin == 0 && nY < (height - 1))
                             {
                                 for (int k = (nY + 1); k < floorY; k++)
                                 {
@@ -258,7 +258,7 @@ namespace Quarriers
                                 }
                             }
 
-                            if (nExistDirection != 0 && nY > 0)
+                            if (scanOrigin != 0 && nY > 0)
                             {
                                 // Same clearing, mirrored for monsters found by the bottom-up scan
                                 // on the other side of the corridor.
@@ -294,10 +294,10 @@ namespace Quarriers
                     if (isComplete)
                         break;
                 }
-                if (nExistDirection == 0)
-                    nExistDirection = height - 1;
+                if (scanOrigin == 0)
+                    scanOrigin = height - 1;
                 else
-                    nExistDirection = 0;
+                    scanOrigin = 0;
             }
 
             //Enable to divide borad2 by 3
@@ -401,13 +401,13 @@ namespace Quarriers
                     for (int m = 0; m < height; m++)
                     {
                         int nY = 0;
-                        if (nExistDirection == 0)
+                        if (scanOrigin == 0)
                         {
                             nY = m;
                         }
                         else
                         {
-                            nY = nExistDirection - m;
+                            nY = scanOrigin - m;
                         }
                         if (returnMatrix[nX, nY] == 0 &&
                             nY != floorY &&
@@ -424,10 +424,10 @@ namespace Quarriers
                     if (isComplete)
                         break;
                 }
-                if (nExistDirection == 0)
-                    nExistDirection = height - 1;
+                if (scanOrigin == 0)
+                    scanOrigin = height - 1;
                 else
-                    nExistDirection = 0;
+                    scanOrigin = 0;
 
                 if (existHealthNum >= config.HealthNum)
                 {
@@ -569,7 +569,7 @@ namespace Quarriers
             }
 
             //Add Monsters randomly
-            int nExistDirection = 0;
+            int scanOrigin = 0;
             for (int iGenerateMonster = 0; iGenerateMonster < monsterNum; iGenerateMonster++)
             {
                 bool isComplete = false;
@@ -580,13 +580,13 @@ namespace Quarriers
                     for (int j = 0; j < height; j++)
                     {
                         int nY = 0;
-                        if (nExistDirection == 0)
+                        if (scanOrigin == 0)
                         {
                             nY = j;
                         }
                         else
                         {
-                            nY = nExistDirection - j;
+                            nY = scanOrigin - j;
                         }
                         if (returnMatrix[nX, nY] == 0 &&
                             returnMatrix[nX + 1, nY] != 0 &&
@@ -600,7 +600,7 @@ namespace Quarriers
                             isAddedEnergy = true;
 
                             //hollow half of line
-                            if (nExistDirection == 0 && nY < (height - 1))
+                            if (scanOrigin == 0 && nY < (height - 1))
                             {
                                 for (int k = (nY + 1); k < floorY; k++)
                                 {
@@ -626,7 +626,7 @@ namespace Quarriers
                             // The flag is reset so the bottom-up branch starts re-rocking again.
                             isAddedEnergy = true;
 
-                            if (nExistDirection != 0 && nY > 0)
+                            if (scanOrigin != 0 && nY > 0)
                             {
                                 for (int k = (nY - 1); k > floorY; k--)
                                 {
@@ -653,10 +653,10 @@ namespace Quarriers
                     if (isComplete)
                         break;
                 }
-                if (nExistDirection == 0)
-                    nExistDirection = height - 1;
+                if (scanOrigin == 0)
+                    scanOrigin = height - 1;
                 else
-                    nExistDirection = 0;
+                    scanOrigin = 0;
             }
 
             //Enable to divide borad2 by 3
@@ -723,13 +723,13 @@ namespace Quarriers
                         for (int m = 0; m < height; m++)
                         {
                             int nY = 0;
-                            if (nExistDirection == 0)
+                            if (scanOrigin == 0)
                             {
                                 nY = m;
                             }
                             else
                             {
-                                nY = nExistDirection - m;
+                                nY = scanOrigin - m;
                             }
                             if (returnMatrix[nX, nY] == 0 &&
                                 nY != floorY)
@@ -745,10 +745,10 @@ namespace Quarriers
                         if (isComplete)
                             break;
                     }
-                    if (nExistDirection == 0)
-                        nExistDirection = height - 1;
+                    if (scanOrigin == 0)
+                        scanOrigin = height - 1;
                     else
-                        nExistDirection = 0;
+                        scanOrigin = 0;
 
                     if (existHealthNum >= healthNum)
                     {

@@ -362,11 +362,11 @@ namespace Quarriers
 							collisionRect = creature.Bounds;
 						}
 
-						int sizeIndex = 1;
+						int probeCount = 1;
 
 						if (creature is BossBig)
 						{
-							sizeIndex = 2;
+							probeCount = 2;
 						}
 
 						// A BossBig is tested as two half-width columns, so it lands when either
@@ -383,7 +383,7 @@ namespace Quarriers
 							bounds[1].Width = subwidth;
 						}
 
-						for (int j = 0; j < sizeIndex; j++)
+						for (int j = 0; j < probeCount; j++)
 						{
 							// The probe sits DropSpeed pixels below the bottom edge, so landing is
 							// detected one step before the creature would sink into the block
@@ -828,7 +828,7 @@ namespace Quarriers
 
 			// Each row is indexed by GetDirectionIndex and lists the indices into neighbourPositions
 			// in order of preference; its 8 rows must match that method's range.
-			int[,] converter = {
+			int[,] checkOrder = {
                 { 0, 2, 3, 1 },
                 { 0, 2, 3, 1 },
                 { 2, 0, 1, 3 },
@@ -841,11 +841,11 @@ namespace Quarriers
 
 			for (int i = 0; i < 4; i++)
 			{
-				byte checkNumber = (byte)GetBlockKind(neighbourPositions[converter[directionIndex, i]]);
+				byte cellKind = (byte)GetBlockKind(neighbourPositions[checkOrder[directionIndex, i]]);
 
-				if ((checkNumber & 0xf0) == 0)
+				if ((cellKind & 0xf0) == 0)
 				{
-					retValue = neighbourPositions[converter[directionIndex, i]];
+					retValue = neighbourPositions[checkOrder[directionIndex, i]];
 					break;
 				}
 			}
