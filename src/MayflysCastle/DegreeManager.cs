@@ -23,39 +23,39 @@ namespace MayflysCastle
 
             // The count comes from field 0. Pairs with an empty name or empty titles are skipped,
             // but the returned number is still the stored count.
-            int num = int.Parse(GetStringComma(degreeStr, 0));
-            for (int i = 0; i < num; i++)
+            int count = int.Parse(GetStringComma(degreeStr, 0));
+            for (int i = 0; i < count; i++)
             {
-                string str1 = GetStringComma(degreeStr, i * 2 + 1);
-                string str2 = GetStringComma(degreeStr, i * 2 + 2);
-                if (str1 != string.Empty && str2 != string.Empty)
-                    degreeList.Add(new Degree(str1, str2));
+                string name = GetStringComma(degreeStr, i * 2 + 1);
+                string degrees = GetStringComma(degreeStr, i * 2 + 2);
+                if (name != string.Empty && degrees != string.Empty)
+                    degreeList.Add(new Degree(name, degrees));
             }
 
-            return num;
+            return count;
         }
 
         /// <summary>
-        /// Returns field commaNum of a comma-separated string. An out-of-range index gives "".
+        /// Returns field fieldIndex of a comma-separated string. An out-of-range index gives "".
         /// </summary>
-        public static string GetStringComma(string target, int commaNum)
+        public static string GetStringComma(string target, int fieldIndex)
         {
-            string str = string.Empty;
+            string field = string.Empty;
 
-            int num = 0;
+            int commaCount = 0;
             for (int i = 0; i < target.Length; i++)
             {
                 if (target[i] == ',')
-                    num++;
+                    commaCount++;
 
-                if (commaNum + 1 == num)
-                    return str;
+                if (fieldIndex + 1 == commaCount)
+                    return field;
 
-                if (commaNum == num && target[i] != ',')
-                    str += target[i];
+                if (fieldIndex == commaCount && target[i] != ',')
+                    field += target[i];
             }
 
-            return str;
+            return field;
         }
 
         public static string GetDegreeString()
@@ -68,9 +68,9 @@ namespace MayflysCastle
                 // Writes the same layout that LoadDegrees reads back.
                 str = degreeList.Count.ToString() + ",";
 
-                foreach (Degree dg in degreeList)
+                foreach (Degree degree in degreeList)
                 {
-                    str += dg.degreeString;
+                    str += degree.degreeString;
                 }
             }
 
@@ -81,11 +81,11 @@ namespace MayflysCastle
         {
             if (degreeList != null)
             {
-                foreach (Degree dg in degreeList)
+                foreach (Degree degree in degreeList)
                 {
-                    if (dg.name == name)
+                    if (degree.name == name)
                     {
-                        return dg.degrees;
+                        return degree.degrees;
                     }
                 }
             }
@@ -97,13 +97,13 @@ namespace MayflysCastle
 
             if (degreeList != null)
             {
-                foreach (Degree dg in degreeList)
+                foreach (Degree degree in degreeList)
                 {
-                    if (dg.name == name)
+                    if (degree.name == name)
                     {
                         // This is a substring test, so a short title name can match inside a
                         // longer one.
-                        return dg.degrees.Contains(degreeKind);
+                        return degree.degrees.Contains(degreeKind);
                     }
                 }
             }
