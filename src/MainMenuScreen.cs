@@ -49,20 +49,20 @@ namespace Quarriers
             MenuEntry tutorialMenuEntry = new MenuEntry(menu[4], true);
             MenuEntry loadMenuEntry = new MenuEntry(menu[5], true);
             MenuEntry optionMenuEntry = new MenuEntry(menu[6], true);
-            bool editor = false;
+            bool isEditorEnabled = false;
 
             // The editor unlocks after Delta on the full game, or after Beta on trial.
             if(!ScreenManager.IsTrialPC && clearInfo.delta == 1)
-                editor = true;
+                isEditorEnabled = true;
             else if(ScreenManager.IsTrialPC && clearInfo.beta == 1)
-                editor = true;
+                isEditorEnabled = true;
 
-            MenuEntry EditorMenuEntry = new MenuEntry(menu[7], editor);
+            MenuEntry editorMenuEntry = new MenuEntry(menu[7], isEditorEnabled);
             MenuEntry exitMenuEntry = new MenuEntry(menu[8], true);
 
-            Viewport v = ScreenManager.GraphicsDevice.Viewport;
-            int menuWidth = v.Width / 2;
-            int menuPos = menuWidth - ScreenManager.ButtonBackground.Width;
+            Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
+            int screenCenterX = viewport.Width / 2;
+            int menuPos = screenCenterX - ScreenManager.ButtonBackground.Width;
             int menuPosY = (int)(ScreenManager.GraphicsDevice.Viewport.Height * 0.5);
             // The vertical step is a third of the button background height, so entry n sits n
             // steps below mid-screen.
@@ -77,7 +77,7 @@ namespace Quarriers
             tutorialMenuEntry.Position = new Vector2(menuPos + (font.MeasureString(menu[k++]).X) / 2, menuPosY + (menuSizeY * 4));
             loadMenuEntry.Position = new Vector2(menuPos + (font.MeasureString(menu[k++]).X) / 2, menuPosY + (menuSizeY * 5));
             optionMenuEntry.Position = new Vector2(menuPos + (font.MeasureString(menu[k++]).X) / 2, menuPosY + (menuSizeY * 6));
-            EditorMenuEntry.Position = new Vector2(menuPos + (font.MeasureString(menu[k++]).X) / 2, menuPosY + (menuSizeY * 7));
+            editorMenuEntry.Position = new Vector2(menuPos + (font.MeasureString(menu[k++]).X) / 2, menuPosY + (menuSizeY * 7));
             exitMenuEntry.Position = new Vector2(menuPos + (font.MeasureString(menu[k++]).X) / 2, menuPosY + (menuSizeY * 8));
 
             // hook up menu event handlers
@@ -88,7 +88,7 @@ namespace Quarriers
             tutorialMenuEntry.Selected += TutorialMenuEntrySelected;
             optionMenuEntry.Selected += OptionMenuEntrySelected;
             loadMenuEntry.Selected += LoadMenuEntrySelected;
-            EditorMenuEntry.Selected += EditorMenuEntrySelected;
+            editorMenuEntry.Selected += EditorMenuEntrySelected;
             // Quit goes through the cancel path, so it saves scores just as Back does instead of
             // leaving at once.
             exitMenuEntry.Selected += OnCancel;
@@ -101,7 +101,7 @@ namespace Quarriers
             MenuEntries.Add(tutorialMenuEntry);
             MenuEntries.Add(loadMenuEntry);
             MenuEntries.Add(optionMenuEntry);
-            MenuEntries.Add(EditorMenuEntry);
+            MenuEntries.Add(editorMenuEntry);
             MenuEntries.Add(exitMenuEntry);
 
             AudioManager.LoadSounds();
@@ -124,10 +124,10 @@ namespace Quarriers
                 if (!HighScoreScreen.HighscoreSaved)
                 {
                     // Without a controlling player, the save goes to player one.
-                    PlayerIndex i = PlayerIndex.One;
+                    PlayerIndex highScorePlayer = PlayerIndex.One;
                     if(ControllingPlayer != null)
-                        i = (PlayerIndex)ControllingPlayer;
-                    HighScoreScreen.SaveHighscore(i);
+                        highScorePlayer = (PlayerIndex)ControllingPlayer;
+                    HighScoreScreen.SaveHighscore(highScorePlayer);
                 }
                 else if(!HighScoreScreen.HighscoreLoaded)
                 {
@@ -294,10 +294,10 @@ namespace Quarriers
             // else player one.
             if (!HighScoreScreen.HighscoreLoaded)
             {
-                PlayerIndex i = PlayerIndex.One;
+                PlayerIndex highScorePlayer = PlayerIndex.One;
                 if(ControllingPlayer != null)
-                    i = (PlayerIndex)ControllingPlayer;
-                HighScoreScreen.LoadHighscores(i);
+                    highScorePlayer = (PlayerIndex)ControllingPlayer;
+                HighScoreScreen.LoadHighscores(highScorePlayer);
             }
 
             // Exit Screens
