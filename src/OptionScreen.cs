@@ -310,15 +310,15 @@ namespace Quarriers
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             SpriteFont font = ScreenManager.MenuFont;
             Color color = Color.White * textAlpha;
-            Color currentTextColor = Color.White;
-            Color disableTextColor = Color.Gray;
+            Color onTextColor = Color.White;
+            Color offTextColor = Color.Gray;
             // Row spacing is 50 units scaled to the screen, so the layout keeps its proportions at
             // any resolution.
             int textSpace = (int)(50 * ScreenManager.SpriteBatch.ScaleVector.Y);
             float spaceY = ScreenManager.SpriteBatch.ScaleVector.Y;
 
             float startY = (ScreenManager.GraphicsDevice.Viewport.Height / 4);
-            int emptyX = (ScreenManager.GraphicsDevice.Viewport.Width / 4);
+            int labelX = (ScreenManager.GraphicsDevice.Viewport.Width / 4);
             int contentX = ScreenManager.GraphicsDevice.Viewport.Width / 2 + 30;
             int scrollX = SafeArea.Top;
             int selectY = ScreenManager.ButtonBackground.Height;
@@ -338,34 +338,34 @@ namespace Quarriers
             // past its end.
             if (0 <= selectIndex && selectIndex < 6)
             {
-                Rectangle sourceRect = new Rectangle(emptyX, (int)(startY + (textSpace * textLine[selectIndex])), (int)size.X, (int)size.Y);
-                spriteBatch.Draw(selectTexture, sourceRect, Color.White);
+                Rectangle cursorRect = new Rectangle(labelX, (int)(startY + (textSpace * textLine[selectIndex])), (int)size.X, (int)size.Y);
+                spriteBatch.Draw(selectTexture, cursorRect, Color.White);
             }
             Color highScoreTextColor = Color.LightBlue;
             if (ScreenManager.IsTrialPC)
             {
                 highScoreTextColor = Color.Gray;
             }
-            spriteBatch.DrawString(font, "HighScores", new Vector2(emptyX, startY + (textSpace * textLine[0])), highScoreTextColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, "Sound effects volume", new Vector2(emptyX, startY + (textSpace * textLine[1])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, "HighScores", new Vector2(labelX, startY + (textSpace * textLine[0])), highScoreTextColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, "Sound effects volume", new Vector2(labelX, startY + (textSpace * textLine[1])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
             spriteBatch.DrawString(font, HighScoreScreen.saveData.config.seVolume.ToString(), new Vector2(contentX, startY + (textSpace * textLine[1])), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, "Music volume", new Vector2(emptyX, startY + (textSpace * textLine[2])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, "Music volume", new Vector2(labelX, startY + (textSpace * textLine[2])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
             spriteBatch.DrawString(font, HighScoreScreen.saveData.config.bgmVolume.ToString(), new Vector2(contentX, startY + (textSpace * textLine[2])), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, "Music", new Vector2(emptyX, startY + (textSpace * textLine[3])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, "Music", new Vector2(labelX, startY + (textSpace * textLine[3])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
             // Stored as 0 to 2 but shown to the player as 1 to 3.
             spriteBatch.DrawString(font, (HighScoreScreen.saveData.config.bgmNo + 1).ToString(), new Vector2(contentX, startY + (textSpace * textLine[3])), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, "Fall Animation", new Vector2(emptyX, startY + (textSpace * textLine[4])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
-            currentTextColor = Color.White;
-            disableTextColor = Color.Gray;
+            spriteBatch.DrawString(font, "Fall Animation", new Vector2(labelX, startY + (textSpace * textLine[4])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+            onTextColor = Color.White;
+            offTextColor = Color.Gray;
             // The active choice is drawn white and the other grey. Value 0 means OFF.
             if (HighScoreScreen.saveData.config.fallAnimation == 0)
             {
-                currentTextColor = Color.Gray;
-                disableTextColor = Color.White;
+                onTextColor = Color.Gray;
+                offTextColor = Color.White;
             }
-            spriteBatch.DrawString(font, "ON", new Vector2(contentX, startY + (textSpace * textLine[4])), currentTextColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, "OFF", new Vector2(contentX + font.MeasureString("ON").X + 50, startY + (textSpace * textLine[4])), disableTextColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, "Exit", new Vector2(emptyX, startY + (textSpace * textLine[5])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, "ON", new Vector2(contentX, startY + (textSpace * textLine[4])), onTextColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, "OFF", new Vector2(contentX + font.MeasureString("ON").X + 50, startY + (textSpace * textLine[4])), offTextColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, "Exit", new Vector2(labelX, startY + (textSpace * textLine[5])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
 
 
             spriteBatch.DrawString(font14px, "Version " + this.version, new Vector2(contentX + 200, startY + (textSpace * textLine[6])), Color.LightBlue, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
