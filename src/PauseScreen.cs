@@ -120,14 +120,14 @@ namespace Quarriers
             {
                 if (screen is GameplayScreen)
                 {                        
-                        var gsc=screen as GameplayScreen;
+                        var gameplayScreen=screen as GameplayScreen;
                         if (difficulty == DifficultyMode.Tutorial)
                         {
-                            gsc.ReplayTutorial();
+                            gameplayScreen.ReplayTutorial();
                         }
                         else
                         {
-                            gsc.Replay();
+                            gameplayScreen.Replay();
                         }
                 }
                 else
@@ -163,9 +163,9 @@ namespace Quarriers
 
         public override void Draw(GameTime gameTime)
         {
-            float w = (float)(ScreenManager.GraphicsDevice.Viewport.Width / 2);
+            float centerX = (float)(ScreenManager.GraphicsDevice.Viewport.Width / 2);
 
-            float h = (float)(ScreenManager.GraphicsDevice.Viewport.Height / 2);
+            float centerY = (float)(ScreenManager.GraphicsDevice.Viewport.Height / 2);
 
             //テキスト矩形の横サイズ・縦サイズ
             int textureWidth = 960;
@@ -176,15 +176,15 @@ namespace Quarriers
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             spriteBatch.Begin();
             //画像の場所（座標）を計算
-            var instructionTexturePositon = new Vector2(
+            var instructionTexturePosition = new Vector2(
                                                          ScreenManager.GraphicsDevice.Viewport.Width / 2 -
                                                          instructionTexture.Width / 2,
-                                                         h
+                                                         centerY
                                                        );
             //画像を描く場所と大きさを計算
             var rectangle = new Rectangle(
                                     160,
-                                    (int)h,
+                                    (int)centerY,
                                     textureWidth,
                                     textureHeight);
 
@@ -202,7 +202,7 @@ namespace Quarriers
                                     font,
                                     text,
                                     new Vector2(
-                                                w - font.MeasureString(text).X / 2.0f,
+                                                centerX - font.MeasureString(text).X / 2.0f,
                                                 150),
                                     Color.White);
 
