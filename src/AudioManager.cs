@@ -277,11 +277,11 @@ namespace Quarriers
         public static void StopSounds()
         {
             // Only instances not already stopped are stopped.
-            foreach (SoundEffectInstance sei in audioManager.soundBank.Values)
+            foreach (SoundEffectInstance instance in audioManager.soundBank.Values)
             {
-                if (sei.State != SoundState.Stopped)
+                if (instance.State != SoundState.Stopped)
                 {
-                    sei.Stop();
+                    instance.Stop();
                 }
             }
         }
@@ -295,17 +295,17 @@ namespace Quarriers
             // touches only sounds in the opposite state.
             SoundState searchState = (resumeSounds) ? SoundState.Paused : SoundState.Playing;
 
-            foreach (SoundEffectInstance sei in audioManager.soundBank.Values)
+            foreach (SoundEffectInstance instance in audioManager.soundBank.Values)
             {
-                if (sei.State == searchState)
+                if (instance.State == searchState)
                 {
                     if (resumeSounds)
                     {
-                        sei.Resume();
+                        instance.Resume();
                     }
                     else
                     {
-                        sei.Pause();
+                        instance.Pause();
                     }
                 }
             }

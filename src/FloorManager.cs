@@ -104,12 +104,12 @@ namespace Quarriers
         {
             floorDic = new Dictionary<FloorIndex, Floor>();
 
-            foreach (XElement fl in doc.Element("Floors").Elements("Floor"))
+            foreach (XElement floorElement in doc.Element("Floors").Elements("Floor"))
             {
-                floorDic.Add((FloorIndex)Enum.Parse(typeof(FloorIndex), fl.Attribute("Index").Value, true),
+                floorDic.Add((FloorIndex)Enum.Parse(typeof(FloorIndex), floorElement.Attribute("Index").Value, true),
                              new Floor { FloorInfo = new string[FloorNum] { 
-							fl.Element("y0").Value,fl.Element("y1").Value,fl.Element("y2").Value,fl.Element("y3").Value,fl.Element("y4").Value,
-                            fl.Element("y5").Value,fl.Element("y6").Value,fl.Element("y7").Value,fl.Element("y8").Value,fl.Element("y9").Value} });
+							floorElement.Element("y0").Value,floorElement.Element("y1").Value,floorElement.Element("y2").Value,floorElement.Element("y3").Value,floorElement.Element("y4").Value,
+                            floorElement.Element("y5").Value,floorElement.Element("y6").Value,floorElement.Element("y7").Value,floorElement.Element("y8").Value,floorElement.Element("y9").Value} });
             }
 
             // Set only after every floor has parsed. A throw leaves it unchanged.
