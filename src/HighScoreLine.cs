@@ -25,7 +25,7 @@ namespace Quarriers
         #endregion
 
 
-        #region Contructor
+        #region Constructor
 
         public HighScoreLine(string name, int score, DifficultyMode difficulty, TimeSpan time)
         {
