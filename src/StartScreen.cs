@@ -24,7 +24,7 @@ namespace Quarriers
 
         Texture2D pressStartTexture;
 
-        PlayerIndex controllingPlayer;
+        PlayerIndex pressingPlayer;
 
         #endregion
 
@@ -55,8 +55,8 @@ namespace Quarriers
         {
             // Start or A on any pad goes to the title menu. The out argument records which pad
             // pressed it.
-            if (input.IsNewButtonPress(Buttons.Start, null, out controllingPlayer) ||
-                input.IsNewButtonPress(Buttons.A, null, out controllingPlayer))
+            if (input.IsNewButtonPress(Buttons.Start, null, out pressingPlayer) ||
+                input.IsNewButtonPress(Buttons.A, null, out pressingPlayer))
             {
                 GoTitleScreen();
                 return;
@@ -71,7 +71,7 @@ namespace Quarriers
 
             // B quits the game, but only while high scores are not yet loaded. Otherwise the check
             // above has already returned.
-            if (input.IsNewButtonPress(Buttons.B, null, out controllingPlayer))
+            if (input.IsNewButtonPress(Buttons.B, null, out pressingPlayer))
             {
                 ScreenManager.Game.Exit();
             }
