@@ -287,8 +287,7 @@ namespace Quarriers
 
         private void OptionMenuEntrySelected(object sender, EventArgs e)
         {
-            PlayerIndexEventArgs pie = ((PlayerIndexEventArgs)e);
-            PlayerIndex playerIndex = pie.PlayerIndex;
+            PlayerIndex playerIndex = ((PlayerIndexEventArgs)e).PlayerIndex;
 
             // Highscores are loaded before the options screen opens, for the controlling player or
             // else player one.
