@@ -34,9 +34,9 @@ namespace Quarriers
 		/// </summary>
 		public ClearInfo()
 		{
-			tutorial = new byte[10];
-			extra = new byte[4];
-			reserve = new byte[9];
+			tutorial = new byte[Constants.tutorialSize];
+			extra = new byte[Constants.extraSize];
+			reserve = new byte[Constants.reserveSize];
 		}
 	}
 
@@ -50,7 +50,7 @@ namespace Quarriers
 			info = new MapInfo();
 			// Holds one map of 2280 bytes, the same size as each map entry in
 			// SaveData.highScoreMap.
-			mapData = new byte[2280];
+			mapData = new byte[Constants.highScoreMapSize];
 		}
 	}
 
@@ -69,10 +69,10 @@ namespace Quarriers
 			// Indexed [2, 4, 5]: five high score lines for each of the 2 by 4 combinations.
 			highScoreLines = new HighScoreLine[2, 4, 5];
 			// One 2280-byte map per high score line, matching the highScoreLines dimensions.
-			highScoreMap = new byte[2, 4, 5, 2280];
-			editData = new byte[3456];
+			highScoreMap = new byte[2, 4, 5, Constants.highScoreMapSize];
+			editData = new byte[Constants.editDataTotalSize];
 			// Eight save slots; the array is allocated but every element starts as null until set.
-			saveMapData = new SaveMapData[8];
+			saveMapData = new SaveMapData[Constants.mapDataSize];
 		}
 	}
 }
