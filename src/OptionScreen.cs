@@ -182,7 +182,7 @@ namespace Quarriers
                     if (HighScoreScreen.saveData.config.seVolume < 5)
                     {
                         HighScoreScreen.saveData.config.seVolume++;
-                        AudioManager.PlaySound("Jump", (int)HighScoreScreen.saveData.config.seVolume);
+                        AudioManager.PlaySound("Jump", HighScoreScreen.saveData.config.seVolume);
                     }
                 }
                 else if (selectIndex == 2)
@@ -192,7 +192,7 @@ namespace Quarriers
                     if (HighScoreScreen.saveData.config.bgmVolume < 5)
                     {
                         HighScoreScreen.saveData.config.bgmVolume++;
-                        AudioManager.PlaySound("warning", (int)HighScoreScreen.saveData.config.bgmVolume);
+                        AudioManager.PlaySound("warning", HighScoreScreen.saveData.config.bgmVolume);
                     }
                 }
                 else if (selectIndex == 3)
@@ -204,7 +204,7 @@ namespace Quarriers
                         HighScoreScreen.saveData.config.bgmNo++;
                         AudioManager.StopSounds();
                         AudioManager.PlaySound(AudioManager.GetBGMName(HighScoreScreen.saveData.config.bgmNo),
-                        (int)HighScoreScreen.saveData.config.bgmVolume);
+                        HighScoreScreen.saveData.config.bgmVolume);
                     }
                 }
                 else if (selectIndex == 4)
@@ -230,7 +230,7 @@ namespace Quarriers
                     if (HighScoreScreen.saveData.config.seVolume > 0)
                     {
                         HighScoreScreen.saveData.config.seVolume--;
-                        AudioManager.PlaySound("Jump", (int)HighScoreScreen.saveData.config.seVolume);
+                        AudioManager.PlaySound("Jump", HighScoreScreen.saveData.config.seVolume);
                     }
                 }
                 else if (selectIndex == 2)
@@ -238,7 +238,7 @@ namespace Quarriers
                     if (HighScoreScreen.saveData.config.bgmVolume > 0)
                     {
                         HighScoreScreen.saveData.config.bgmVolume--;
-                        AudioManager.PlaySound("warning", (int)HighScoreScreen.saveData.config.bgmVolume);
+                        AudioManager.PlaySound("warning", HighScoreScreen.saveData.config.bgmVolume);
                     }
                 }
                 else if (selectIndex == 3)
@@ -248,7 +248,7 @@ namespace Quarriers
                         HighScoreScreen.saveData.config.bgmNo--;
                         AudioManager.StopSounds();
                         AudioManager.PlaySound(AudioManager.GetBGMName(HighScoreScreen.saveData.config.bgmNo),
-                        (int)HighScoreScreen.saveData.config.bgmVolume);
+                        HighScoreScreen.saveData.config.bgmVolume);
                     }
                 }
                 else if (selectIndex == 4)
