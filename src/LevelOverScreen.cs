@@ -43,7 +43,7 @@ namespace Quarriers
                 input.IsNewButtonPress(Buttons.A, ControllingPlayer, out playerIndex) ||
                 input.IsNewButtonPress(Buttons.Start, ControllingPlayer, out playerIndex))
             {
-                StartNewLevelOrExit(input);
+                EnterHighScoreOrExit(input);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Quarriers
             ScreenManager.AddScreen(new MainMenuScreen(), ControllingPlayer);
         }
 
-        void StartNewLevelOrExit(InputState input)
+        void EnterHighScoreOrExit(InputState input)
         {
             int highScoreIndex = -1;
             // A final score of 0 never enters the high-score table.
