@@ -44,8 +44,8 @@ namespace Quarriers
         {
             // No sign-in is attempted; the result is always false, so callers must handle being
             // signed out.
-            bool signedin = false;
-            return signedin;
+            bool signedIn = false;
+            return signedIn;
         }
 
         public static void CreateSession()
