@@ -26,7 +26,7 @@ namespace Quarriers
 
         }
 
-        float feedout = 1.0f;
+        float fadeAlpha = 1.0f;
 
         public override void Update(GameTime gameTime)
         {
@@ -52,7 +52,7 @@ namespace Quarriers
             // Progress from 0 toward 1 over the display time; e.g. 300 ms elapsed of 1200 ms gives
             // 0.25, so the text has risen a quarter of Height and keeps 75% opacity.
             rate = ((float)UpdateTime.Ticks / (float)DispTime.Ticks);
-            feedout = 1.0f - rate;
+            fadeAlpha = 1.0f - rate;
 
             base.Update(gameTime);
         }
@@ -75,7 +75,7 @@ namespace Quarriers
             string point = Point.ToString();
             // The second player's field maps to a different screen position.
             Vector2 displayPosition = gamePlayScreen.GetDisplayPosition(position, isSecond);
-            scaledSpriteBatch.DrawString(Font, point, new Vector2(displayPosition.X, displayPosition.Y - Height * rate), Color.Pink * feedout);
+            scaledSpriteBatch.DrawString(Font, point, new Vector2(displayPosition.X, displayPosition.Y - Height * rate), Color.Pink * fadeAlpha);
             scaledSpriteBatch.End();
             base.Draw(gameTime);
         }

@@ -28,8 +28,8 @@ namespace Quarriers
         /// </summary>
         System.TimeSpan stickRepeatWait = System.TimeSpan.FromSeconds(0.5);
         System.TimeSpan stickRepeatTimer = System.TimeSpan.Zero;
-        float feedout = 1.0f;
-        bool IsFeedout = true;
+        float fadeAlpha = 1.0f;
+        bool isFadingOut = true;
         bool isDispCursor = true;
         /// <summary>
         /// The cursor index stops at inputMax - 1, so a name holds at most 15 characters.
@@ -118,25 +118,25 @@ namespace Quarriers
         {
             if (IsDispCursor)
             {
-                if (IsFeedout)
+                if (isFadingOut)
                 {
-                    // The timer counts down to zero, then back up to cursorInterval, so feedout
+                    // The timer counts down to zero, then back up to cursorInterval, so fadeAlpha
                     // stays between 0 and 1.
                     cursorTimer -= gameTime.ElapsedGameTime;
                     if (cursorTimer <= System.TimeSpan.Zero)
-                        IsFeedout = false;
+                        isFadingOut = false;
 
                 }
                 else
                 {
                     cursorTimer += gameTime.ElapsedGameTime;
                     if (cursorTimer >= cursorInterval)
-                        IsFeedout = true;
+                        isFadingOut = true;
 
                 }
 
                 // Example: 0.25 s left out of 0.5 s gives an alpha of 0.5.
-                feedout = (float)cursorTimer.Ticks / cursorInterval.Ticks;
+                fadeAlpha = (float)cursorTimer.Ticks / cursorInterval.Ticks;
             }
         }
 
@@ -410,7 +410,7 @@ namespace Quarriers
             Vector2 cursorOffset = drawFont.MeasureString(textBeforeCursor) * spriteBatch.ScaleVector;
 
             //カーソルの描画
-            spriteBatch.DrawString(drawFont, "_", new Vector2(position.X + cursorOffset.X, position.Y + 5), Color.White * feedout);
+            spriteBatch.DrawString(drawFont, "_", new Vector2(position.X + cursorOffset.X, position.Y + 5), Color.White * fadeAlpha);
 
             width = inputGuideTexture.Width;
             // The guide image holds two bands stacked vertically. The top band is the default and

@@ -20,7 +20,7 @@ namespace Quarriers
         SpriteFont drawFont;
         string[] drawString = new string[2];
         bool isBackGround;
-        bool IsFeedout;
+        bool isFadingOut;
         public bool IsDispFrame;
         public bool isEnable;
         private PlayerIndex? controllingPlayer;
@@ -34,7 +34,7 @@ namespace Quarriers
         }
         private TimeSpan dispTimer = TimeSpan.Zero;
         private TimeSpan dispInterval = TimeSpan.Zero;
-        private float feedout = 1f;
+        private float fadeAlpha = 1f;
         #endregion
 
 
@@ -69,10 +69,10 @@ namespace Quarriers
         {
             if (dispTimer > TimeSpan.Zero) {
                 dispTimer -= gameTime.ElapsedGameTime;
-                if (IsFeedout) {
+                if (isFadingOut) {
                     // Fades from 1 toward 0 as the timer runs down, e.g. 1.5 s left of a 3 s
                     // interval gives 0.5 alpha.
-                    feedout = (float)dispTimer.Ticks / (float)dispInterval.Ticks;
+                    fadeAlpha = (float)dispTimer.Ticks / (float)dispInterval.Ticks;
                 }
             } else if ((dispInterval > TimeSpan.Zero) && isEnable) {
                 // A timed message switches itself off; an untimed one (interval zero) stays until
@@ -142,7 +142,7 @@ namespace Quarriers
                         Vector2 offset = drawFont.MeasureString(drawString[i]);
                         scaledSpriteBatch.DrawString(drawFont, drawString[i],
                             new Vector2(screenCenterWidth - offset.X / 2, MessagePosition.Y + 30 + (offset.Y * i)),
-                            Color.White * feedout);
+                            Color.White * fadeAlpha);
                     }
                 }
 
@@ -182,7 +182,7 @@ namespace Quarriers
         /// dispTime leaves dispTimer untouched, so a timer left over from an earlier message keeps
         /// running.
         /// </summary>
-        public void SetString(bool enable, string str1, string str2, SpriteFont font, bool backGround, TimeSpan dispTime, bool isFeedout) {
+        public void SetString(bool enable, string str1, string str2, SpriteFont font, bool backGround, TimeSpan dispTime, bool fadeOut) {
             isEnable = enable;
             
             if (isEnable) {
@@ -194,8 +194,8 @@ namespace Quarriers
                 } else {
                     drawString[1] = string.Empty;
                 }
-                IsFeedout = isFeedout;
-                feedout = 1f;
+                isFadingOut = fadeOut;
+                fadeAlpha = 1f;
                 dispInterval = dispTime;
                 if (dispTime != TimeSpan.Zero) {
                     dispTimer = dispTime;
