@@ -91,14 +91,14 @@ namespace Quarriers
             set;
         }
 
-        public Block(Game game, GameplayScreen gamePlayScreen, Texture2D texture, Vector2 position,bool isInBattery,bool isSetLeft,bool isSecond)
+        public Block(Game game, GameplayScreen gamePlayScreen, Texture2D texture, Vector2 position,bool isCutOff,bool noDrop,bool isSecond)
             : base(game, gamePlayScreen)
         {
             this.texture = texture;
             this.position = position;
             this.isDrop = false;
-            this.isCutOff = isInBattery;
-            this.noDrop = isSetLeft;
+            this.isCutOff = isCutOff;
+            this.noDrop = noDrop;
             this.isSecond = isSecond;
 
             // Rocks have no breaking animation and are drawn as fully cut.

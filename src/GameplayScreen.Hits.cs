@@ -17,7 +17,7 @@ namespace Quarriers
         /// </summary>
         private void HandleHitBullet(GameTime gameTime)
         {
-            bool isLeft = false;
+            bool noDrop = false;
 
             // Sized to bullets.Count, but one bullet can be added twice. That happens if it leaves
             // its move window and is also counted later in the same pass, which could overflow the
@@ -68,14 +68,14 @@ namespace Quarriers
                                 //ブロックを減らす
                                 this.floorMatrix[matrixPos.Y, matrixPos.X] = (byte)OrderKind.None;
 
-                                isLeft = false;
+                                noDrop = false;
                                 // Reads the row below without a bounds check. This assumes the dug
                                 // cell is never on the last row. The value 16 sets the block's
-                                // isSetLeft flag.
+                                // noDrop flag.
                                 if (this.floorMatrix[matrixPos.Y + 1, matrixPos.X]
                                     == 16)
                                 {
-                                    isLeft = true;
+                                    noDrop = true;
                                 }
                                 Block block = new Block(
                                     this.ScreenManager.Game,
@@ -83,8 +83,8 @@ namespace Quarriers
                                     this.blockTexture,
                                     new Vector2(matrixPos.X * GameplayScreen.BlockPixel,
                                                 matrixPos.Y * GameplayScreen.BlockPixel),
-                                    isInBattery: false,
-                                    isSetLeft: isLeft,
+                                    isCutOff: false,
+                                    noDrop: noDrop,
                                     isSecond: bullet.IsSecond);
 
                                 this.ScreenManager.Game.Components.Add(block);
@@ -380,8 +380,8 @@ namespace Quarriers
                         texture,
                         new Vector2(matrixPos.X * GameplayScreen.BlockPixel,
                                     (matrixPos.Y - rowOffset) * GameplayScreen.BlockPixel),
-                        isInBattery: true,
-                        isSetLeft: false,
+                        isCutOff: true,
+                        noDrop: false,
                         isSecond: isSecond);
                     this.ScreenManager.Game.Components.Add(block);
                     this.fallenObjects.Add(block);
