@@ -254,7 +254,7 @@ namespace Quarriers
             bool isJumpAllow = true;
             // In the editor, jumping is blocked while the item palette is shown, so the action
             // button does not also jump.
-            if (gameDifficultyLevel == DifficultyMode.Editor && orderlist.IsAppear)
+            if (gameDifficultyLevel == DifficultyMode.Editor && orderList.IsAppear)
             {
                 isJumpAllow = false;
             }
@@ -403,8 +403,8 @@ namespace Quarriers
 
                         // ポジションが変わる前に切り替え
                         player[0].SetStartState();
-                        orderlist.IsAppear = !orderlist.IsAppear;
-                        if (orderlist.IsAppear)
+                        orderList.IsAppear = !orderList.IsAppear;
+                        if (orderList.IsAppear)
                         {
                             // 設定画面に戻る
                             if (player[0].DefaultPoint != Point.Zero)
@@ -472,18 +472,18 @@ namespace Quarriers
             if (isAtStartupCountDown && startScreenTime.Seconds > 0 && this.openingState == OpeningState.Fall)
             {
                 // アニメーションする
-                if (capsuleArrange == 10)
+                if (capsuleOffsetY == 10)
                 {
-                    capsuleArrange = 0;
+                    capsuleOffsetY = 0;
                 }
                 else
                 {
-                    capsuleArrange = 10;
+                    capsuleOffsetY = 10;
                 }
                 
                 Vector2 loc;
                 Viewport viewport = ScreenManager.GraphicsDevice.Viewport; 
-                loc = new Vector2(viewport.Width / 2 , ScreenManager.GraphicsDevice.Viewport.Height - DispLeftUp.Y - capsuleTexture.Height + capsuleArrange);
+                loc = new Vector2(viewport.Width / 2 , ScreenManager.GraphicsDevice.Viewport.Height - DispLeftUp.Y - capsuleTexture.Height + capsuleOffsetY);
 
                 spriteBatch.Draw(capsuleTexture, loc, Color.White); // 魂
             }

@@ -533,7 +533,7 @@ namespace Quarriers
         /// </summary>
         private bool IsBottomBlock(Rectangle rect)//物が橋の下かどうか
         {
-            if (this.gameDifficultyLevel == DifficultyMode.Editor && this.orderlist.IsAppear)
+            if (this.gameDifficultyLevel == DifficultyMode.Editor && this.orderList.IsAppear)
             {
                 return true;
             }
@@ -569,7 +569,7 @@ namespace Quarriers
 
         private bool IsBottomBlockBig(Rectangle rect)
         {
-            if (this.gameDifficultyLevel == DifficultyMode.Editor && this.orderlist.IsAppear)
+            if (this.gameDifficultyLevel == DifficultyMode.Editor && this.orderList.IsAppear)
             {
                 return true;
             }

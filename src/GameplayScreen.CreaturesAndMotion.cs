@@ -146,7 +146,7 @@ namespace Quarriers
 
         void LoadTextures()
         {
-            linePoint1 = ScreenManager.Game.Content.Load<Texture2D>(@"Textures/LineWhite1");
+            lineTexture = ScreenManager.Game.Content.Load<Texture2D>(@"Textures/LineWhite1");
 
             if (gameDifficultyLevel == DifficultyMode.Beta)
                 background = ScreenManager.Game.Content.Load<Texture2D>(@"Textures/Backgrounds/BackGroundBeta");
@@ -165,8 +165,8 @@ namespace Quarriers
             fontMenuJpn = ScreenManager.Game.Content.Load<SpriteFont>(@"Fonts/MenuFontJpn");
 
             font36px = ScreenManager.Game.Content.Load<SpriteFont>(@"Fonts/GameScreenFont36px");
-            message = ScreenManager.Game.Content.Load<Texture2D>(@"Textures/Message");
-            itemlistTexture = ScreenManager.Game.Content.Load<Texture2D>(@"Textures/ItemList");
+            messageTexture = ScreenManager.Game.Content.Load<Texture2D>(@"Textures/Message");
+            itemListTexture = ScreenManager.Game.Content.Load<Texture2D>(@"Textures/ItemList");
             bulletTexture = ScreenManager.Game.Content.Load<Texture2D>(@"Textures/Bullet");
             fireBallTexture = ScreenManager.Game.Content.Load<Texture2D>(@"Textures/FireBall");
             energyTexture = ScreenManager.Game.Content.Load<Texture2D>(@"Textures/Energy");
@@ -229,7 +229,7 @@ namespace Quarriers
             #region preProcess
             bool isOrderListShown = false;
 
-            if (gameDifficultyLevel == DifficultyMode.Editor && orderlist.IsAppear)
+            if (gameDifficultyLevel == DifficultyMode.Editor && orderList.IsAppear)
                 isOrderListShown = true;
 
 
@@ -295,7 +295,7 @@ namespace Quarriers
                 {
                     float sign = 0;
                     bool isDragEnabled = true;
-                    if (gameDifficultyLevel == DifficultyMode.Editor && orderlist.IsAppear)
+                    if (gameDifficultyLevel == DifficultyMode.Editor && orderList.IsAppear)
                         isDragEnabled = false;
                     if (isLeftButtonDown)//ドラッグした場所に移動
                     {
@@ -543,7 +543,7 @@ namespace Quarriers
             if (point.Y < 1 || 11 <= point.Y)
                 return;
 
-            OrderKind kind = orderlist.GetCurItemKind();
+            OrderKind kind = orderList.GetCurItemKind();
 
             if (kind == OrderKind.Increase)
             {

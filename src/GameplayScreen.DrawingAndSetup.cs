@@ -230,7 +230,7 @@ namespace Quarriers
 			lineDrawArea.Width = (int)(length);
 			lineDrawArea.Height = lineWidth;
 
-			spriteBatch.Draw(linePoint1, lineDrawArea,lineSrcArea, lineColor,(float)angle, lineCenter,SpriteEffects.None, 0.0f);
+			spriteBatch.Draw(lineTexture, lineDrawArea,lineSrcArea, lineColor,(float)angle, lineCenter,SpriteEffects.None, 0.0f);
 			
 
 			return angle;
@@ -504,22 +504,22 @@ namespace Quarriers
 				FrameSize = 1;
 				MaxBlockSizeY = 13;
 
-				orderlist = new OrderList(ScreenManager.Game, this, itemlistTexture, DispLeftUp);
-				orderlist.DrawOrder =12000;
-				orderlist.Add(OrderKind.Player); 
-				orderlist.Add(OrderKind.Teleporter);
-				orderlist.Add(OrderKind.Battery);
-				orderlist.Add(OrderKind.Energy);
-				orderlist.Add(OrderKind.Monster);
-				orderlist.Add(OrderKind.Block);
-				orderlist.Add(OrderKind.HardBlock);
-				orderlist.Add(OrderKind.None);
-				orderlist.Add(OrderKind.Rock);
-				orderlist.Add(OrderKind.Increase);
-				orderlist.IsAppear = true;
+				orderList = new OrderList(ScreenManager.Game, this, itemListTexture, DispLeftUp);
+				orderList.DrawOrder =12000;
+				orderList.Add(OrderKind.Player); 
+				orderList.Add(OrderKind.Teleporter);
+				orderList.Add(OrderKind.Battery);
+				orderList.Add(OrderKind.Energy);
+				orderList.Add(OrderKind.Monster);
+				orderList.Add(OrderKind.Block);
+				orderList.Add(OrderKind.HardBlock);
+				orderList.Add(OrderKind.None);
+				orderList.Add(OrderKind.Rock);
+				orderList.Add(OrderKind.Increase);
+				orderList.IsAppear = true;
 
 				IsDispInformation[0] = true;
-				ScreenManager.Game.Components.Add(orderlist);
+				ScreenManager.Game.Components.Add(orderList);
 			}
 			else if (gameDifficultyLevel == DifficultyMode.Tutorial)
 			{

@@ -898,7 +898,7 @@ namespace Quarriers
             }
 
             // The guide sheet is drawn in the editor, and in the tutorial before Floor6. The
-            // editor texture holds two stacked halves, and the lower half is shown while orderlist
+            // editor texture holds two stacked halves, and the lower half is shown while orderList
             // is hidden; the tutorial texture is drawn whole.
             if (gameDifficultyLevel == DifficultyMode.Editor || (gameDifficultyLevel == DifficultyMode.Tutorial && FloorManager.floorIndex < FloorIndex.Monster3))
             {
@@ -913,7 +913,7 @@ namespace Quarriers
 
                 int sourceY = 0;
 
-                if (gameDifficultyLevel == DifficultyMode.Editor && orderlist != null && !orderlist.IsAppear)
+                if (gameDifficultyLevel == DifficultyMode.Editor && orderList != null && !orderList.IsAppear)
                 {
                     sourceY = height;
                 }

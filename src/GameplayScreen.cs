@@ -19,13 +19,13 @@ namespace Quarriers
         SpriteFont font36px;
 
         Texture2D background, baseBackGround;
-        Texture2D message;
+        Texture2D messageTexture;
 
-        Texture2D itemlistTexture, bulletTexture, fireBallTexture, energyTexture;
+        Texture2D itemListTexture, bulletTexture, fireBallTexture, energyTexture;
         Texture2D monsterGTexture, monsterYTexture, monsterRTexture;
         Texture2D bossWingTexture, bossBigTexture, bossTurretTexture;
         Texture2D blockTexture, rockTexture, fragmentsTexture, lifeTexture;
-        Texture2D healthTexture, linePoint1, teleporterTexture;
+        Texture2D healthTexture, lineTexture, teleporterTexture;
         Texture2D batteryTexture, gunTexture, scaleTexture, playerTexture;
         Texture2D informationTexture, signalTexture, capsuleTexture;
         Texture2D editGuideTexture, howToPlayGuideTexture;
@@ -74,7 +74,7 @@ namespace Quarriers
         TimeSpan startScreenTime;
         TimeSpan remainingTime;
 
-        OrderList orderlist;
+        OrderList orderList;
         public List<Energy> energyList = new List<Energy>();
         List<TexturedDrawableGameComponent> Intersects = new List<TexturedDrawableGameComponent>();
         public List<TexturedDrawableGameComponent> fallenObjects = new List<TexturedDrawableGameComponent>();
@@ -143,7 +143,7 @@ namespace Quarriers
         int MaxBlockSizeY = 240;
         public Vector2[] MapLeftUp = new Vector2[2];
 
-        float capsuleArrange = 10f;
+        float capsuleOffsetY = 10f;
         OpeningState openingState = OpeningState.Fall;
  
         #region 方向や位置など
@@ -373,7 +373,7 @@ namespace Quarriers
                     {
                         // In the editor with the menu open, pause leaves for the loading screen
                         // instead of pausing. Once the level has ended, pause does nothing.
-                        if (gameDifficultyLevel == DifficultyMode.Editor && orderlist.IsAppear)
+                        if (gameDifficultyLevel == DifficultyMode.Editor && orderList.IsAppear)
                         {
                             GoToLoadingAndInstructionScreen();
                         }
@@ -474,8 +474,8 @@ namespace Quarriers
             {
                 if (input.IsNewKeyPress(Keys.E, ControllingPlayer, out playerIndexResult) || input.IsNewButtonPress(Buttons.Y, ControllingPlayer, out playerIndexResult))
                 {
-                    orderlist.IsAppear = !orderlist.IsAppear;
-                    if (orderlist.IsAppear)
+                    orderList.IsAppear = !orderList.IsAppear;
+                    if (orderList.IsAppear)
                     {
                         // Opening the edit menu sends the player back to the start point, shows
                         // the edit matrix, and clears any finished-level state, so editing always
@@ -500,7 +500,7 @@ namespace Quarriers
                         }
                     }
                 }
-                if (orderlist.IsAppear && !isInputBox)
+                if (orderList.IsAppear && !isInputBox)
                 {
                     if (input.IsNewKeyPress(Keys.N, ControllingPlayer, out playerIndexResult) || input.IsNewButtonPress(Buttons.X, ControllingPlayer, out playerIndexResult))
                     {
@@ -509,9 +509,9 @@ namespace Quarriers
                 }
                 if (!isInputBox)
                 {
-                    if (orderlist.IsAppear)
+                    if (orderList.IsAppear)
                     {
-                        Point result = orderlist.HandleInput(input, ControllingPlayer);
+                        Point result = orderList.HandleInput(input, ControllingPlayer);
                         if (result != Point.Zero)
                         {
                             PutEditItem(input, result);
@@ -589,7 +589,7 @@ namespace Quarriers
                 }
                 isLeftButtonDown = true;
                 bool isInEditOrder = false;
-                if (orderlist != null && orderlist.IsAppear)
+                if (orderList != null && orderList.IsAppear)
                 {
                     isInEditOrder = true;
                 }
@@ -625,7 +625,7 @@ namespace Quarriers
                 if (isLeftButtonDown)
                 {
                     isLeftButtonDown = false;
-                    if (gameDifficultyLevel == DifficultyMode.Editor && orderlist.IsAppear)
+                    if (gameDifficultyLevel == DifficultyMode.Editor && orderList.IsAppear)
                     {
                         PutEditItem(input);
                     }

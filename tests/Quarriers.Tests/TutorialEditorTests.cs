@@ -89,7 +89,7 @@ namespace Quarriers.Tests
             game.WaitFor<LoadingAndInstructionScreen>();
             game.Press(Keys.Enter);
             GameplayScreen play = game.WaitFor<GameplayScreen>();
-            OrderList palette = GameFixture.Field<OrderList>(play, "orderlist");
+            OrderList palette = GameFixture.Field<OrderList>(play, "orderList");
 
             game.Press(Keys.LeftShift);
             Assert.Equal(OrderKind.Player, palette.GetCurItemKind());
