@@ -94,7 +94,7 @@ namespace Quarriers
         }
 
         //コンストラクタ
-        public Bullet(Game game, GameplayScreen gamePlayScreen, Texture2D texture, Vector2 position, Vector2 kakudo, Creature who, bool isSecond)
+        public Bullet(Game game, GameplayScreen gamePlayScreen, Texture2D texture, Vector2 position, Vector2 directionVector, Creature who, bool isSecond)
             : base(game, gamePlayScreen)
         {
             this.texture = texture;
@@ -106,34 +106,34 @@ namespace Quarriers
             double speed = 10.0; //弾の速さ
 
             // x,Yのいずれかにベロシティをかける
-            if (kakudo.Y != 0)
+            if (directionVector.Y != 0)
             {
-                // myu is the Y part of a vector of length speed along kakudo: |speed*Y| /
-                // |kakudo|. For kakudo (3, -4), myu = sqrt(100*16/25) = 8.
-                double myu = Math.Sqrt(speed * speed * kakudo.Y * kakudo.Y / (kakudo.X * kakudo.X + kakudo.Y * kakudo.Y));
-                // The X part keeps the same X:Y ratio. For (3, -4), villa = 3*8/-4 = -6.
-                double villa = kakudo.X * myu / kakudo.Y;
+                // velocityY is the Y part of a vector of length speed along directionVector: |speed*Y| /
+                // |directionVector|. For directionVector (3, -4), velocityY = sqrt(100*16/25) = 8.
+                double velocityY = Math.Sqrt(speed * speed * directionVector.Y * directionVector.Y / (directionVector.X * directionVector.X + directionVector.Y * directionVector.Y));
+                // The X part keeps the same X:Y ratio. For (3, -4), velocityX = 3*8/-4 = -6.
+                double velocityX = directionVector.X * velocityY / directionVector.Y;
 
                 // The root and the division can leave either part with the wrong sign, so each one
-                // is forced to the sign of kakudo. (3, -4) ends as (6, -8), which has length 10.
-                if (kakudo.X < 0 && villa > 0 || kakudo.X > 0 && villa < 0)
+                // is forced to the sign of directionVector. (3, -4) ends as (6, -8), which has length 10.
+                if (directionVector.X < 0 && velocityX > 0 || directionVector.X > 0 && velocityX < 0)
                 {
-                    villa = villa * -1;
+                    velocityX = velocityX * -1;
                 }
 
-                if (kakudo.Y < 0 && myu > 0 || kakudo.Y > 0 && myu < 0)
+                if (directionVector.Y < 0 && velocityY > 0 || directionVector.Y > 0 && velocityY < 0)
                 {
-                    myu = myu * -1;
+                    velocityY = velocityY * -1;
                 }
 
-                velocity = new Vector2((float)villa, (float)myu);
+                velocity = new Vector2((float)velocityX, (float)velocityY);
             }
             else
             {
                 // With no Y part the vector is only scaled, not normalized, so the speed is 5
-                // times |kakudo.X|. (2, 0) gives (10, 0), and a zero kakudo leaves the bullet
+                // times |directionVector.X|. (2, 0) gives (10, 0), and a zero directionVector leaves the bullet
                 // still.
-                velocity = kakudo * 5f;
+                velocity = directionVector * 5f;
             }
         }
 

@@ -407,13 +407,13 @@ namespace Quarriers
 				// Integer steps on the 48x48 bounds: height 48/10*5 = 20, width 48/10*8 = 32. The
 				// offsets (48-20)/2 = 14 and (48-32)/2 = 8 give a centred box of (X+8, Y+14, 32,
 				// 20).
-				var hight = rect.Height / 10 * 5;
+				var height = rect.Height / 10 * 5;
 				var width = rect.Width / 10 * 8;
-				// xDif comes from the height and is applied to Y, and yDif comes from the width
+				// yOffset comes from the height and is applied to Y, and xOffset comes from the width
 				// and is applied to X. Each therefore centres its own axis.
-				var xDif = (rect.Height - hight) / 2;
-				var yDif = (rect.Width - width) / 2;
-				var newRect = new Rectangle(rect.X + yDif, rect.Y + xDif, width, hight);
+				var yOffset = (rect.Height - height) / 2;
+				var xOffset = (rect.Width - width) / 2;
+				var newRect = new Rectangle(rect.X + xOffset, rect.Y + yOffset, width, height);
 				return newRect;
 			}
 		}
@@ -666,23 +666,23 @@ namespace Quarriers
             // Puts the num detour points just before the current target index, so the next target
             // becomes the first detour. The route then continues to its old target. detourPos must
             // hold at least num entries.
-            Vector2[] rePosition = new Vector2[routine.positionNum + num];
-            int reCount = 0;
+            Vector2[] newPositions = new Vector2[routine.positionNum + num];
+            int newCount = 0;
             for (int i = 0; i < routine.positionNum; i++)
             {
                 if (routine.targetPosition == i) {
                     for (int j = 0; j < num; j++)
                     {
-                        rePosition[reCount] = detourPos[j];
-                        reCount++;
+                        newPositions[newCount] = detourPos[j];
+                        newCount++;
                     }
                 }
-                rePosition[reCount] = routine.position[i];
-                reCount++;
+                newPositions[newCount] = routine.position[i];
+                newCount++;
             }
 
-            routine.positionNum = reCount;
-            routine.position = rePosition;
+            routine.positionNum = newCount;
+            routine.position = newPositions;
 
             // Returns the step toward the new current target at unit speed. It does not use the
             // creature's run speed.
@@ -734,7 +734,7 @@ namespace Quarriers
 
 			Vector2 orig = new Vector2(0.0f, 0.0f);
 
-			var anyNo = 0.0f;
+			var dispScale = 0.0f;
 			float drawRotation = 0.0f;
 
 			// 向きを変更する。
@@ -754,7 +754,7 @@ namespace Quarriers
                 this.nextDirection = this.newDirection;
             }
 
-			var dispCenter = GetDispPosition(0, anyNo, isSecond);
+			var dispCenter = GetDispPosition(0, dispScale, isSecond);
             float scale = gamePlayScreen.safeScale.X * gamePlayScreen.DispScale.X;
 			if (IsInScreen(50.0f))
             {
@@ -897,7 +897,7 @@ namespace Quarriers
 
 		public bool IsHideEnemy(Vector2 eyePos, Vector2 objectPos, List<Creature> enemyList)
 		{
-			bool checker = false;
+			bool isHidden = false;
 			foreach( Creature creature in enemyList )
 			{
 				// Neither this creature nor dead ones can block sight.
@@ -905,15 +905,15 @@ namespace Quarriers
 				{
 					if( creature.IsHide(eyePos, objectPos) )
 					{
-						checker = true;
+						isHidden = true;
 						break;
 					}
 				}
 			}
-			return checker;
+			return isHidden;
 		}
 
-		public virtual bool isEnableChechFound()
+		public virtual bool isEnableCheckFound()
 		{
 			if (GetState() == CreatureState.Dead || GetState() == CreatureState.Attack)
 			{

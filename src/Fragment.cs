@@ -77,19 +77,19 @@ namespace Quarriers
                 new Vector2(position.X,position.Y+tileWidth * 2),
                 new Vector2(position.X+tileWidth,position.Y+tileWidth * 2),
             };
-            int minSpeed = 30;
+            int horizontalSpeedBound = 30;
             // These are exclusive upper bounds of Random.Next, so vertical speed is 1..2 (1..3 for
             // FireBall) and horizontal 0.1..2.9 (0.1..2.8).
-            int maxSpeed = 3;
+            int verticalSpeedBound = 3;
             if (fragmentKind == FragmentKind.FireBall) {
-                minSpeed = 29;
-                maxSpeed = 4;
+                horizontalSpeedBound = 29;
+                verticalSpeedBound = 4;
             }
             fragmentsSpeed = new Vector2[]{
-                new Vector2(-0.1f * random.Next(1, minSpeed), -1 * random.Next(1, maxSpeed)),
-                new Vector2(0.1f * random.Next(1, minSpeed), -1 * random.Next(1, maxSpeed)),
-                new Vector2(-0.1f * random.Next(1, minSpeed), -1 * random.Next(1, maxSpeed)),
-                new Vector2(0.1f * random.Next(1, minSpeed), -1 * random.Next(1, maxSpeed)),
+                new Vector2(-0.1f * random.Next(1, horizontalSpeedBound), -1 * random.Next(1, verticalSpeedBound)),
+                new Vector2(0.1f * random.Next(1, horizontalSpeedBound), -1 * random.Next(1, verticalSpeedBound)),
+                new Vector2(-0.1f * random.Next(1, horizontalSpeedBound), -1 * random.Next(1, verticalSpeedBound)),
+                new Vector2(0.1f * random.Next(1, horizontalSpeedBound), -1 * random.Next(1, verticalSpeedBound)),
             };
             fragmentsRotation = new float[]{
                 MathHelper.ToRadians(0),
@@ -117,12 +117,12 @@ namespace Quarriers
                 return;
             }
             //経過時間を200分の一秒分のfloatに変換する
-            float elapseTime = (float)lifeTime.TotalMilliseconds / 200f;
+            float elapsedTime = (float)lifeTime.TotalMilliseconds / 200f;
             //エフェクトの破片を再座標を移動
             for (int i = 0; i < 4; i++) {
                 fragmentsPosition[i].X = fragmentsPosition[i].X + fragmentsSpeed[i].X;
                 // Y moves by speed*t minus 2*t², so pieces rise at first and fall as t grows.
-                fragmentsPosition[i].Y = fragmentsPosition[i].Y - ((fragmentsSpeed[i].Y * elapseTime) - ((2 * elapseTime) * elapseTime));
+                fragmentsPosition[i].Y = fragmentsPosition[i].Y - ((fragmentsSpeed[i].Y * elapsedTime) - ((2 * elapsedTime) * elapsedTime));
             }
             base.Update(gameTime);
         }

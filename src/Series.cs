@@ -113,8 +113,8 @@ namespace Quarriers
 
             // LastX starts from the horizontal offset to the first target, measured from the
             // Bounds centre rather than from position.
-            var vr = routine.GetTargetVector() - Bounds.Center.GetVector();
-            LastX = vr.X;
+            var toTarget = routine.GetTargetVector() - Bounds.Center.GetVector();
+            LastX = toTarget.X;
             this.bossKind = bossKind;
         }
 
@@ -145,7 +145,7 @@ namespace Quarriers
                 return;
             }
 
-            bool isNext = false;
+            bool hasArrived = false;
 
             // A stationary monster only advances its quarrying and falling. It returns before the
             // state machine runs; a crushed one goes on to its removal below.
@@ -276,18 +276,18 @@ namespace Quarriers
 
                 var bound = Bounds;
 
-                var vector = bound.Center.GetVector();
+                var center = bound.Center.GetVector();
 
-                DistanceFromTarget = Vector2.Distance(TargetVector, vector);
+                DistanceFromTarget = Vector2.Distance(TargetVector, center);
                 // A 5-pixel tolerance decides when the current waypoint counts as reached.
                 if (DistanceFromTarget <= 5)
                 {
-                    isNext = true;
+                    hasArrived = true;
                 }
 
                 if (GetState() == CreatureState.Chase)
                 {
-                    if (isNext)
+                    if (hasArrived)
                     {
                         WalkingDirection targetJumpDirection =  WalkingDirection.None;
                         // Only Red monsters jump gaps while chasing. A successful jump keeps the
@@ -317,7 +317,7 @@ namespace Quarriers
                 }
                 else if (GetState() == CreatureState.Caution)
                 {
-                    if (isNext)
+                    if (hasArrived)
                     {
                         if (!routine.NextPosition())
                         {
@@ -611,7 +611,7 @@ namespace Quarriers
         /// </summary>
         public bool FoundPlayer()
         {
-            bool retFlg = false;
+            bool canSee = false;
 
             //プレイヤとの距離が500以下であれば
             if (DistanceFromPlayer <= 500.0f)
@@ -631,30 +631,30 @@ namespace Quarriers
                 Vector2 tinyVector = new Vector2(bossToPlayerVector.X / count, bossToPlayerVector.Y / count);
 
                 //ボスの位置を取得
-                Vector2 test = position;
+                Vector2 probe = position;
 
                 //視認できる状態に設定
-                retFlg = true;
+                canSee = true;
 
                 //ボスからプレイヤまでにブロックがあるかどうか
                 for (int i = 0; i < count; i++)
                 {
                     //tinyVector分ずつ進める
-                    test += tinyVector;
+                    probe += tinyVector;
 
                     //そこに何かあれば見えない
-                    OrderKind ok = gamePlayScreen.GetBlockKind(test);
+                    OrderKind blockKind = gamePlayScreen.GetBlockKind(probe);
                     // Any block other than the two empty kinds on the sampled path blocks the line
                     // of sight.
-                    if (ok != OrderKind.None && ok != OrderKind.NonePattern)
+                    if (blockKind != OrderKind.None && blockKind != OrderKind.NonePattern)
                     {
-                        retFlg = false;
+                        canSee = false;
                         break;
                     }
                 }
             }
 
-            return retFlg;
+            return canSee;
         }
 
         public override void Quarrying()
@@ -787,35 +787,35 @@ namespace Quarriers
         /// </summary>
         protected WalkingDirection CheckJump()
         {
-            WalkingDirection direction = WalkingDirection.None;
-            Point p = gamePlayScreen.GetBlockPoint(playerCenterVector);
-            Point b = gamePlayScreen.GetBlockPoint(position);
+            WalkingDirection jumpDirection = WalkingDirection.None;
+            Point playerBlock = gamePlayScreen.GetBlockPoint(playerCenterVector);
+            Point ownBlock = gamePlayScreen.GetBlockPoint(position);
 
             //プレイヤーが右側
-            if (b.X < p.X)
+            if (ownBlock.X < playerBlock.X)
             {
-                if (gamePlayScreen.GetBlockKind(b.X + 1, p.Y + 1) == BlockKind.BlockKindNone 
-                    && gamePlayScreen.GetBlockKind(b.X + 2, p.Y + 1) != BlockKind.BlockKindNone 
-                    && gamePlayScreen.GetBlockKind(b.X + 1, p.Y - 1) == BlockKind.BlockKindNone
-                    && gamePlayScreen.GetBlockKind(b.X + 2, p.Y-1) == BlockKind.BlockKindNone
-                    && gamePlayScreen.GetBlockKind(b.X + 2, p.Y ) == BlockKind.BlockKindNone)
+                if (gamePlayScreen.GetBlockKind(ownBlock.X + 1, playerBlock.Y + 1) == BlockKind.BlockKindNone 
+                    && gamePlayScreen.GetBlockKind(ownBlock.X + 2, playerBlock.Y + 1) != BlockKind.BlockKindNone 
+                    && gamePlayScreen.GetBlockKind(ownBlock.X + 1, playerBlock.Y - 1) == BlockKind.BlockKindNone
+                    && gamePlayScreen.GetBlockKind(ownBlock.X + 2, playerBlock.Y-1) == BlockKind.BlockKindNone
+                    && gamePlayScreen.GetBlockKind(ownBlock.X + 2, playerBlock.Y ) == BlockKind.BlockKindNone)
                 {
-                    direction = WalkingDirection.Right;
+                    jumpDirection = WalkingDirection.Right;
                 }
             }
             else
             {
-                if (gamePlayScreen.GetBlockKind(b.X, p.Y + 1) == BlockKind.BlockKindNone 
-                    && gamePlayScreen.GetBlockKind(b.X - 1, p.Y + 1) != BlockKind.BlockKindNone 
-                    && gamePlayScreen.GetBlockKind(b.X, p.Y - 1) == BlockKind.BlockKindNone
-                    && gamePlayScreen.GetBlockKind(b.X - 1, p.Y-1) == BlockKind.BlockKindNone
-                    && gamePlayScreen.GetBlockKind(b.X - 1, p.Y ) == BlockKind.BlockKindNone)
+                if (gamePlayScreen.GetBlockKind(ownBlock.X, playerBlock.Y + 1) == BlockKind.BlockKindNone 
+                    && gamePlayScreen.GetBlockKind(ownBlock.X - 1, playerBlock.Y + 1) != BlockKind.BlockKindNone 
+                    && gamePlayScreen.GetBlockKind(ownBlock.X, playerBlock.Y - 1) == BlockKind.BlockKindNone
+                    && gamePlayScreen.GetBlockKind(ownBlock.X - 1, playerBlock.Y-1) == BlockKind.BlockKindNone
+                    && gamePlayScreen.GetBlockKind(ownBlock.X - 1, playerBlock.Y ) == BlockKind.BlockKindNone)
                 {
-                    direction = WalkingDirection.Left;
+                    jumpDirection = WalkingDirection.Left;
                 }
             }
 
-            return direction;
+            return jumpDirection;
         }
 
         public void Jump(float speedy, WalkingDirection direction)
@@ -880,13 +880,13 @@ namespace Quarriers
 
 
     /// <summary>
-    /// Projectile moving at a fixed speed of 5 pixels per frame in the direction kakudo.
+    /// Projectile moving at a fixed speed of 5 pixels per frame along directionVector.
     /// </summary>
     class FireBall : Bullet
     {
 
-        public FireBall(Game game, GameplayScreen gamePlayScreen, Texture2D texture, Vector2 position, Vector2 kakudo, Creature who)
-            : base(game, gamePlayScreen, texture, position, kakudo, who, false)
+        public FireBall(Game game, GameplayScreen gamePlayScreen, Texture2D texture, Vector2 position, Vector2 directionVector, Creature who)
+            : base(game, gamePlayScreen, texture, position, directionVector, who, false)
         {
             this.texture = texture;
             this.position = position;
@@ -897,18 +897,18 @@ namespace Quarriers
            
             double r = 5;
 
-            // Normalises kakudo to length r. For (3,4): ny = sqrt(25*16/25) = 4, nx = 3*4/4 = 3.
+            // Normalises directionVector to length r. For (3,4): ny = sqrt(25*16/25) = 4, nx = 3*4/4 = 3.
             // The sign fixes restore the quadrant that the square root loses.
-            if (kakudo.Y != 0)
+            if (directionVector.Y != 0)
             {
-                double ny = Math.Sqrt(r * r * kakudo.Y * kakudo.Y / ((kakudo.X * kakudo.X) + (kakudo.Y * kakudo.Y)));
-                double nx = kakudo.X * ny / (kakudo.Y);
+                double ny = Math.Sqrt(r * r * directionVector.Y * directionVector.Y / ((directionVector.X * directionVector.X) + (directionVector.Y * directionVector.Y)));
+                double nx = directionVector.X * ny / (directionVector.Y);
 
-                if ((kakudo.X < 0 && nx > 0) || (kakudo.X > 0 && nx < 0))
+                if ((directionVector.X < 0 && nx > 0) || (directionVector.X > 0 && nx < 0))
                 {
                     nx *= -1;
                 }
-                if ((kakudo.Y < 0 && ny > 0) || (kakudo.Y > 0 && ny < 0))
+                if ((directionVector.Y < 0 && ny > 0) || (directionVector.Y > 0 && ny < 0))
                 {
                     ny *= -1;
                 }
@@ -916,9 +916,9 @@ namespace Quarriers
             }
             else
             {
-                // Horizontal case: kakudo is scaled without normalising, so it is expected to be
+                // Horizontal case: directionVector is scaled without normalising, so it is expected to be
                 // (±1, 0).
-                velocity = kakudo * 5;
+                velocity = directionVector * 5;
 
             }
         }
