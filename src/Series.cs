@@ -621,7 +621,7 @@ namespace Quarriers
 
                 //ボスからプレイヤの位置へのベクトルの長さ
                 float bossToPlayerLength = (float)Math.Sqrt(
-                    (double)(bossToPlayerVector.X * bossToPlayerVector.X +
+                    (bossToPlayerVector.X * bossToPlayerVector.X +
                     bossToPlayerVector.Y * bossToPlayerVector.Y));
 
                 //ボスで24の長さのベクトルを作る。
