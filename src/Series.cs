@@ -755,7 +755,7 @@ namespace Quarriers
                 }
                 // Moving right, the stop point is the right edge of column x, i.e. (x+1)*48. For x
                 // = 3 that is 192.
-                vecs[0] = new Vector2((x + 1) * 48, this.Bounds.Center.Y);
+                vecs[0] = new Vector2((x + 1) * GameConstants.BlockPixel, this.Bounds.Center.Y);
                 routine = new Routine(vecs, 1, RoutineType.RoutineTypeOnce);
                 SetState(CreatureState.Chase);
             }
@@ -774,7 +774,7 @@ namespace Quarriers
                     }
                 }
                 // Moving left, the stop point is the left edge of column x, x*48.
-                vecs[0] = new Vector2((x) * 48, this.Bounds.Center.Y);
+                vecs[0] = new Vector2((x) * GameConstants.BlockPixel, this.Bounds.Center.Y);
                 routine = new Routine(vecs, 1, RoutineType.RoutineTypeOnce);
                 SetState(CreatureState.Chase);
             }
