@@ -33,13 +33,13 @@ namespace Quarriers
             get { return new Rectangle(Bounds.X, Bounds.Y +((int) (Bounds.Height*0.3f)), Bounds.Width, Bounds.Height - ((int)(Bounds.Height*0.3f))); }
         }
 
-        TimeSpan QuarryingFrameTimer = TimeSpan.FromSeconds(0.2);
+        TimeSpan QuarryingFrameInterval = TimeSpan.FromSeconds(0.2);
         TimeSpan GrowingTimer = TimeSpan.Zero;
 
-        protected TimeSpan killedFrameTimer = TimeSpan.FromMilliseconds(70);
+        protected TimeSpan killedFrameInterval = TimeSpan.FromMilliseconds(70);
         protected TimeSpan killedTimer = TimeSpan.FromMilliseconds(500);
 
-        const float noiseLength = 1000; 
+        const float audibleDistance = 1000; 
 
         protected int BreakDownStep = 0;
         protected int BreakDownStepMax = 4;
@@ -422,7 +422,7 @@ namespace Quarriers
                             SetFrameInterval(TimeSpan.FromSeconds(0.6));
                             energyRect = Rectangle.Empty;
 
-                            if (DistanceFromPlayer < noiseLength)AudioManager.PlaySound("Growing");
+                            if (DistanceFromPlayer < audibleDistance)AudioManager.PlaySound("Growing");
                         }
                     }
                     if (GrowingTimer > TimeSpan.Zero)
@@ -550,7 +550,7 @@ namespace Quarriers
         {
             animationState = AnimationState.Crushed;
             PlayFromFrameIndex(8, 5, false);
-            SetFrameInterval(killedFrameTimer);
+            SetFrameInterval(killedFrameInterval);
             isKilled = true;
             AudioManager.PlaySound("CrushMonster");
 
@@ -664,7 +664,7 @@ namespace Quarriers
 
             PlayFromFrameIndex(16, 5, false);
 
-            SetFrameInterval(QuarryingFrameTimer);
+            SetFrameInterval(QuarryingFrameInterval);
 
             isQuarrying = true;
 
@@ -705,7 +705,7 @@ namespace Quarriers
 
                 this.energyRect = rect;
 
-                if (DistanceFromPlayer < noiseLength) AudioManager.PlaySound("Attack");
+                if (DistanceFromPlayer < audibleDistance) AudioManager.PlaySound("Attack");
 
                 return true;
             }
