@@ -161,10 +161,10 @@ namespace Quarriers
 
         public void HitObject(Rectangle rect)
         {
-            Vector2 velocity = GetVelocity(direction);
+            Vector2 step = GetVelocity(direction);
             // The probe runs 20 steps behind and ahead of the bullet. A diagonal step is 1 on each
             // axis, so it reaches 20 on both.
-            WalkingDirection wallDirection = IsCollision(position - (velocity * 20f), position + (velocity * 20f), rect);
+            WalkingDirection wallDirection = IsCollision(position - (step * 20f), position + (step * 20f), rect);
             WalkingDirection dir = GetReturnDirection(direction, wallDirection);
             // None means no bounce was found, so the current heading is kept.
             if (dir != WalkingDirection.None)

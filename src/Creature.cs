@@ -923,9 +923,9 @@ namespace Quarriers
 		}
 		public bool SetNotFound()
 		{
-			bool checker = false;
+			bool found = false;
 			isFindTarget = false;
-			return checker;
+			return found;
 		}
 
 		/// <summary>

@@ -501,26 +501,26 @@ namespace Quarriers
 
                 // Facing comes from movement since the last frame with a change. Moving left draws
                 // the sprite unflipped, and standing still keeps the last facing.
-                Vector2 velocity = position - lastPosition;
+                Vector2 movement = position - lastPosition;
 
                 SpriteEffects effects = SpriteEffects.None;
 
-                if (velocity != Vector2.Zero)
+                if (movement != Vector2.Zero)
                 {
                     lastPosition = position;
                 }
 
-                if (velocity.X < 0)
+                if (movement.X < 0)
                 {
                     effects = SpriteEffects.None;
                     lastEffect = effects;
                 }
-                if (velocity.X > 0)
+                if (movement.X > 0)
                 {
                     effects = SpriteEffects.FlipHorizontally;
                     lastEffect = effects;
                 }
-                if (velocity == Vector2.Zero)
+                if (movement == Vector2.Zero)
                 {
                     effects = lastEffect;
                 }
