@@ -51,7 +51,7 @@ namespace Quarriers
         #endregion
         #region Initialization
 
-        public Fragment(Game game, GameplayScreen gameplayScreen, Texture2D texture, FragmentKind fKind, Point point, bool isSecond)
+        public Fragment(Game game, GameplayScreen gameplayScreen, Texture2D texture, FragmentKind kind, Point point, bool isSecond)
             : base(game, gameplayScreen)
         {
             this.texture = texture;
@@ -63,7 +63,7 @@ namespace Quarriers
             DrawOrder = int.MaxValue - 15;           
 
             IsSecond = isSecond;
-            fragmentKind = fKind;
+            fragmentKind = kind;
         }
 
         protected override void LoadContent()

@@ -140,7 +140,7 @@ namespace Quarriers
                                     this.ScreenManager.Game,
                                     this,
                                     this.fragmentsTexture,
-                                    fKind: fragmentKind,
+                                    kind: fragmentKind,
                                     point: matrixPos,
                                     isSecond: bullet.IsSecond);
 
